@@ -1,0 +1,3711 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Data;
+using System.Security;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Diagnostics;
+using ATL;
+using ATL.ATLImplementationDetails;
+using std;
+using b;
+using DataConnect;
+
+internal partial class Module1
+{
+	[FixedAddressValueType]
+	internal static Progress initializedVtables;
+
+	[FixedAddressValueType]
+	internal static int uninitialized;
+
+	[FixedAddressValueType]
+	internal static Progress initializedNative;
+
+	[FixedAddressValueType]
+	internal static int initialized;
+
+	[FixedAddressValueType]
+	internal static Progress initializedPerProcess;
+
+	[FixedAddressValueType]
+	internal static bool isDefaultDomain;
+
+	[FixedAddressValueType]
+	internal static Progress initializedPerAppDomain;
+
+	[FixedAddressValueType]
+	internal unsafe static delegate*<void>* __onexitend_app_domain;
+
+	[FixedAddressValueType]
+	internal unsafe static void* lockHandle;
+
+	[FixedAddressValueType]
+	internal unsafe static int lockRefCount;
+
+	[FixedAddressValueType]
+	internal static uint __exit_list_size_app_domain;
+
+	[FixedAddressValueType]
+	internal unsafe static delegate*<void>* __onexitbegin_app_domain;
+
+	[DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
+	[SecurityCritical]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern void* DecodePointer(void* _Ptr);
+
+	[DllImport("KERNEL32.dll", EntryPoint = "EncodePointer")]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern void* EncodePointer(void* _Ptr);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* p0, uint p1, uint p2);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern CAtlComModule* ConstructComModule(CAtlComModule* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void TermComModule(CAtlComModule* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void DestructComModule(CAtlComModule* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _invalid_parameter_noinfo_noreturn();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int lstrcmpiA(sbyte* p0, sbyte* p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* GetProcessHeap();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void free(void* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern int __CxxQueryExceptionSize();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int HeapDestroy(void* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* HeapAlloc(void* p0, uint p1, uint p2);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern HRSRC__* FindResourceW(HINSTANCE__* p0, char* p1, char* p2);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* LoadResource(HINSTANCE__* p0, HRSRC__* p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern HRSRC__* FindResourceExW(HINSTANCE__* p0, char* p1, char* p2, ushort p3);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void RaiseException(uint p0, uint p1, uint p2, uint* p3);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int __CxxDetectRethrow(void* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* HeapReAlloc(void* p0, uint p1, void* p2, uint p3);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int* _errno();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern uint SysStringByteLen(char* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* LockResource(void* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern uint GetLastError();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void __ExceptionPtrDestroy(void* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void delete(void* p0, uint p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _invalid_parameter_noinfo();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern uint HeapSize(void* p0, uint p1, void* p2);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern HINSTANCE__* GetHInstanceAt(CAtlBaseModule* p0, int p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ReportError(sbyte* p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void __ExceptionPtrCopy(void* p0, void* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* @new(uint p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int UnregisterClassA(sbyte* p0, HINSTANCE__* p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int _mbscmp(byte* p0, byte* p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int HeapFree(void* p0, uint p1, void* p2);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* memmove(void* p0, void* p1, uint p2);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern uint SizeofResource(HINSTANCE__* p0, HRSRC__* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void DeleteBuffer(void* p0, uint p1);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void __std_exception_destroy(__std_exception_data* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* _getFiberPtrId();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _cexit();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void Sleep(uint p0);
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void abort();
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void __security_init_cookie();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _Init_thread_wait(uint p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _Init_thread_notify();
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _Init_thread_unlock();
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void _Init_thread_lock();
+
+	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void terminate();
+
+	internal unsafe static void* @new(uint _Size, void* _Where)
+	{
+		return _Where;
+	}
+
+	internal unsafe static int MemCopySafe(void* _Destination, uint _DestinationSize, void* _Source, uint _SourceSize)
+	{
+		// A zero-length copy succeeds even with null pointers. Otherwise, null arguments give 22
+		// and a destination that is too small gives 34, each setting errno and raising an
+		// invalid-parameter report.
+		if (_SourceSize == 0)
+		{
+			return 0;
+		}
+		else if (_Destination == null)
+		{
+			*_errno() = 22;
+			_invalid_parameter_noinfo();
+			return 22;
+		}
+		else if (_Source == null)
+		{
+			*_errno() = 22;
+			_invalid_parameter_noinfo();
+			return 22;
+		}
+		else if (_DestinationSize < _SourceSize)
+		{
+			*_errno() = 34;
+			_invalid_parameter_noinfo();
+			return 34;
+		}
+		else
+		{
+			memmove(_Destination, _Source, _SourceSize);
+			return 0;
+		}
+	}
+
+	internal unsafe static void DestroyExceptionPtr(exception_ptr* h)
+	{
+		__ExceptionPtrDestroy(h);
+	}
+
+	unsafe internal static exception_ptr* AssignExceptionPtr(exception_ptr* h, exception_ptr* _Rhs)
+	{
+		__ExceptionPtrCopy(h, _Rhs);
+		return h;
+	}
+
+	internal static int MaxInt()
+	{
+		return 2147483647;
+	}
+
+	internal unsafe static uint StrLen(sbyte* _First)
+	{
+		sbyte* val = _First;
+		if (*_First != 0)
+		{
+			do
+			{
+				++val;
+			}
+			while (*val != 0);
+		}
+		return (uint)(int)(val - _First);
+	}
+
+	internal unsafe static sbyte* CharMove(sbyte* _First1, sbyte* _First2, uint _Count)
+	{
+		return (sbyte*)memmove(_First1, _First2, _Count);
+	}
+
+	internal unsafe static void CharAssign(sbyte* _Left, sbyte* _Right)
+	{
+		*_Left = *_Right;
+	}
+
+	internal unsafe static void OrphanAll(_Container_base0* h)
+	{
+	}
+
+	internal unsafe static void AdoptNone(_Iterator_base0* h, void* A_0)
+	{
+	}
+
+	unsafe internal static _Container_base12* AssignContainerBase(_Container_base12* h, _Container_base12* A_0)
+	{
+		*(int*)h = 0;
+		return h;
+	}
+
+	internal unsafe static _Iterator_base12* InitIteratorBase(_Iterator_base12* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		return h;
+	}
+
+	internal unsafe static void DestroyIteratorBase(_Iterator_base12* h)
+	{
+	}
+
+	internal unsafe static void AdoptContainer(_Iterator_base12* h, _Container_base12* _Parent)
+	{
+		if (_Parent != null)
+		{
+			*(int*)h = *(int*)_Parent;
+		}
+	}
+
+	internal static uint IdentityCount(uint _Count)
+	{
+		return _Count;
+	}
+
+	internal unsafe static void* Allocate(uint _Bytes)
+	{
+		return @new(_Bytes);
+	}
+
+	internal static uint IdentityLength(uint _Len)
+	{
+		return _Len;
+	}
+
+	internal unsafe static IConnectWrapper* AssignConnectWrapperInterface(IConnectWrapper* h, IConnectWrapper* A_0)
+	{
+		return h;
+	}
+
+	internal unsafe static IConnectWrapper* CopyConnectWrapperInterface(IConnectWrapper* h, IConnectWrapper* A_0)
+	{
+		return h;
+	}
+
+	internal static int HRESULT_FROM_WIN32(uint x)
+	{
+		// Values of 0 or less, which are already HRESULTs or success, pass through. Others become
+		// failure codes in the Win32 facility, keeping the low 16 bits. For example, 5 becomes
+		// 0x80070005.
+		return (int)(((int)x <= 0) ? x : ((x & 65535) | 2147942400));
+	}
+
+	internal unsafe static int MultiplyUInt32(uint* piResult, uint iLeft, uint iRight)
+	{
+		// The product is formed in 64 bits so that overflow is detectable. Anything above
+		// 0xFFFFFFFF leaves the result untouched and returns the overflow HRESULT.
+		ulong num = (ulong)iLeft * (ulong)iRight;
+		if (num > 4294967295L)
+		{
+			return -2147024362;
+		}
+		*piResult = (uint)num;
+		return 0;
+	}
+
+	internal unsafe static int MultiplySize(uint* piResult, uint iLeft, uint iRight)
+	{
+		ulong num = (ulong)iLeft * (ulong)iRight;
+		if (num > 4294967295L)
+		{
+			return -2147024362;
+		}
+		*piResult = (uint)num;
+		return 0;
+	}
+
+	internal static uint ThreadCodePage()
+	{
+		return 3;
+	}
+
+	internal unsafe static void RaiseError(uint dwExceptionCode, uint dwExceptionFlags)
+	{
+		RaiseException(dwExceptionCode, dwExceptionFlags, 0u, null);
+	}
+
+	unsafe internal static CAtlException* InitAtlException(CAtlException* h, int hr)
+	{
+		*(int*)h = hr;
+		return h;
+	}
+
+	internal unsafe static int IsValidString(sbyte* psz, uint nMaxLength)
+	{
+		return (psz != null) ? 1 : 0;
+	}
+
+	internal unsafe static void ConstructCriticalSection(CComCriticalSection* h)
+	{
+	}
+
+	internal unsafe static int InitCriticalSection(CComCriticalSection* h)
+	{
+		int result = 0;
+		if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)h, 0u, 0u) == 0)
+		{
+			uint lastError = GetLastError();
+			int num = (int)(((int)lastError <= 0) ? lastError : ((lastError & 65535) | 2147942400));
+			result = num;
+		}
+		return result;
+	}
+
+	internal unsafe static int TermCriticalSection(CComCriticalSection* h)
+	{
+		DeleteCriticalSection((_RTL_CRITICAL_SECTION*)h);
+		return 0;
+	}
+
+	internal unsafe static HINSTANCE__* GetResourceInstance(CAtlBaseModule* h)
+	{
+		return *(HINSTANCE__**)((byte*)h + 4);
+	}
+
+	unsafe internal static ATLSTRINGRESOURCEIMAGE* GetStringResourceImage(HINSTANCE__* hInstance, uint id)
+	{
+		// String resources are stored in blocks of 16, so id>>4 plus 1 selects the block. Resource
+		// type 6 is RT_STRING. For example, id 35 is in block 3.
+		HRSRC__* val = FindResourceW(hInstance, (char*)(ushort)((id >> 4) + 1), (char*)6);
+		if (val == null)
+		{
+			return null;
+		}
+		return aen(hInstance, val, id);
+	}
+
+	unsafe internal static ATLSTRINGRESOURCEIMAGE* GetStringResourceImage(HINSTANCE__* hInstance, uint id, ushort wLanguage)
+	{
+		// FindResourceExW takes type before name, the reverse of FindResourceW above.
+		HRSRC__* val = FindResourceExW(hInstance, (char*)6, (char*)(ushort)((id >> 4) + 1), wLanguage);
+		if (val == null)
+		{
+			return null;
+		}
+		return aen(hInstance, val, id);
+	}
+
+	unsafe internal static CComBSTR* CopyBstr(CComBSTR* h, CComBSTR* src)
+	{
+		char* num = DuplicateBstr(src);
+		*(int*)h = (int)num;
+		// Memory is out only if the source held a BSTR and the copy came back null. Copying an
+		// empty source gives null without an error.
+		if (*(int*)src != 0 && (byte)(((nint)num == 0) ? 1 : 0) != 0)
+		{
+			aeg(-2147024882);
+		}
+		return h;
+	}
+
+	unsafe internal static char* DuplicateBstr(CComBSTR* h)
+	{
+		uint num = (uint)(*(int*)h);
+		if (num == 0)
+		{
+			return null;
+		}
+		if (num != 0)
+		{
+			return SysAllocStringByteLen((sbyte*)(*(int*)h), SysStringByteLen((char*)num));
+		}
+		return SysAllocStringByteLen(null, 0u);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool IsBstrEmpty(CComBSTR* h)
+	{
+		return (byte)((*(int*)h == 0) ? 1 : 0) != 0;
+	}
+
+	unsafe internal static CComVariant* CopyVariant(CComVariant* h, CComVariant* varSrc)
+	{
+		*(short*)h = 0;
+		int num = VariantCopy((tagVARIANT*)h, (tagVARIANT*)varSrc);
+		if (num < 0)
+		{
+			*(short*)h = 10;
+			*(int*)((byte*)h + 8) = num;
+			aeg(num);
+		}
+		return h;
+	}
+
+	unsafe internal static int VariantCopyFrom(CComVariant* h, tagVARIANT* pSrc)
+	{
+		return VariantCopy((tagVARIANT*)h, pSrc);
+	}
+
+	internal unsafe static void InternalCopyVariant(CComVariant* h, tagVARIANT* pSrc)
+	{
+		int num = VariantCopy((tagVARIANT*)h, pSrc);
+		if (num < 0)
+		{
+			*(short*)h = 10;
+			*(int*)((byte*)h + 8) = num;
+			aeg(num);
+		}
+	}
+
+	unsafe internal static CHandle* MoveHandle(CHandle* n, CHandle* h)
+	{
+		void* ptr = *(void**)h;
+		*(int*)h = 0;
+		*(int*)n = (int)ptr;
+		return n;
+	}
+
+	internal unsafe static void AttachHandle(CHandle* n, void* h)
+	{
+		*(int*)n = (int)h;
+	}
+
+	internal unsafe static void* DetachHandle(CHandle* h)
+	{
+		void* result = *(void**)h;
+		*(int*)h = 0;
+		return result;
+	}
+
+	unsafe internal static CAtlReleaseManagedClassFactories* InitReleaseFactories(CAtlReleaseManagedClassFactories* h)
+	{
+		return h;
+	}
+
+	internal unsafe static void RegisterReleaseFactories()
+	{
+		_atexit_m(&agu);
+	}
+
+	unsafe internal static CRegKey* MoveRegKey(CRegKey* h, CRegKey* key)
+	{
+		HKEY__* result = *(HKEY__**)key;
+		uint num = (uint)(*(int*)((byte*)key + 4));
+		CAtlTransactionManager* ptr = (CAtlTransactionManager*)(*(int*)((byte*)key + 8));
+		*(int*)key = 0;
+		*(int*)((byte*)key + 4) = 0;
+		*(int*)((byte*)key + 8) = 0;
+		*(int*)h = (int)result;
+		*(int*)((byte*)h + 4) = (int)num;
+		*(int*)((byte*)h + 8) = (int)ptr;
+		return h;
+	}
+
+	unsafe internal static HKEY__* DetachRegKey(CRegKey* h)
+	{
+		HKEY__* result = *(HKEY__**)h;
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return result;
+	}
+
+	internal unsafe static void AttachRegKey(CRegKey* h, HKEY__* hKey)
+	{
+		*(int*)h = (int)hKey;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+	}
+
+	internal unsafe static int InitWinModule(_ATL_WIN_MODULE70* pWinModule)
+	{
+		// Only a structure whose first field (the size) is 44 is accepted. Anything else,
+		// including null, gives E_INVALIDARG.
+		if (pWinModule == null)
+		{
+			return -2147024809;
+		}
+		else if (*(int*)pWinModule != 44)
+		{
+			return -2147024809;
+		}
+		else
+		{
+			*(int*)((byte*)pWinModule + 28) = 0;
+			return InitCriticalSection((CComCriticalSection*)((byte*)pWinModule + 4));
+		}
+	}
+
+	unsafe internal static void* HeapAllocate(CWin32Heap* h, uint nBytes)
+	{
+		return HeapAlloc(*(void**)((byte*)h + 4), 0u, nBytes);
+	}
+
+	internal unsafe static void HeapRelease(CWin32Heap* h, void* p)
+	{
+		if (p != null)
+		{
+			HeapFree(*(void**)((byte*)h + 4), 0u, p);
+		}
+	}
+
+	internal unsafe static uint HeapGetSize(CWin32Heap* h, void* p)
+	{
+		return HeapSize(*(void**)((byte*)h + 4), 0u, p);
+	}
+
+	internal unsafe static void* GetStringDataBuffer(CStringData* h)
+	{
+		return (byte*)h + 16;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool IsStringLocked(CStringData* h)
+	{
+		// A negative ref count marks a locked buffer, and a count above 1 marks a shared one.
+		return (byte)((*(int*)((byte*)h + 12) < 0) ? 1 : 0) != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool IsStringShared(CStringData* h)
+	{
+		return (byte)((*(int*)((byte*)h + 12) > 1) ? 1 : 0) != 0;
+	}
+
+	unsafe internal static CNilStringData* InitNilStringData(CNilStringData* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 12) = 2;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		*(short*)((byte*)h + 16) = 0;
+		*(short*)((byte*)h + 18) = 0;
+		return h;
+	}
+
+	internal unsafe static void SetNilStringManager(CNilStringData* h, IAtlStringMgr* pMgr)
+	{
+		*(int*)h = (int)pMgr;
+	}
+
+	internal unsafe static IAtlStringMgr* GetStringManager(CAtlStringMgr* h)
+	{
+		return (IAtlStringMgr*)h;
+	}
+
+	internal static void NoOp()
+	{
+	}
+
+	internal unsafe static void DestroyStringManager(CAtlStringMgr* h)
+	{
+	}
+
+	unsafe internal static CAtlStringMgrStaticInitializer* InitStringMgrStaticInitializer(CAtlStringMgrStaticInitializer* h)
+	{
+		ahp();
+		return h;
+	}
+
+	internal unsafe static void EnsureStringManager()
+	{
+		ahp();
+	}
+
+	internal unsafe static void DestroyConnectWrapper(ConnectWrapper* h)
+	{
+		FreeConnect((ey*)((byte*)h + 4));
+	}
+
+	unsafe internal static ConnectWrapper* AssignConnectWrapper(ConnectWrapper* h, ConnectWrapper* A_0)
+	{
+		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
+		GCHandle gCHandle = (GCHandle)value;
+		gCHandle.Target = (object)PeekConnect((ey*)((byte*)A_0 + 4));
+		return h;
+	}
+
+	unsafe internal static ConnectWrapper* CopyConnectWrapper(ConnectWrapper* h, ConnectWrapper* A_0)
+	{
+		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
+		GCHandle gCHandle = (GCHandle)value;
+		gCHandle.Target = (object)PeekConnect((ey*)((byte*)A_0 + 4));
+		return h;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool Test(ConnectWrapper* h)
+	{
+		return GetConnect((ey*)((byte*)h + 4)).Test();
+	}
+
+	internal unsafe static int BulkExample(ConnectWrapper* h, int iterations)
+	{
+		return (int)GetConnect((ey*)((byte*)h + 4)).BulkExample(iterations);
+	}
+
+	internal unsafe static void* DeleteSqlRow(SqlRow* h, uint A_0)
+	{
+		aiq(h);
+		if ((A_0 & 1) != 0)
+		{
+			delete(h, 60u);
+		}
+		return h;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool AddData(ConnectWrapper* h, sbyte* fieldName, double data)
+	{
+		// Every AddData overload fails with a message until a current row exists. The message
+		// names StartNewRow.
+		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		{
+			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			return false;
+		}
+		string columnName = new string(fieldName);
+		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = data;
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool AddData(ConnectWrapper* h, sbyte* fieldName, int data)
+	{
+		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		{
+			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			return false;
+		}
+		string columnName = new string(fieldName);
+		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = data;
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool AddDataLong(ConnectWrapper* h, sbyte* fieldName, int data)
+	{
+		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		{
+			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			return false;
+		}
+		string columnName = new string(fieldName);
+		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = data;
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool AddData(ConnectWrapper* h, sbyte* fieldName, sbyte* data)
+	{
+		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		{
+			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			return false;
+		}
+		string columnName = new string(fieldName);
+		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = new string(data);
+		return true;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool AddRow(ConnectWrapper* h)
+	{
+		if (GetConnect((ey*)((byte*)h + 4)).DataTableCur != null)
+		{
+			try
+			{
+				// After the row is added, the current row is cleared, so the next row must be
+				// started again. If no table is set, the call does nothing and still returns true.
+				GetConnect((ey*)((byte*)h + 4)).DataTableCur.Rows.Add(GetConnect((ey*)((byte*)h + 4)).DataRowCur);
+				GetConnect((ey*)((byte*)h + 4)).DataRowCur = null;
+			}
+			catch (Exception ex)
+			{
+				GetConnect((ey*)((byte*)h + 4)).Message = ex.Message;
+				return false;
+			}
+		}
+		return true;
+	}
+
+	internal unsafe static void DeleteInstance(IConnectWrapper* instance)
+	{
+		delete(instance, 4u);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool IsRowEmpty(SqlRow* h)
+	{
+		bool num = true;
+		bool result;
+		if (*(int*)((byte*)h + 48) <= 0)
+		{
+			result = num;
+		}
+		else
+		{
+			result = false;
+		}
+		return result;
+	}
+
+	unsafe internal static SqlRow* CloneRow(SqlRow* h)
+	{
+		SqlRow* ptr = (SqlRow*)@new(60u);
+		bool flag = false;
+		SqlRow* result;
+		try
+		{
+			// The finally block frees the block only if ajd throws. Null from @new gives a null
+			// result.
+			if (ptr != null)
+			{
+				result = ajd(ptr);
+				flag = true;
+			}
+			else
+			{
+				result = null;
+				flag = true;
+			}
+		}
+		finally
+		{
+			if (!flag)
+			{
+				delete(ptr, 60u);
+			}
+		}
+		// Four parallel columns are copied, each exactly count (offset 48) entries long. They must
+		// stay the same length for the copy to stay in bounds.
+		int num = 0;
+		if (0 < *(int*)((byte*)h + 48))
+		{
+			do
+			{
+				StringEmplaceBack((ex*)result, (es*)(num * 4 + *(int*)h));
+				num = num + 1;
+			}
+			while (num < *(int*)((byte*)h + 48));
+		}
+		int num2 = 0;
+		SqlRow* ptr2;
+		if (0 < *(int*)((byte*)h + 48))
+		{
+			SqlRow* val = (SqlRow*)((byte*)h + 12);
+			ptr2 = (SqlRow*)((byte*)result + 12);
+			do
+			{
+				StringEmplaceBack((ex*)ptr2, (es*)(num2 * 4 + *(int*)val));
+				num2 = num2 + 1;
+			}
+			while (num2 < *(int*)((byte*)h + 48));
+		}
+		int num3 = 0;
+		if (0 < *(int*)((byte*)h + 48))
+		{
+			ptr2 = (SqlRow*)((byte*)h + 24);
+			SqlRow* ptr3 = (SqlRow*)((byte*)result + 24);
+			do
+			{
+				StringEmplaceBack((ex*)ptr3, (es*)(num3 * 4 + *(int*)ptr2));
+				num3 = num3 + 1;
+			}
+			while (num3 < *(int*)((byte*)h + 48));
+		}
+		int num4 = 0;
+		if (0 < *(int*)((byte*)h + 48))
+		{
+			ptr2 = (SqlRow*)((byte*)h + 36);
+			SqlRow* ptr4 = (SqlRow*)((byte*)result + 36);
+			do
+			{
+				ajr((ew*)ptr4, (NUMERICDATA*)(num4 * 8 + *(int*)ptr2));
+				num4 = num4 + 1;
+			}
+			while (num4 < *(int*)((byte*)h + 48));
+		}
+		*(int*)((byte*)result + 48) = *(int*)((byte*)h + 48);
+		*(int*)((byte*)result + 56) = *(int*)((byte*)h + 56);
+		amn((ez*)((byte*)result + 52), (ez*)((byte*)h + 52));
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool ConstIteratorNotEquals(ev* h, ev* _Right)
+	{
+		return (byte)((((byte)((*(int*)h == *(int*)_Right) ? 1 : 0) == 0) ? 1 : 0)) != 0;
+	}
+
+	unsafe internal static eu* IteratorIncrement(eu* h)
+	{
+		*(int*)h = *(int*)h + 72;
+		return h;
+	}
+
+	internal unsafe static SimpleDbParameter* IteratorDereference(eu* h)
+	{
+		return *(SimpleDbParameter**)h;
+	}
+
+	unsafe internal static NUMERICDATA* NumericAt(ew* h, uint _Pos)
+	{
+		return (NUMERICDATA*)((int)(_Pos * 8) + *(int*)h);
+	}
+
+	unsafe internal static void NumericClear(ew* h)
+	{
+		*(int*)((byte*)h + 4) = *(int*)h;
+	}
+
+	internal unsafe static void NumericPushBack(ew* h, NUMERICDATA* _Val)
+	{
+		ajr(h, _Val);
+	}
+
+	unsafe internal static void NumericDestroy(ew* h)
+	{
+		alx(h);
+	}
+
+	unsafe internal static ew* NumericInit(ew* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	unsafe internal static es* StringAt(ex* h, uint _Pos)
+	{
+		return (es*)((int)(_Pos * 4) + *(int*)h);
+	}
+
+	unsafe internal static void StringClear(ex* h)
+	{
+		es* val = *(es**)((byte*)h + 4);
+		es* ptr = *(es**)h;
+		if (ptr != val)
+		{
+			do
+			{
+				amo((ez*)ptr);
+				ptr = (es*)((byte*)ptr + 4);
+			}
+			while (ptr != val);
+		}
+		*(int*)((byte*)h + 4) = *(int*)h;
+	}
+
+	internal unsafe static void StringPushBack(ex* h, es* _Val)
+	{
+		StringEmplaceBack(h, _Val);
+	}
+
+	unsafe internal static void StringEmplaceBack(ex* h, es* n)
+	{
+		uint num = (uint)(*(int*)((byte*)h + 4));
+		int num2;
+		// Emplaces in place while end (offset 4) has not reached capacity (offset 8). Otherwise
+		// arp reallocates.
+		if (*(int*)((byte*)h + 8) == num)
+		{
+			num2 = 0;
+		}
+		else
+		{
+			num2 = 1;
+		}
+		if ((byte)num2 != 0)
+		{
+			StringEmplaceBackInPlace(h, n);
+		}
+		else
+		{
+			arp(h, num, n);
+		}
+	}
+
+	internal unsafe static void StringEmplaceBackInPlace(ex* h, es* n)
+	{
+		es* num = *(es**)((byte*)h + 4);
+		// A copy shares the buffer: aor takes a reference on the string data 16 bytes before the
+		// characters.
+		CStringData* ptr = aor((CStringData*)(*(int*)n - 16));
+		*(int*)num = (int)((byte*)ptr + 16);
+		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
+	}
+
+	unsafe internal static void StringVectorDestroy(ex* h)
+	{
+		amg(h);
+	}
+
+	unsafe internal static ex* StringVectorInit(ex* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	[SecuritySafeCritical]
+	unsafe internal static DbConnect GetConnect(ey* h)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		return (DbConnect)gCHandle.Target;
+	}
+
+	unsafe internal static ey* SetConnect(ey* h, ey* r)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		gCHandle.Target = (object)PeekConnect(r);
+		return h;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	unsafe internal static ey* SetConnect(ey* h, DbConnect t)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		gCHandle.Target = (object)t;
+		return h;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	unsafe internal static void FreeConnect(ey* h)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		// Frees the GC handle and zeroes the slot. Any later GetConnect on this wrapper is invalid
+		// until AllocConnect runs again.
+		gCHandle.Free();
+		*(int*)h = 0;
+	}
+
+	unsafe internal static ey* AllocConnect(ey* h, ey* r)
+	{
+		IntPtr value = new IntPtr(*(int*)r);
+		GCHandle gCHandle = (GCHandle)value;
+		// Allocates a new handle to the same object, so both wrappers share the connection but
+		// each frees its own handle.
+		IntPtr intPtr = (IntPtr)GCHandle.Alloc(gCHandle.Target);
+		*(int*)h = (int)intPtr.ToPointer();
+		return h;
+	}
+
+	[SecuritySafeCritical]
+	[DebuggerStepThrough]
+	unsafe internal static ey* AllocConnect(ey* h)
+	{
+		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
+		*(int*)h = (int)intPtr.ToPointer();
+		return h;
+	}
+
+	internal unsafe static int CompareString(es* h, sbyte* psz)
+	{
+		if (psz == null)
+		{
+			aeg(-2147467259);
+		}
+		return _mbscmp(*(byte**)h, (byte*)psz);
+	}
+
+	unsafe internal static es* AssignString(es* h, sbyte* pszSrc)
+	{
+		int num;
+		if (pszSrc != null)
+		{
+			sbyte* ptr = pszSrc;
+			if (*pszSrc != 0)
+			{
+				do
+				{
+					++ptr;
+				}
+				while (*ptr != 0);
+			}
+			num = (int)(ptr - pszSrc);
+		}
+		else
+		{
+			num = 0;
+		}
+		aou((ez*)h, pszSrc, num);
+		return h;
+	}
+
+	unsafe internal static es* AssignString(es* h, es* strSrc)
+	{
+		amn((ez*)h, (ez*)strSrc);
+		return h;
+	}
+
+	internal unsafe static void DestroyString(es* h)
+	{
+		amo((ez*)h);
+	}
+
+	unsafe internal static es* InitString(es* h)
+	{
+		IAtlStringMgr* pMgr = ahp();
+		amp((ez*)h, pMgr);
+		return h;
+	}
+
+	unsafe internal static sbyte* GetStringPointer(ez* h)
+	{
+		return *(sbyte**)h;
+	}
+
+	unsafe internal static sbyte* GetConstStringPointer(ez* h)
+	{
+		return *(sbyte**)h;
+	}
+
+	unsafe internal static ushort* GetWideCharAt(fo* h, int nIndex)
+	{
+		// An out-of-range index raises a structured exception instead of returning a pointer past
+		// the buffer.
+		if (nIndex >= 0 && nIndex < *(int*)((byte*)h + 4))
+		{
+			return (ushort*)(nIndex * 2 + *(int*)h);
+		}
+		RaiseError(3221225612u, 1u);
+		return null;
+	}
+
+	unsafe internal static void FreeTempBuffer(fo* h)
+	{
+		uint num = (uint)(*(int*)h);
+		if (num != 0)
+		{
+			free((void*)num);
+			*(int*)h = 0;
+		}
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+	}
+
+	unsafe internal static int GetTempBufferLength(fo* h)
+	{
+		return *(int*)((byte*)h + 4);
+	}
+
+	unsafe internal static fo* InitTempBuffer(fo* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	unsafe internal static eu* ParameterEnd(et* h, eu* n)
+	{
+		*(int*)n = *(int*)((byte*)h + 4);
+		return n;
+	}
+
+	unsafe internal static eu* ParameterBegin(et* h, eu* n)
+	{
+		*(int*)n = *(int*)h;
+		return n;
+	}
+
+	unsafe internal static void ParameterVectorDestroy(et* h)
+	{
+		amr(h);
+	}
+
+	unsafe internal static void RowQueuePop(er* h)
+	{
+		DequePopFront((hl*)h);
+	}
+
+	unsafe internal static SqlRow** RowQueueFront(er* h)
+	{
+		return amt((hl*)h);
+	}
+
+	unsafe internal static uint RowQueueSize(er* h)
+	{
+		return (uint)(*(int*)((byte*)h + 16));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool IsRowQueueEmpty(er* h)
+	{
+		return (byte)((*(int*)((byte*)h + 16) == 0) ? 1 : 0) != 0;
+	}
+
+	unsafe internal static uint StdStringSize(df* h)
+	{
+		return (uint)(*(int*)((byte*)h + 16));
+	}
+
+	unsafe internal static sbyte* StdStringData(df* h)
+	{
+		sbyte* ptr = (sbyte*)h;
+		int num;
+		// Short-string layout: capacity at offset 20 below 16 means the characters are stored
+		// inline in the object. Otherwise the first field points to the heap buffer.
+		if (16u > (uint)(*(int*)((byte*)h + 20)))
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)num != 0)
+		{
+			ptr = *(sbyte**)h;
+		}
+		return ptr;
+	}
+
+	unsafe internal static df* StdStringAppend(df* h, sbyte* _Ptr)
+	{
+		sbyte* ptr = _Ptr;
+		if (*_Ptr != 0)
+		{
+			do
+			{
+				++ptr;
+			}
+			while (*ptr != 0);
+		}
+		int num = (int)(ptr - _Ptr);
+		return ald(h, _Ptr, (uint)num);
+	}
+
+	unsafe internal static df* StdStringAppend(df* h, df* _Right)
+	{
+		sbyte* ptr = (sbyte*)_Right;
+		int num;
+		if (16u > (uint)(*(int*)((byte*)_Right + 20)))
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)num != 0)
+		{
+			ptr = *(sbyte**)_Right;
+		}
+		return ald(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
+	}
+
+	unsafe internal static df* StdStringAssignOperator(df* h, sbyte* _Ptr)
+	{
+		sbyte* ptr = _Ptr;
+		if (*_Ptr != 0)
+		{
+			do
+			{
+				++ptr;
+			}
+			while (*ptr != 0);
+		}
+		int num = (int)(ptr - _Ptr);
+		return ank(h, _Ptr, (uint)num);
+	}
+
+	internal unsafe static void DestroyStringStorage(gu* h)
+	{
+	}
+
+	internal unsafe static void DestroyStringStorageAlt(gy* h)
+	{
+	}
+
+	internal unsafe static void DestroyStringValue(hc* h)
+	{
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool ConstIteratorEquals(ev* h, ev* _Right)
+	{
+		return (byte)((*(int*)h == *(int*)_Right) ? 1 : 0) != 0;
+	}
+
+	unsafe internal static ev* ConstIteratorIncrement(ev* h)
+	{
+		*(int*)h = *(int*)h + 72;
+		return h;
+	}
+
+	internal unsafe static SimpleDbParameter* ConstIteratorDereference(ev* h)
+	{
+		return *(SimpleDbParameter**)h;
+	}
+
+	unsafe internal static eu* InitIterator(eu* h, SimpleDbParameter* _Parg, _Container_base0* _Pvector)
+	{
+		*(int*)h = (int)_Parg;
+		return h;
+	}
+
+	unsafe internal static SimpleDbParameter** ParameterLast(hd* h)
+	{
+		return (SimpleDbParameter**)((byte*)h + 4);
+	}
+
+	unsafe internal static SimpleDbParameter** ParameterFirst(hd* h)
+	{
+		return (SimpleDbParameter**)h;
+	}
+
+	unsafe internal static he* ParameterAllocator(hd* h)
+	{
+		return (he*)h;
+	}
+
+	unsafe internal static NUMERICDATA** NumericLast(hf* h)
+	{
+		return (NUMERICDATA**)((byte*)h + 4);
+	}
+
+	unsafe internal static NUMERICDATA** NumericFirst(hf* h)
+	{
+		return (NUMERICDATA**)h;
+	}
+
+	unsafe internal static hg* NumericAllocator(hf* h)
+	{
+		return (hg*)h;
+	}
+
+	internal unsafe static void DestroyNumericVal(hf* h)
+	{
+	}
+
+	unsafe internal static hf* InitNumericVal(hf* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	internal unsafe static void NumericOrphanRange(ew* h, NUMERICDATA* A_0, NUMERICDATA* A_1)
+	{
+	}
+
+	internal unsafe static void NumericDestroyRange(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last)
+	{
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool NumericHasCapacity(ew* h)
+	{
+		int result;
+		if (*(int*)((byte*)h + 8) == *(int*)((byte*)h + 4))
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return (byte)result != 0;
+	}
+
+	unsafe internal static es** StringLast(hh* h)
+	{
+		return (es**)((byte*)h + 4);
+	}
+
+	unsafe internal static es** StringFirst(hh* h)
+	{
+		return (es**)h;
+	}
+
+	unsafe internal static hi* StringAllocator(hh* h)
+	{
+		return (hi*)h;
+	}
+
+	internal unsafe static void DestroyStringVectorVal(hh* h)
+	{
+	}
+
+	unsafe internal static hh* InitStringVectorVal(hh* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	internal unsafe static void StringOrphanRange(ex* h, es* A_0, es* A_1)
+	{
+	}
+
+	internal unsafe static void StringDestroyRange(ex* h, es* _First, es* _Last)
+	{
+		es* ptr = _First;
+		if (_First != _Last)
+		{
+			do
+			{
+				amo((ez*)ptr);
+				ptr = (es*)((byte*)ptr + 4);
+			}
+			while (ptr != _Last);
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool StringHasCapacity(ex* h)
+	{
+		int result;
+		if (*(int*)((byte*)h + 8) == *(int*)((byte*)h + 4))
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return (byte)result != 0;
+	}
+
+	[SecuritySafeCritical]
+	unsafe internal static DbConnect PeekConnect(ey* h)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		return (DbConnect)gCHandle.Target;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool LoadStringFromId(es* h, void* pv)
+	{
+		bool result = false;
+		// Only values that fit in the low 16 bits are treated as resource ids. Real string
+		// pointers fail this test and return false.
+		if (pv != null && ((nint)pv & -65536) == 0)
+		{
+			ushort num = (ushort)(nint)pv;
+			HINSTANCE__* instance = aep(num, 0);
+			if (instance != null)
+			{
+				aoq(h, instance, num);
+			}
+			// True means the value was an id. It holds even when no module has that resource and
+			// the string is left unchanged.
+			result = true;
+		}
+		return result;
+	}
+
+	unsafe internal static IAtlStringMgr* GetDefaultStringManager()
+	{
+		return ahp();
+	}
+
+	unsafe internal static int CompareStrings(sbyte* pszA, sbyte* pszB)
+	{
+		return _mbscmp((byte*)pszA, (byte*)pszB);
+	}
+
+	unsafe internal static ez* SetString(ez* h, sbyte* pszSrc)
+	{
+		int num;
+		if (pszSrc != null)
+		{
+			sbyte* ptr = pszSrc;
+			if (*pszSrc != 0)
+			{
+				do
+				{
+					++ptr;
+				}
+				while (*ptr != 0);
+			}
+			num = (int)(ptr - pszSrc);
+		}
+		else
+		{
+			num = 0;
+		}
+		aou(h, pszSrc, num);
+		return h;
+	}
+
+	unsafe internal static void DequePopFront(hl* h)
+	{
+		*(int*)((byte*)h + 16) = *(int*)((byte*)h + 16) + -1;
+		// When the queue empties, the start offset resets to 0. Otherwise it moves forward one
+		// slot. The size is at offset 16 and the offset is at offset 12.
+		if (*(int*)((byte*)h + 16) == 0)
+		{
+			*(int*)((byte*)h + 12) = 0;
+		}
+		else
+		{
+			*(int*)((byte*)h + 12) = *(int*)((byte*)h + 12) + 1;
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool IsDequeEmpty(hl* h)
+	{
+		return (byte)((*(int*)((byte*)h + 16) == 0) ? 1 : 0) != 0;
+	}
+
+	unsafe internal static uint DequeSize(hl* h)
+	{
+		return (uint)(*(int*)((byte*)h + 16));
+	}
+
+	internal unsafe static void DestroyStringBuffer(hc._Bxty* h)
+	{
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	unsafe internal static bool IsLargeString(hc* h)
+	{
+		int result;
+		if (16u > (uint)(*(int*)((byte*)h + 20)))
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return (byte)result != 0;
+	}
+
+	unsafe internal static sbyte* StdStringPointer(hc* h)
+	{
+		sbyte* ptr = (sbyte*)h;
+		int num;
+		if (16u > (uint)(*(int*)((byte*)h + 20)))
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)num != 0)
+		{
+			ptr = *(sbyte**)h;
+		}
+		return ptr;
+	}
+
+	unsafe internal static sbyte* StdStringConstPointer(hc* h)
+	{
+		sbyte* ptr = (sbyte*)h;
+		int num;
+		if (16u > (uint)(*(int*)((byte*)h + 20)))
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)num != 0)
+		{
+			ptr = *(sbyte**)h;
+		}
+		return ptr;
+	}
+
+	unsafe internal static ho* CopyCharAllocator(ho* h, ho* _Al)
+	{
+		return h;
+	}
+
+	unsafe internal static hc* GetStringValue(gu* h)
+	{
+		return (hc*)h;
+	}
+
+	unsafe internal static hc* GetStringValueConst(gu* h)
+	{
+		return (hc*)h;
+	}
+
+	unsafe internal static ho* GetCharAllocator(gu* h)
+	{
+		return (ho*)h;
+	}
+
+	unsafe internal static ho* GetCharAllocatorConst(gu* h)
+	{
+		return (ho*)h;
+	}
+
+	internal unsafe static void DestroyStringPair(gu* h)
+	{
+	}
+
+	internal unsafe static void InitStringPair(gu* h, ho* _Al)
+	{
+	}
+
+	internal unsafe static void StdStringTidyInit(df* h)
+	{
+		*(int*)((byte*)h + 16) = 0;
+		*(int*)((byte*)h + 20) = 15;
+		*(sbyte*)h = 0;
+	}
+
+	internal unsafe static uint StdStringMaxSize(df* h)
+	{
+		return 2147483647u;
+	}
+
+	internal unsafe static uint* MaxOf(uint* _Left, uint* _Right)
+	{
+		uint* result;
+		if ((uint)(*(int*)_Left) >= (uint)(*(int*)_Right))
+		{
+			result = _Left;
+		}
+		else
+		{
+			result = _Right;
+		}
+		return result;
+	}
+
+	internal unsafe static df* StdStringAssign(df* h, sbyte* _Ptr)
+	{
+		sbyte* ptr = _Ptr;
+		if (*_Ptr != 0)
+		{
+			do
+			{
+				++ptr;
+			}
+			while (*ptr != 0);
+		}
+		int num = (int)(ptr - _Ptr);
+		return ank(h, _Ptr, (uint)num);
+	}
+
+	unsafe internal static sbyte* AllocateChars(ho* h, uint _Count)
+	{
+		// Blocks of 4096 bytes or more go through the 32-byte aligned path. They must later be
+		// freed through the matching aligned path, not plain delete. Zero bytes gives null.
+		if (_Count >= 4096)
+		{
+			return (sbyte*)AllocateAligned(_Count);
+		}
+		if (_Count != 0)
+		{
+			return (sbyte*)@new(_Count);
+		}
+		return null;
+	}
+
+	internal unsafe static void DestroyDequeIterator(hs* h)
+	{
+	}
+
+	internal unsafe static void DestroyDequeIteratorBase(ht* h)
+	{
+	}
+
+	unsafe internal static he* ParameterAllocatorOf(hu* h)
+	{
+		return (he*)h;
+	}
+
+	internal unsafe static void CopyConstIterator(ev* h, ev* _Right)
+	{
+	}
+
+	unsafe internal static ev* InitConstIterator(ev* h, SimpleDbParameter* _Parg, _Container_base0* _Pvector)
+	{
+		*(int*)h = (int)_Parg;
+		return h;
+	}
+
+	unsafe internal static SimpleDbParameter** ParameterEndOfStorage(hd* h)
+	{
+		return (SimpleDbParameter**)((byte*)h + 8);
+	}
+
+	unsafe internal static hv* ParameterElementAllocator(hd* h)
+	{
+		return (hv*)h;
+	}
+
+	internal unsafe static void DestroyParameterVal(hd* h)
+	{
+	}
+
+	unsafe internal static SqlRow** DequeIteratorDereference(hs* h)
+	{
+		return apf((ht*)h);
+	}
+
+	unsafe internal static uint* DequeSizeRef(hw* h)
+	{
+		return (uint*)((byte*)h + 16);
+	}
+
+	unsafe internal static uint* DequeSizeRefConst(hw* h)
+	{
+		return (uint*)((byte*)h + 16);
+	}
+
+	unsafe internal static uint* DequeOffsetRef(hw* h)
+	{
+		return (uint*)((byte*)h + 12);
+	}
+
+	unsafe internal static SqlRow**** DequeMapRef(hw* h)
+	{
+		return (SqlRow****)((byte*)h + 4);
+	}
+
+	unsafe internal static hx* DequeAllocator(hw* h)
+	{
+		return (hx*)h;
+	}
+
+	unsafe internal static uint DequeBlock(hw* h, uint _Off)
+	{
+		// Maps an element offset to a map block with four rows per block. The map size at offset 8
+		// must be a power of two for the mask to wrap. Offset 9 gives block 2 & (size-1).
+		return (uint)(*(int*)((byte*)h + 8) - 1) & (_Off >> 2);
+	}
+
+	unsafe internal static hg* NumericAllocatorOf(hy* h)
+	{
+		return (hg*)h;
+	}
+
+	unsafe internal static NUMERICDATA** NumericEndOfStorage(hf* h)
+	{
+		return (NUMERICDATA**)((byte*)h + 8);
+	}
+
+	unsafe internal static NUMERICDATA** NumericEndOfStorageConst(hf* h)
+	{
+		return (NUMERICDATA**)((byte*)h + 8);
+	}
+
+	unsafe internal static NUMERICDATA** NumericLastConst(hf* h)
+	{
+		return (NUMERICDATA**)((byte*)h + 4);
+	}
+
+	unsafe internal static hz* NumericVal(hf* h)
+	{
+		return (hz*)h;
+	}
+
+	unsafe internal static uint NumericCapacity(ew* h)
+	{
+		return (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 3;
+	}
+
+	unsafe internal static hi* StringAllocatorOf(ia* h)
+	{
+		return (hi*)h;
+	}
+
+	unsafe internal static es** StringEndOfStorage(hh* h)
+	{
+		return (es**)((byte*)h + 8);
+	}
+
+	unsafe internal static es** StringEndOfStorageConst(hh* h)
+	{
+		return (es**)((byte*)h + 8);
+	}
+
+	unsafe internal static es** StringLastConst(hh* h)
+	{
+		return (es**)((byte*)h + 4);
+	}
+
+	unsafe internal static ib* StringVal(hh* h)
+	{
+		return (ib*)h;
+	}
+
+	unsafe internal static uint StringCapacity(ex* h)
+	{
+		return (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 2;
+	}
+
+	unsafe internal static int LoadStringResource(es* h, uint nID)
+	{
+		HINSTANCE__* instance = aep(nID, 0);
+		if (instance == null)
+		{
+			return 0;
+		}
+		return aoq(h, instance, nID);
+	}
+
+	unsafe internal static CStringData* GetStringData(ez* h)
+	{
+		return (CStringData*)(*(sbyte**)h - 16);
+	}
+
+	unsafe internal static void AttachStringData(ez* h, CStringData* pData)
+	{
+		*(int*)h = (int)((byte*)pData + 16);
+	}
+
+	unsafe internal static void SetStringChars(ez* h, sbyte* pszSrc)
+	{
+		int num;
+		if (pszSrc != null)
+		{
+			sbyte* ptr = pszSrc;
+			if (*pszSrc != 0)
+			{
+				do
+				{
+					++ptr;
+				}
+				while (*ptr != 0);
+			}
+			num = (int)(ptr - pszSrc);
+		}
+		else
+		{
+			num = 0;
+		}
+		aou(h, pszSrc, num);
+	}
+
+	internal unsafe static void ParameterDestroyRange(et* h, SimpleDbParameter* _First, SimpleDbParameter* _Last)
+	{
+		SimpleDbParameter* ptr = _First;
+		if (_First != _Last)
+		{
+			do
+			{
+				avn(ptr);
+				ptr = (SimpleDbParameter*)((byte*)ptr + 72);
+			}
+			while (ptr != _Last);
+		}
+	}
+
+	unsafe internal static uint ParameterCapacity(et* h)
+	{
+		return (uint)((*(int*)((byte*)h + 8) - *(int*)h) / 72);
+	}
+
+	unsafe internal static hc* GetStringValueAlt(gy* h)
+	{
+		return (hc*)h;
+	}
+
+	unsafe internal static hc* GetStringValueAltConst(gy* h)
+	{
+		return (hc*)h;
+	}
+
+	unsafe internal static ho* GetCharAllocatorAlt(gy* h)
+	{
+		return (ho*)h;
+	}
+
+	unsafe internal static ho* GetCharAllocatorAltConst(gy* h)
+	{
+		return (ho*)h;
+	}
+
+	internal unsafe static uint AllocatorMaxSize(ho* A_0)
+	{
+		return uint.MaxValue;
+	}
+
+	unsafe internal static hv* ParameterElementAllocatorOf(hu* h)
+	{
+		return (hv*)h;
+	}
+
+	unsafe internal static SimpleDbParameter** ParameterEndOfStorageConst(hd* h)
+	{
+		return (SimpleDbParameter**)((byte*)h + 8);
+	}
+
+	unsafe internal static SimpleDbParameter** ParameterFirstConst(hd* h)
+	{
+		return (SimpleDbParameter**)h;
+	}
+
+	unsafe internal static hx* DequeAllocatorOf(ij* h)
+	{
+		return (hx*)h;
+	}
+
+	unsafe internal static uint DequeBlockOf(ik* h, uint _Off)
+	{
+		return (uint)(*(int*)((byte*)h + 8) - 1) & (_Off >> 2);
+	}
+
+	unsafe internal static ik* DequeVal(hw* h)
+	{
+		return (ik*)h;
+	}
+
+	unsafe internal static ik* DequeValConst(hw* h)
+	{
+		return (ik*)h;
+	}
+
+	unsafe internal static hz* NumericValOf(hy* h)
+	{
+		return (hz*)h;
+	}
+
+	unsafe internal static NUMERICDATA** NumericFirstConst(hf* h)
+	{
+		return (NUMERICDATA**)h;
+	}
+
+	unsafe internal static hz* NumericValConst(hf* h)
+	{
+		return (hz*)h;
+	}
+
+	unsafe internal static ib* StringValOf(ia* h)
+	{
+		return (ib*)h;
+	}
+
+	unsafe internal static es** StringFirstConst(hh* h)
+	{
+		return (es**)h;
+	}
+
+	unsafe internal static ib* StringValConst(hh* h)
+	{
+		return (ib*)h;
+	}
+
+	unsafe internal static HINSTANCE__* FindResourceInstance(uint nID)
+	{
+		return aep(nID, 0);
+	}
+
+	internal static void ThrowOutOfMemory()
+	{
+		aeg(-2147024882);
+	}
+
+	unsafe internal static int SafeStrLen(sbyte* psz)
+	{
+		if (psz == null)
+		{
+			return 0;
+		}
+		sbyte* ptr = psz;
+		if (*psz != 0)
+		{
+			do
+			{
+				++ptr;
+			}
+			while (*ptr != 0);
+		}
+		return (int)(ptr - psz);
+	}
+
+	unsafe internal static void CopyChars(sbyte* pchDest, uint nDestLen, sbyte* pchSrc, int nChars)
+	{
+		MemCopySafe(pchDest, nDestLen, pchSrc, (uint)nChars);
+	}
+
+	unsafe internal static void CopyCharsOverlapped(sbyte* pchDest, uint nDestLen, sbyte* pchSrc, int nChars)
+	{
+		ack(pchDest, nDestLen, pchSrc, (uint)nChars);
+	}
+
+	unsafe internal static sbyte* GetBuffer(ez* h, int nMinBufferLength)
+	{
+		return PrepareWrite(h, nMinBufferLength);
+	}
+
+	unsafe internal static he* ParameterAllocatorConst(hd* h)
+	{
+		return (he*)h;
+	}
+
+	unsafe internal static ik* DequeOwner(ij* h)
+	{
+		return (ik*)h;
+	}
+
+	unsafe internal static ik* DequeOwnerConst(ij* h)
+	{
+		return (ik*)h;
+	}
+
+	unsafe internal static hz* NumericValOfConst(hy* h)
+	{
+		return (hz*)h;
+	}
+
+	unsafe internal static ib* StringValOfConst(ia* h)
+	{
+		return (ib*)h;
+	}
+
+	unsafe internal static void ConvertToMultiByte(sbyte* pszDest, int nDestLength, char* pszSrc, int nSrcLength)
+	{
+		WideCharToMultiByte(3u, 0u, pszSrc, nSrcLength, pszDest, nDestLength, null, null);
+	}
+
+	unsafe internal static int GetMultiByteLength(char* pszSource, int nLength)
+	{
+		return WideCharToMultiByte(3u, 0u, pszSource, nLength, null, 0, null, null);
+	}
+
+	unsafe internal static sbyte* PrepareWrite(ez* h, int nLength)
+	{
+		if (nLength < 0)
+		{
+			aeg(-2147024809);
+		}
+		CStringData* ptr = (CStringData*)(*(sbyte**)h - 16);
+		// The fast path is taken only when the buffer is unshared (ref count at offset 12 is 1 or
+		// less) and the allocated length at offset 8 is at least nLength. Either condition failing
+		// makes the OR negative.
+		if ((1 - *(int*)((byte*)ptr + 12) | *(int*)((byte*)ptr + 8) - nLength) < 0)
+		{
+			PrepareWriteSlow(h, nLength);
+		}
+		return *(sbyte**)h;
+	}
+
+	unsafe internal static he* ParameterAllocatorOfConst(hu* h)
+	{
+		return (he*)h;
+	}
+
+	unsafe internal static void AdoptDeque(ht* h, ik* _Pdeque)
+	{
+		if (_Pdeque != null)
+		{
+			*(int*)h = *(int*)_Pdeque;
+		}
+	}
+
+	unsafe internal static void PrepareWriteSlow(ez* h, int nLength)
+	{
+		CStringData* ptr = (CStringData*)(*(sbyte**)h - 16);
+		int num = *(int*)((byte*)ptr + 4);
+		// The request is raised to at least the current length (offset 4), so truncating never
+		// discards data still in use.
+		num = ((num <= nLength) ? nLength : num);
+		nLength = num;
+		// A shared buffer, with ref count above 1, is always copied by aqd, even if it is large
+		// enough.
+		if ((byte)((*(int*)((byte*)ptr + 12) > 1) ? 1 : 0) != 0)
+		{
+			aqd(h, nLength);
+		}
+		else
+		{
+			int num2 = *(int*)((byte*)ptr + 8);
+			if (num2 < nLength)
+			{
+				num = num2;
+				// Growth is 1.5 times up to 1 GiB, then a flat 1 MiB step, never less than the
+				// request. With 100 allocated and 120 asked, 150 is used; with 100 and 200 asked,
+				// 200 is used.
+				if (num > 1073741824)
+				{
+					num=num+1048576;
+				}
+				else
+				{
+					num=num/2+num;
+				}
+				num = ((num >= nLength) ? num : nLength);
+				aqc(h, num);
+			}
+		}
+	}
+
+	unsafe internal static uint* MinOf(uint* _Left, uint* _Right)
+	{
+		uint* result;
+		if ((uint)(*(int*)_Right) >= (uint)(*(int*)_Left))
+		{
+			result = _Left;
+		}
+		else
+		{
+			result = _Right;
+		}
+		return result;
+	}
+
+	unsafe internal static int AddUInt32Checked(uint* ptResult, uint tLeft, uint tRight)
+	{
+		// Checks for room before adding, so an unsigned sum never wraps. On overflow the output is
+		// not written.
+		if (uint.MaxValue - tLeft < tRight)
+		{
+			return -2147024362;
+		}
+		*(int*)ptResult = (int)(tLeft + tRight);
+		return 0;
+	}
+
+	unsafe internal static io* InitTraceCategory(io* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static iq* InitTraceCategory(iq* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static it* InitTraceCategory(it* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static iv* InitTraceCategory(iv* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static ix* InitTraceCategory(ix* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static iz* InitTraceCategory(iz* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jb* InitTraceCategory(jb* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jd* InitTraceCategory(jd* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jf* InitTraceCategory(jf* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jh* InitTraceCategory(jh* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jj* InitTraceCategory(jj* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jl* InitTraceCategory(jl* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jn* InitTraceCategory(jn* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jp* InitTraceCategory(jp* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jr* InitTraceCategory(jr* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jt* InitTraceCategory(jt* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jv* InitTraceCategory(jv* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jx* InitTraceCategory(jx* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static jz* InitTraceCategory(jz* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static kb* InitTraceCategory(kb* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static kd* InitTraceCategory(kd* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static kf* InitTraceCategory(kf* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static kh* InitTraceCategory(kh* h, sbyte* pszCategoryName)
+	{
+		return h;
+	}
+
+	unsafe internal static int AddSizeChecked(uint* ptResult, uint tLeft, uint tRight)
+	{
+		if (uint.MaxValue - tLeft < tRight)
+		{
+			return -2147024362;
+		}
+		*(int*)ptResult = (int)(tLeft + tRight);
+		return 0;
+	}
+
+	unsafe internal static void DestroyTempBuffer(fo* h)
+	{
+		FreeTempBuffer(h);
+	}
+
+	unsafe internal static int AddInt32Checked(int* ptResult, int tLeft, int tRight)
+	{
+		// Assumes tLeft is non-negative. The check only guards against passing int.MaxValue.
+		if (int.MaxValue - tLeft < tRight)
+		{
+			return -2147024362;
+		}
+		*ptResult = tLeft + tRight;
+		return 0;
+	}
+
+	internal static int AlignUp(int n, uint nAlign)
+	{
+		return (int)nAlign + n - 1 & ~((int)nAlign - 1);
+	}
+
+	internal unsafe static NUMERICDATA* UnfancyNumeric(NUMERICDATA* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static NUMERICDATA* NumericAddress(NUMERICDATA* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal unsafe static es* UnfancyString(es* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static es* StringAddress(es* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal unsafe static void ConstructStringAt(hi* __unnamed000, es* _Ptr, es* h)
+	{
+		CStringData* ptr = aor((CStringData*)(*(sbyte**)h - 16));
+		*(int*)_Ptr = (int)((byte*)ptr + 16);
+	}
+
+	internal unsafe static he* ForwardParameterAllocator(he* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static sbyte* CharAddress(sbyte* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal unsafe static df* ForwardStdString(df* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static df* MoveStdString(df* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static ho* ForwardCharAllocator(ho* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static hy* InitNumericPair(hy* h, _Zero_then_variadic_args_t A_0)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	internal unsafe static void DestroyNumericRange(NUMERICDATA* _First, NUMERICDATA* _Last, hg* _Al)
+	{
+	}
+
+	internal unsafe static ia* InitStringVectorPair(ia* h, _Zero_then_variadic_args_t A_0)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	internal unsafe static void DestroyStringRange(es* _First, es* _Last, hi* _Al)
+	{
+		es* ptr = _First;
+		if (_First != _Last)
+		{
+			do
+			{
+				amo((ez*)ptr);
+				ptr = (es*)((byte*)ptr + 4);
+			}
+			while (ptr != _Last);
+		}
+	}
+
+	unsafe internal static SqlRow** RowPointerAddress(SqlRow** _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal unsafe static void DestroyRowPointer(hx* __unnamed000, SqlRow** _Ptr)
+	{
+	}
+
+	internal unsafe static void PropagateCharAllocator(ho* _Left, ho* _Right)
+	{
+	}
+
+	unsafe internal static sbyte** ForwardCharPointer(sbyte** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void DestroyCharPointer(ho* __unnamed000, sbyte** _Ptr)
+	{
+	}
+
+	internal unsafe static void ConstructCharPointer(ho* __unnamed000, sbyte** _Ptr, sbyte** h)
+	{
+		*(int*)_Ptr = *(int*)h;
+	}
+
+	unsafe internal static hc* ForwardStringValue(hc* _Val)
+	{
+		return _Val;
+	}
+
+	unsafe internal static void* AllocateBytes(uint _Bytes)
+	{
+		if (_Bytes >= 4096)
+		{
+			return AllocateAligned(_Bytes);
+		}
+		if (_Bytes != 0)
+		{
+			return @new(_Bytes);
+		}
+		return null;
+	}
+
+	internal unsafe static void DestroyParameterRange(SimpleDbParameter* _First, SimpleDbParameter* _Last, hv* _Al)
+	{
+		SimpleDbParameter* ptr = _First;
+		if (_First != _Last)
+		{
+			do
+			{
+				avn(ptr);
+				ptr = (SimpleDbParameter*)((byte*)ptr + 72);
+			}
+			while (ptr != _Last);
+		}
+	}
+
+	unsafe internal static ik* ForwardDeque(ik* _Val)
+	{
+		return _Val;
+	}
+
+	unsafe internal static hz* InitNumericVector(hz* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	unsafe internal static uint NumericCalculateGrowth(ew* h, uint _Newsize)
+	{
+		uint num = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 3;
+		uint num2 = num >> 1;
+		// Growth is 1.5 times the capacity. If that would pass the maximum of 536870911 elements,
+		// the requested size is returned instead. Capacity 10 with a request of 11 gives 15.
+		if (num > 536870911 - num2)
+		{
+			return _Newsize;
+		}
+		uint num3 = num2 + num;
+		uint num4 = ((num3 >= _Newsize) ? num3 : _Newsize);
+		return num4;
+	}
+
+	unsafe internal static void NumericMoveRange(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
+	{
+		MoveNumerics(_First, _Last, _Dest, (hg*)h);
+	}
+
+	unsafe internal static NUMERICDATA* NumericMoveRangeResult(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
+	{
+		return MoveNumerics(_First, _Last, _Dest, (hg*)h);
+	}
+
+	internal unsafe static uint NumericMaxSize(ew* h)
+	{
+		return 536870911u;
+	}
+
+	unsafe internal static uint NumericSize(ew* h)
+	{
+		return (uint)(*(int*)((byte*)h + 4) - *(int*)h) >> 3;
+	}
+
+	unsafe internal static NUMERICDATA* AllocateNumerics(hg* h, uint _Count)
+	{
+		uint num = _Count << 3;
+		void* ptr;
+		// A count over 536870911 would overflow count*8 in 32 bits. MaxValue is requested instead,
+		// so that allocation fails rather than returning a too-small block.
+		if (536870911 < _Count)
+		{
+			num = uint.MaxValue;
+			ptr = AllocateAligned(num);
+		}
+		else if (num >= 4096)
+		{
+			ptr = AllocateAligned(num);
+		}
+		else if (num != 0)
+		{
+			ptr = @new(num);
+		}
+		else
+		{
+			ptr = null;
+		}
+		return (NUMERICDATA*)ptr;
+	}
+
+	unsafe internal static hg* CopyNumericAllocator(hg* h)
+	{
+		return h;
+	}
+
+	unsafe internal static ib* InitStringVector(ib* h)
+	{
+		*(int*)h = 0;
+		*(int*)((byte*)h + 4) = 0;
+		*(int*)((byte*)h + 8) = 0;
+		return h;
+	}
+
+	unsafe internal static uint StringCalculateGrowth(ex* h, uint _Newsize)
+	{
+		uint num = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 2;
+		uint num2 = num >> 1;
+		// Same 1.5 times growth for the four-byte string vector, bounded by 1073741823 elements.
+		if (num > 1073741823 - num2)
+		{
+			return _Newsize;
+		}
+		uint num3 = num2 + num;
+		uint num4 = ((num3 >= _Newsize) ? num3 : _Newsize);
+		return num4;
+	}
+
+	unsafe internal static void StringMoveRange(ex* h, es* _First, es* _Last, es* _Dest)
+	{
+		auf(_First, _Last, _Dest, (hi*)h);
+	}
+
+	unsafe internal static es* StringCopyRange(ex* h, es* _First, es* _Last, es* _Dest)
+	{
+		return auc(_First, _Last, _Dest, (hi*)h);
+	}
+
+	internal unsafe static uint StringMaxSize(ex* h)
+	{
+		return 1073741823u;
+	}
+
+	unsafe internal static uint StringSize(ex* h)
+	{
+		return (uint)(*(int*)((byte*)h + 4) - *(int*)h) >> 2;
+	}
+
+	unsafe internal static es* AllocateStrings(hi* h, uint _Count)
+	{
+		uint num = _Count << 2;
+		void* ptr;
+		// Same overflow guard for four-byte elements: counts above 1073741823 would wrap count*4.
+		if (1073741823 < _Count)
+		{
+			num = uint.MaxValue;
+			ptr = AllocateAligned(num);
+		}
+		else if (num >= 4096)
+		{
+			ptr = AllocateAligned(num);
+		}
+		else if (num != 0)
+		{
+			ptr = @new(num);
+		}
+		else
+		{
+			ptr = null;
+		}
+		return (es*)ptr;
+	}
+
+	unsafe internal static hi* CopyStringAllocator(hi* h)
+	{
+		return h;
+	}
+
+	[SpecialName]
+	unsafe internal static es* CopyString(es* h, es* strSrc)
+	{
+		CStringData* ptr = aor((CStringData*)(*(sbyte**)strSrc - 16));
+		*(int*)h = (int)((byte*)ptr + 16);
+		return h;
+	}
+
+	unsafe internal static ho* SelectCharAllocator(ho* h)
+	{
+		return h;
+	}
+
+	internal unsafe static uint NumericAllocatorMaxSize(hg* A_0)
+	{
+		return 536870911u;
+	}
+
+	unsafe internal static hg* NumericAllocatorConst(hf* h)
+	{
+		return (hg*)h;
+	}
+
+	internal unsafe static void NumericMoveRangeTagged(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, bv __unnamed003)
+	{
+		MoveNumerics(_First, _Last, _Dest, (hg*)h);
+	}
+
+	internal unsafe static uint StringAllocatorMaxSize(hi* A_0)
+	{
+		return 1073741823u;
+	}
+
+	unsafe internal static hi* StringAllocatorConst(hh* h)
+	{
+		return (hi*)h;
+	}
+
+	unsafe internal static void StringMoveRangeTagged(ex* h, es* _First, es* _Last, es* _Dest, cl __unnamed003)
+	{
+		auf(_First, _Last, _Dest, (hi*)h);
+	}
+
+	unsafe internal static int GetMultiByteLength(char* pszSource)
+	{
+		// The -1 length counts the terminator, so one is subtracted to give the character count.
+		return WideCharToMultiByte(3u, 0u, pszSource, -1, null, 0, null, null) - 1;
+	}
+
+	[SpecialName]
+	unsafe internal static ez* CopyStringBase(ez* h, ez* strSrc)
+	{
+		CStringData* ptr = (CStringData*)(*(sbyte**)strSrc - 16);
+		*(int*)h = (int)((byte*)aor(ptr) + 16);
+		return h;
+	}
+
+	unsafe internal static hc._Bxty* InitStringBuffer(hc._Bxty* h)
+	{
+		return h;
+	}
+
+	unsafe internal static hg* NumericAllocatorOfConst(hy* h)
+	{
+		return (hg*)h;
+	}
+
+	unsafe internal static hi* StringAllocatorOfConst(ia* h)
+	{
+		return (hi*)h;
+	}
+
+	internal unsafe static ho* MoveCharAllocator(ho* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void DestroyNumericRangeTagged(NUMERICDATA* A_0, NUMERICDATA* A_1, hg* A_2, bv A_3)
+	{
+	}
+
+	internal unsafe static void DestroyStringRangeTagged(es* _First, es* _Last, hi* _Al, cl __unnamed003)
+	{
+		if (_First != _Last)
+		{
+			do
+			{
+				amo((ez*)_First);
+				_First = (es*)((byte*)_First + 4);
+			}
+			while (_First != _Last);
+		}
+	}
+
+	internal unsafe static void PropagateCharAllocator(ho* _Left, ho* _Right, bv __unnamed002)
+	{
+	}
+
+	unsafe internal static sbyte** MoveCharPointer(sbyte** _Arg)
+	{
+		return _Arg;
+	}
+
+	unsafe internal static void* AllocateAligned(uint _Bytes)
+	{
+		// Over-allocates by 35 bytes: 32 for alignment plus 4 to store the raw pointer just below
+		// the aligned block. The check on num catches unsigned wrap-around and forces the request
+		// to MaxValue so it fails.
+		uint num = _Bytes + 35;
+		uint num2;
+		if (num > _Bytes)
+		{
+			num2 = num;
+		}
+		else
+		{
+			num2 = uint.MaxValue;
+		}
+		num = num2;
+		uint num3 = (uint)@new(num);
+		if (num3 != 0)
+		{
+			// Rounds up to a 32-byte boundary. For a raw pointer of 0x1004, 0x1004+35 = 0x1027,
+			// masked to 0x1020, and the raw value sits at 0x101C for freeing.
+			void* ptr = (void*)(num3 + 35 & 4294967264u);
+			*(int*)((byte*)ptr - 4) = (int)num3;
+			return ptr;
+		}
+		// A failed allocation does not return null; it reports an invalid parameter through the C
+		// runtime.
+		_invalid_parameter_noinfo_noreturn();
+		return null;
+	}
+
+	internal unsafe static void DestroyParameterRangeTagged(SimpleDbParameter* _First, SimpleDbParameter* _Last, hv* _Al, cl __unnamed003)
+	{
+		if (_First != _Last)
+		{
+			do
+			{
+				avn(_First);
+				_First = (SimpleDbParameter*)((byte*)_First + 72);
+			}
+			while (_First != _Last);
+		}
+	}
+
+	unsafe internal static NUMERICDATA* MoveNumerics(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, hg* _Al)
+	{
+		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
+		memmove(_Dest, _First, num);
+		return (NUMERICDATA*)((int)num + (nint)_Dest);
+	}
+
+	unsafe internal static int NumericDistance(NUMERICDATA** _First, NUMERICDATA** _Last)
+	{
+		return (int)((uint)(*(int*)_Last - *(int*)_First) >> 3);
+	}
+
+	internal static uint NumericBytes(uint _Count)
+	{
+		uint num = _Count << 3;
+		uint num2;
+		if (536870911 >= _Count)
+		{
+			num2 = num;
+		}
+		else
+		{
+			num2 = uint.MaxValue;
+		}
+		num = num2;
+		return num;
+	}
+
+	unsafe internal static int StringDistance(es** _First, es** _Last)
+	{
+		return (int)((uint)(*(int*)_Last - *(int*)_First) >> 2);
+	}
+
+	internal static uint StringBytes(uint _Count)
+	{
+		uint num = _Count << 2;
+		uint num2;
+		if (1073741823 >= _Count)
+		{
+			num2 = num;
+		}
+		else
+		{
+			num2 = uint.MaxValue;
+		}
+		num = num2;
+		return num;
+	}
+
+	internal unsafe static void DestroyStringAt(hi* __unnamed000, es* _Ptr)
+	{
+		amo((ez*)_Ptr);
+	}
+
+	internal unsafe static SimpleDbParameter* ParameterAddress(SimpleDbParameter* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	unsafe internal static void DestroyParameterAt(hv* __unnamed000, SimpleDbParameter* _Ptr)
+	{
+		avn(_Ptr);
+	}
+
+	unsafe internal static NUMERICDATA* NumericPointer(NUMERICDATA* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	unsafe internal static int NumericDistanceTagged(NUMERICDATA** _First, NUMERICDATA** _Last, random_access_iterator_tag __unnamed002)
+	{
+		return (int)((uint)(*(int*)_Last - *(int*)_First) >> 3);
+	}
+
+	unsafe internal static NUMERICDATA* NumericSeek(NUMERICDATA* _Src, int __unnamed001)
+	{
+		return _Src;
+	}
+
+	unsafe internal static _Really_trivial_ptr_iterator_tag* InitTrivialTag(_Really_trivial_ptr_iterator_tag* h, NUMERICDATA** A_0, NUMERICDATA** A_1)
+	{
+		return h;
+	}
+
+	unsafe internal static NUMERICDATA* MoveNumericsTagged(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, hg* __unnamed003, _Really_trivial_ptr_iterator_tag __unnamed004, bv __unnamed005)
+	{
+		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
+		memmove(_Dest, _First, num);
+		return (NUMERICDATA*)((int)num + (nint)_Dest);
+	}
+
+	unsafe internal static _Unused_parameter* InitUnusedParameter(_Unused_parameter* h, bv* A_0)
+	{
+		return h;
+	}
+
+	unsafe internal static void SetNumericIterator(NUMERICDATA** _It, NUMERICDATA* _UIt)
+	{
+		*(int*)_It = (int)_UIt;
+	}
+
+	internal unsafe static es* StringPointerOf(es* _Ptr)
+	{
+		return _Ptr;
+	}
+
+	unsafe internal static int StringDistanceTagged(es** _First, es** _Last, random_access_iterator_tag __unnamed002)
+	{
+		return (int)((uint)(*(int*)_Last - *(int*)_First) >> 2);
+	}
+
+	internal unsafe static es* StringSeek(es* _Src, int __unnamed001)
+	{
+		return _Src;
+	}
+
+	internal unsafe static void SetStringIterator(es** _It, es* _UIt)
+	{
+		*(int*)_It = (int)_UIt;
+	}
+
+	internal unsafe static void* DeleteString(es* h, uint A_0)
+	{
+		amo((ez*)h);
+		if ((A_0 & 1) != 0)
+		{
+			delete(h, 4u);
+		}
+		return h;
+	}
+
+	internal unsafe static void* DeleteParameter(SimpleDbParameter* h, uint A_0)
+	{
+		avn(h);
+		if ((A_0 & 1) != 0)
+		{
+			delete(h, 72u);
+		}
+		return h;
+	}
+
+	unsafe internal static es* StringBackoutRelease(ky* h)
+	{
+		es* result = *(es**)((byte*)h + 4);
+		*(int*)h = (int)result;
+		return result;
+	}
+
+	unsafe internal static void StringBackoutDestroy(ky* h)
+	{
+		es* val = *(es**)((byte*)h + 4);
+		es* ptr = *(es**)h;
+		if (ptr != val)
+		{
+			do
+			{
+				amo((ez*)ptr);
+				ptr = (es*)((byte*)ptr + 4);
+			}
+			while (ptr != val);
+		}
+	}
+
+	internal unsafe static ky* InitStringBackout(ky* h, es* _Dest, hi* _Al_)
+	{
+		*(int*)h = (int)_Dest;
+		*(int*)((byte*)h + 4) = (int)_Dest;
+		*(int*)((byte*)h + 8) = (int)_Al_;
+		return h;
+	}
+
+	internal unsafe static es* ForwardString(es* _Arg)
+	{
+		return _Arg;
+	}
+
+	unsafe internal static NUMERICDATA* MoveNumericsPlain(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
+	{
+		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
+		memmove(_Dest, _First, num);
+		return (NUMERICDATA*)((int)num + (nint)_Dest);
+	}
+
+	unsafe internal static void StringBackoutEmplace(ky* h, es* n)
+	{
+		es* num = *(es**)((byte*)h + 4);
+		CStringData* ptr = aor((CStringData*)(*(int*)n - 16));
+		*(int*)num = (int)((byte*)ptr + 16);
+		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
+	}
+
+	unsafe internal static void StringBackoutPushBack(ky* h, es* n)
+	{
+		es* num = *(es**)((byte*)h + 4);
+		CStringData* ptr = aor((CStringData*)(*(int*)n - 16));
+		*(int*)num = (int)((byte*)ptr + 16);
+		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
+	}
+
+	unsafe internal static es* MoveString(es* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void ConstructStringCopy(hi* __unnamed000, es* _Ptr, es* h)
+	{
+		CStringData* ptr = aor((CStringData*)(*(sbyte**)h - 16));
+		*(int*)_Ptr = (int)((byte*)ptr + 16);
+	}
+
+	unsafe internal static es* ForwardStringRef(es* _Arg)
+	{
+		return _Arg;
+	}
+
+	unsafe internal static void ConstructStringCopyAlt(hi* __unnamed000, es* _Ptr, es* h)
+	{
+		CStringData* ptr = aor((CStringData*)(*(sbyte**)h - 16));
+		*(int*)_Ptr = (int)((byte*)ptr + 16);
+	}
+
+	unsafe internal static ParamValue* InitParamValue(ParamValue* h)
+	{
+		alg((df*)((byte*)h + 4));
+		return h;
+	}
+
+	unsafe internal static df* StdStringCopyAssign(df* h, df* _Right)
+	{
+		// A self-assignment check; ank is not called with the string's own buffer.
+		if (h != _Right)
+		{
+			sbyte* ptr = (sbyte*)_Right;
+			int num;
+			if (16u > (uint)(*(int*)((byte*)_Right + 20)))
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 1;
+			}
+			if ((byte)num != 0)
+			{
+				ptr = *(sbyte**)_Right;
+			}
+			ank(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
+		}
+		return h;
+	}
+
+	internal unsafe static void ConstructStringStorage(gu* h, ho* _Al)
+	{
+	}
+
+	unsafe internal static df* ForwardStdStringRef(df* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void PropagateCharAllocatorOnMove(ho* _Left, ho* _Right)
+	{
+	}
+
+	internal unsafe static void PropagateCharAllocatorOnMove(ho* A_0, ho* A_1, cl A_2)
+	{
+	}
+
+	unsafe internal static Util* InitUtil(Util* h)
+	{
+		return h;
+	}
+
+	internal unsafe static void DestroyUtil(Util* h)
+	{
+	}
+
+	internal static DbType ToDbType(SimpleDbType typenameIn)
+	{
+		// Types not listed map to AnsiString.
+		DbType result = DbType.AnsiString;
+		switch (typenameIn)
+		{
+		case SimpleDbType.STRING:
+			result = DbType.String;
+			break;
+		case SimpleDbType.INT:
+			result = DbType.Int32;
+			break;
+		case SimpleDbType.FLOAT:
+			result = DbType.Double;
+			break;
+		case SimpleDbType.DECIMAL:
+			result = DbType.Decimal;
+			break;
+		case SimpleDbType.MONEY:
+			result = DbType.Currency;
+			break;
+		case SimpleDbType.DATE:
+			result = DbType.DateTime;
+			break;
+		case SimpleDbType.BLOB:
+			result = DbType.Binary;
+			break;
+		}
+		return result;
+	}
+
+	internal static string RemoveKey(string Source, string Key, string SplitOn)
+	{
+		StringBuilder stringBuilder = new StringBuilder("");
+		// An empty separator gives an empty result. Kept parts get the separator after each, so
+		// the output ends with one. For example, "a=1;b=2" without key "a" gives "b=2;".
+		if (SplitOn.Length >= 1)
+		{
+			char[] separator = new char[1] { SplitOn[0] };
+			string[] array = Source.Split(separator);
+			int num = 0;
+			if (0 < array.Length)
+			{
+				do
+				{
+					if (!array[num].StartsWith(Key))
+					{
+						stringBuilder.Append(array[num]);
+						stringBuilder.Append(SplitOn);
+					}
+					++num;
+				}
+				while (num < array.Length);
+			}
+		}
+		return stringBuilder.ToString();
+	}
+
+	internal static void ThrowNestedModuleLoadError(Exception innerException, Exception nestedException)
+	{
+		throw new ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+	}
+
+	internal static void ThrowModuleLoadError(String errorMessage)
+	{
+		throw new ModuleLoadException(errorMessage);
+	}
+
+	internal static void ThrowModuleLoadError(String errorMessage, Exception innerException)
+	{
+		throw new ModuleLoadException(errorMessage, innerException);
+	}
+
+	internal static void RegisterModuleUninitializer(EventHandler handler)
+	{
+		ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+	}
+
+	[SecuritySafeCritical]
+	unsafe internal static Guid ToGuid(_GUID* guid)
+	{
+		Guid result = new Guid(*(uint*)guid, *(ushort*)((byte*)guid + 4), *(ushort*)((byte*)guid + 6), *(byte*)((byte*)guid + 8), *(byte*)((byte*)guid + 9), *(byte*)((byte*)guid + 10), *(byte*)((byte*)guid + 11), *(byte*)((byte*)guid + 12), *(byte*)((byte*)guid + 13), *(byte*)((byte*)guid + 14), *(byte*)((byte*)guid + 15));
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool __scrt_is_safe_for_managed_code()
+	{
+		int result;
+		// True only when __scrt_native_dllmain_reason is above 1.
+		if (__scrt_native_dllmain_reason > 1)
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return (byte)result != 0;
+	}
+
+	[SecuritySafeCritical]
+	unsafe internal static int KeepAliveCallback(void* cookie)
+	{
+		// This only keeps a call into managed code. The value passed has no meaning of its own.
+		GC.KeepAlive(int.MaxValue);
+		return 0;
+	}
+
+	[SecuritySafeCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsNativeInitRequired()
+	{
+		int result;
+		// Native start-up is needed when awd() holds and abm is not set, or when awe() holds, abt
+		// is not set and native state is still uninitialized.
+		if ((awd() && !abm) || (awe() && !abt && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized))
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return (byte)result != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsNativeFlagSet()
+	{
+		return abk;
+	}
+
+	internal static void ResetInitialized()
+	{
+		initialized = 0;
+	}
+
+	internal static void ResetUninitialized()
+	{
+		uninitialized = 0;
+	}
+
+	internal static void ResetIsDefaultDomain()
+	{
+		isDefaultDomain = false;
+	}
+
+	internal static void ResetPerAppDomain()
+	{
+		initializedPerAppDomain = Progress.Waiting;
+	}
+
+	internal static void ResetPerProcess()
+	{
+		initializedPerProcess = Progress.Waiting;
+	}
+
+	internal static void ResetVtables()
+	{
+		initializedVtables = Progress.Waiting;
+	}
+
+	internal static void ResetNative()
+	{
+		initializedNative = Progress.Waiting;
+	}
+
+	[SecuritySafeCritical]
+	unsafe internal static void InitializeDefaultAppDomain(LanguageSupport* h)
+	{
+		SetErrorMessage((rd*)h, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		awh();
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	unsafe internal static void InitializeUninitializer(LanguageSupport* h)
+	{
+		SetErrorMessage((rd*)h, "The C++ module failed to load during registration for the unload events.\n");
+		RegisterModuleUninitializer(new EventHandler(DomainUnload));
+	}
+
+	[SecurityCritical]
+	internal static void RunAppExitCallback()
+	{
+		_app_exit_callback();
+	}
+
+	[SecurityCritical]
+	unsafe internal static int DefaultDomainExit(void* cookie)
+	{
+		_exit_callback();
+		abm = false;
+		if (abq)
+		{
+			_cexit();
+			__scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
+			abq = false;
+		}
+		abt = false;
+		return 0;
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	[PrePrepareMethod]
+	internal static void DomainUnload(object A_0, EventArgs A_1)
+	{
+		// The exchange on uninitialized makes the unload work run at most once, even if the event
+		// fires again. It also does nothing if initialisation never completed.
+		if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
+		{
+			// Only the last module reference, when abn reaches zero, runs awy. Each unload still
+			// runs the app-domain exit callbacks.
+			bool flag = Interlocked.Decrement(ref abn) == 0;
+			RunAppExitCallback();
+			if (flag)
+			{
+				awy();
+			}
+		}
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	unsafe internal static void CleanupModule(LanguageSupport* h, Exception innerException)
+	{
+		try
+		{
+			// Same decrement-then-callback order as DomainUnload. Errors during this cleanup are
+			// wrapped with the original load failure instead of replacing it.
+			bool flag= (byte)((Interlocked.Decrement(ref abn) == 0) ? 1 : 0) != 0;
+			RunAppExitCallback();
+			if (flag)
+			{
+				awy();
+			}
+		}
+		catch (Exception ex)
+		{
+			ThrowNestedModuleLoadError(innerException, ex);
+		}
+		catch
+		{
+			ThrowNestedModuleLoadError(innerException, null);
+		}
+	}
+
+	[SecurityCritical]
+	unsafe internal static LanguageSupport* ConstructLanguageSupport(LanguageSupport* h)
+	{
+		AllocErrorMessage((rd*)h);
+		return h;
+	}
+
+	[SecurityCritical]
+	unsafe internal static void DestructLanguageSupport(LanguageSupport* h)
+	{
+		FreeErrorMessage((rd*)h);
+	}
+
+	[DebuggerStepThrough]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	unsafe internal static void InitializeModule(LanguageSupport* h)
+	{
+		bool num = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			SetErrorMessage((rd*)h, "The C++ module failed to load.\n");
+			RuntimeHelpers.PrepareConstrainedRegions();
+			try
+			{
+			}
+			finally
+			{
+				Interlocked.Increment(ref abn);
+				num = true;
+			}
+			awv(h);
+		}
+		catch (Exception ex)
+		{
+			if (num)
+			{
+				CleanupModule(h, ex);
+			}
+			// The error message was set at each stage before the work was done. The last message
+			// set names the stage that failed.
+			ThrowModuleLoadError(GetErrorMessage((rd*)h), ex);
+		}
+		catch
+		{
+			if (num)
+			{
+				CleanupModule(h, null);
+			}
+			ThrowModuleLoadError(GetErrorMessage((rd*)h), null);
+		}
+	}
+
+	[SecuritySafeCritical]
+	unsafe internal static string GetErrorMessage(rd* h)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		return (string)gCHandle.Target;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	unsafe internal static rd* SetErrorMessage(rd* h, string t)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		gCHandle.Target = t;
+		return h;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	unsafe internal static void FreeErrorMessage(rd* h)
+	{
+		IntPtr value = new IntPtr(*(int*)h);
+		GCHandle gCHandle = (GCHandle)value;
+		gCHandle.Free();
+		*(int*)h = 0;
+	}
+
+	[SecuritySafeCritical]
+	[DebuggerStepThrough]
+	unsafe internal static rd* AllocErrorMessage(rd* h)
+	{
+		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
+		*(int*)h = (int)intPtr.ToPointer();
+		return h;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	unsafe internal static ValueType GetLockHandle()
+	{
+		if (lockHandle != null)
+		{
+			IntPtr value = new IntPtr(lockHandle);
+			return (ValueType)GCHandle.FromIntPtr(value);
+		}
+		return null;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	unsafe internal static void SetLockObject(object value)
+	{
+		// The old handle value is cleared before axk stores the new object.
+		lockHandle = null;
+		axk(value);
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsLockInitialized()
+	{
+		int result;
+		if (axl() == null)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		return (byte)result != 0;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static void AddLockRef()
+	{
+		if (!IsLockInitialized())
+		{
+			// The first reference creates the lock object and resets the count. After that each
+			// InitLock adds one, and RemoveLockRef calls axm when the count returns to zero.
+			SetLockObject(new object());
+			lockRefCount = 0;
+		}
+		lockRefCount = lockRefCount + 1;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static void RemoveLockRef()
+	{
+		lockRefCount = lockRefCount - 1;
+		if (lockRefCount == 0)
+		{
+			axm();
+		}
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static void EnterLock()
+	{
+		Monitor.Enter(axl());
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static void ExitLock()
+	{
+		Monitor.Exit(axl());
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool TryEnterLock()
+	{
+		// TryEnterLock and TryExitLock do nothing and return false before InitLock, so callers
+		// must not assume the lock is held.
+		bool result = false;
+		if (IsLockInitialized())
+		{
+			EnterLock();
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool TryExitLock()
+	{
+		bool result = false;
+		if (IsLockInitialized())
+		{
+			ExitLock();
+			result = true;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool InitLock()
+	{
+		AddLockRef();
+		return IsLockInitialized();
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static void ReleaseLock()
+	{
+		RemoveLockRef();
+	}
+
+	[SecurityCritical]
+	unsafe internal static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
+	{
+		bool locked = true;
+		delegate*<void> registered = null;
+		if (func == null)
+		{
+			return -1;
+		}
+		// If the lock was never initialised, nothing is registered and the method returns -1.
+		if (TryEnterLock() == locked)
+		{
+			try
+			{
+				try
+				{
+					delegate*<void>* ptr = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
+					delegate*<void>* ptr2 = (delegate*<void>*)DecodePointer(*__ponexitend_e);
+					int num = (int)((byte*)ptr2 - (byte*)ptr);
+					// Grows the exit list only when it is full: size-1 < used slots. With size 32
+					// and 31 entries used (124 bytes, 124>>2 = 31), 31 < 31 is false, so one slot
+					// is still free. At 32 used it grows.
+					if (*__pexit_list_size - 1 < (uint)num >> 2)
+					{
+						try
+						{
+							// Grows by the current byte size capped at 2048 bytes. With 32 slots,
+							// 128 bytes becomes 256; at 1024 slots, 4096 bytes becomes 6144.
+							uint num2 = *__pexit_list_size * 4;
+							uint num3 = (num2 < 2048) ? num2 : 2048u;
+							IntPtr intPtr = Marshal.ReAllocHGlobal(new IntPtr(ptr), new IntPtr((int)(num2 + num3)));
+							// The end pointer is rebuilt from its byte offset, because
+							// ReAllocHGlobal may return a new address.
+							ptr2 = (delegate*<void>*)((byte*)intPtr.ToPointer() + num);
+							ptr = (delegate*<void>*)intPtr.ToPointer();
+							uint num4 = *__pexit_list_size;
+							// The slot count grows by at most 512, so it stays in step with the
+							// byte growth: a 2048-byte cap is 512 four-byte slots.
+							uint num5 = (512u < num4) ? 512u : num4;
+							*__pexit_list_size = num4 + num5;
+						}
+						catch (OutOfMemoryException)
+						{
+							// If the large growth runs out of memory, it retries with only 8 extra
+							// bytes. The end pointer is rebased from its old offset, because the
+							// block may have moved.
+							IntPtr intPtr2 = Marshal.ReAllocHGlobal(new IntPtr(ptr), new IntPtr((int)(*__pexit_list_size * 4 + 8)));
+							ptr2 = (delegate*<void>*)((byte*)intPtr2.ToPointer() + ((byte*)ptr2 - (byte*)ptr));
+							ptr = (delegate*<void>*)intPtr2.ToPointer();
+							*__pexit_list_size = *__pexit_list_size + 4;
+						}
+					}
+					*ptr2 = func;
+					ptr2 = ptr2 + 1;
+					registered = func;
+					*__ponexitbegin_e = (delegate*<void>*)EncodePointer(ptr);
+					*__ponexitend_e = (delegate*<void>*)EncodePointer(ptr2);
+				}
+				catch (OutOfMemoryException)
+				{
+				}
+			}
+			finally
+			{
+				TryExitLock();
+			}
+			// Returns 0 only if the entry was stored. Running out of memory after taking the lock
+			// still gives -1.
+			if (registered != null)
+			{
+				return 0;
+			}
+		}
+		return -1;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	unsafe internal static int _initatexit_m()
+	{
+		bool p = true;
+		int num = 0;
+		if (InitLock() == p)
+		{
+			// 128 bytes holds 32 four-byte entries, which matches the initial list size of 32.
+			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
+			acd = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			ach = acd;
+			ace = 32u;
+			num = 1;
+		}
+		return num;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	unsafe internal static int _initatexit_app_domain()
+	{
+		bool num = true;
+		if (InitLock() == num)
+		{
+			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
+			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitend_app_domain = __onexitbegin_app_domain;
+			__exit_list_size_app_domain = 32u;
+		}
+		return 1;
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[SecurityCritical]
+	unsafe internal static void __ehvec_dtor(void* ptr, uint size, int count, delegate*<void*, void> destructor)
+	{
+		__ehvec_dtor(ptr, size, (uint)count, destructor);
+	}
+
+	[DebuggerStepThrough]
+	internal static ModuleHandle ThisModuleHandle()
+	{
+		return typeof(ThisModule).Module.ModuleHandle;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	unsafe internal static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
+	{
+		ModuleHandle moduleHandle = ThisModuleHandle();
+		// Converts the pointer value to a metadata token in this module. It is valid only for
+		// tokens from this assembly.
+		RuntimeMethodHandle runtimeMethodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
+		IntPtr intPtr = runtimeMethodHandle.GetFunctionPointer();
+		return (delegate*<void*>)intPtr.ToPointer();
+	}
+}
