@@ -38,7 +38,7 @@ internal partial class Module1
 	internal static Progress initializedPerAppDomain;
 
 	[FixedAddressValueType]
-	internal unsafe static delegate*<void>* __onexitend_app_domain;
+	internal unsafe static void** __onexitend_app_domain;
 
 	[FixedAddressValueType]
 	internal unsafe static void* lockHandle;
@@ -50,7 +50,7 @@ internal partial class Module1
 	internal static uint __exit_list_size_app_domain;
 
 	[FixedAddressValueType]
-	internal unsafe static delegate*<void>* __onexitbegin_app_domain;
+	internal unsafe static void** __onexitbegin_app_domain;
 
 	[DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
 	[SecurityCritical]
@@ -64,268 +64,268 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* EncodePointer(void* _Ptr);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* p0, uint p1, uint p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern CAtlComModule* ConstructComModule(CAtlComModule* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void TermComModule(CAtlComModule* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void DestructComModule(CAtlComModule* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _invalid_parameter_noinfo_noreturn();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int lstrcmpiA(sbyte* p0, sbyte* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GetProcessHeap();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void free(void* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern int __CxxQueryExceptionSize();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int HeapDestroy(void* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* HeapAlloc(void* p0, uint p1, uint p2);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HRSRC__* FindResourceW(HINSTANCE__* p0, char* p1, char* p2);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* LoadResource(HINSTANCE__* p0, HRSRC__* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HRSRC__* FindResourceExW(HINSTANCE__* p0, char* p1, char* p2, ushort p3);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void RaiseException(uint p0, uint p1, uint p2, uint* p3);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __CxxDetectRethrow(void* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* HeapReAlloc(void* p0, uint p1, void* p2, uint p3);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int* _errno();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("OLEAUT32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint SysStringByteLen(char* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* LockResource(void* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("OLEAUT32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern uint GetLastError();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __ExceptionPtrDestroy(void* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("OLEAUT32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void delete(void* p0, uint p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _invalid_parameter_noinfo();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint HeapSize(void* p0, uint p1, void* p2);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HINSTANCE__* GetHInstanceAt(CAtlBaseModule* p0, int p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void ReportError(sbyte* p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __ExceptionPtrCopy(void* p0, void* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* @new(uint p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("USER32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int UnregisterClassA(sbyte* p0, HINSTANCE__* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int _mbscmp(byte* p0, byte* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int HeapFree(void* p0, uint p1, void* p2);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* memmove(void* p0, void* p1, uint p2);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint SizeofResource(HINSTANCE__* p0, HRSRC__* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void DeleteBuffer(void* p0, uint p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __std_exception_destroy(__std_exception_data* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* _getFiberPtrId();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _cexit();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void Sleep(uint p0);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void abort();
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void __security_init_cookie();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _Init_thread_wait(uint p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _Init_thread_notify();
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _Init_thread_unlock();
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _Init_thread_lock();
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void terminate();
@@ -3057,7 +3057,7 @@ internal partial class Module1
 
 	unsafe internal static ParamValue* InitParamValue(ParamValue* h)
 	{
-		alg((df*)((byte*)h + 4));
+		StdStringTidyInit((df*)((byte*)h + 4));
 		return h;
 	}
 
@@ -3576,7 +3576,7 @@ internal partial class Module1
 	}
 
 	[SecurityCritical]
-	unsafe internal static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
+	unsafe internal static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, void*** __ponexitend_e, void*** __ponexitbegin_e)
 	{
 		bool locked = true;
 		delegate*<void> registered = null;
@@ -3591,8 +3591,8 @@ internal partial class Module1
 			{
 				try
 				{
-					delegate*<void>* ptr = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
-					delegate*<void>* ptr2 = (delegate*<void>*)DecodePointer(*__ponexitend_e);
+					void** ptr = (void**)DecodePointer(*__ponexitbegin_e);
+					void** ptr2 = (void**)DecodePointer(*__ponexitend_e);
 					int num = (int)((byte*)ptr2 - (byte*)ptr);
 					// Grows the exit list only when it is full: size-1 < used slots. With size 32
 					// and 31 entries used (124 bytes, 124>>2 = 31), 31 < 31 is false, so one slot
@@ -3608,8 +3608,8 @@ internal partial class Module1
 							IntPtr intPtr = Marshal.ReAllocHGlobal(new IntPtr(ptr), new IntPtr((int)(num2 + num3)));
 							// The end pointer is rebuilt from its byte offset, because
 							// ReAllocHGlobal may return a new address.
-							ptr2 = (delegate*<void>*)((byte*)intPtr.ToPointer() + num);
-							ptr = (delegate*<void>*)intPtr.ToPointer();
+							ptr2 = (void**)((byte*)intPtr.ToPointer() + num);
+							ptr = (void**)intPtr.ToPointer();
 							uint num4 = *__pexit_list_size;
 							// The slot count grows by at most 512, so it stays in step with the
 							// byte growth: a 2048-byte cap is 512 four-byte slots.
@@ -3618,20 +3618,20 @@ internal partial class Module1
 						}
 						catch (OutOfMemoryException)
 						{
-							// If the large growth runs out of memory, it retries with only 8 extra
-							// bytes. The end pointer is rebased from its old offset, because the
-							// block may have moved.
-							IntPtr intPtr2 = Marshal.ReAllocHGlobal(new IntPtr(ptr), new IntPtr((int)(*__pexit_list_size * 4 + 8)));
-							ptr2 = (delegate*<void>*)((byte*)intPtr2.ToPointer() + ((byte*)ptr2 - (byte*)ptr));
-							ptr = (delegate*<void>*)intPtr2.ToPointer();
+							// If the large growth runs out of memory, it retries with only 4 extra
+							// slots (16 bytes). The end pointer is rebased from its old offset, because
+							// the block may have moved.
+							IntPtr intPtr2 = Marshal.ReAllocHGlobal(new IntPtr(ptr), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
+							ptr2 = (void**)((byte*)intPtr2.ToPointer() + ((byte*)ptr2 - (byte*)ptr));
+							ptr = (void**)intPtr2.ToPointer();
 							*__pexit_list_size = *__pexit_list_size + 4;
 						}
 					}
 					*ptr2 = func;
 					ptr2 = ptr2 + 1;
 					registered = func;
-					*__ponexitbegin_e = (delegate*<void>*)EncodePointer(ptr);
-					*__ponexitend_e = (delegate*<void>*)EncodePointer(ptr2);
+					*__ponexitbegin_e = (void**)EncodePointer(ptr);
+					*__ponexitend_e = (void**)EncodePointer(ptr2);
 				}
 				catch (OutOfMemoryException)
 				{
@@ -3661,7 +3661,7 @@ internal partial class Module1
 		{
 			// 128 bytes holds 32 four-byte entries, which matches the initial list size of 32.
 			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
-			acd = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			acd = (void**)EncodePointer(intPtr.ToPointer());
 			ach = acd;
 			ace = 32u;
 			num = 1;
@@ -3677,7 +3677,7 @@ internal partial class Module1
 		if (InitLock() == num)
 		{
 			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
-			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitbegin_app_domain = (void**)EncodePointer(intPtr.ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32u;
 		}

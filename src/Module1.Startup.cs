@@ -1,0 +1,268 @@
+using System;
+using System.Collections;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using ATL;
+using b;
+
+internal partial class Module1
+{
+	[FixedAddressValueType]
+	internal static bool abm; // per-process start done
+
+	[FixedAddressValueType]
+	internal static bool abt; // native start done
+
+	[FixedAddressValueType]
+	internal static bool abq; // native start done from the module constructor
+
+	[FixedAddressValueType]
+	internal static bool abk; // the default domain was entered
+
+	[FixedAddressValueType]
+	internal static int abn; // live module instances
+
+	[FixedAddressValueType]
+	internal unsafe static void** acd; // the process exit list: begin, end and size
+
+	[FixedAddressValueType]
+	internal unsafe static void** ach;
+
+	[FixedAddressValueType]
+	internal static uint ace;
+
+	// No DllMain runs here, so the reason is none of attach or detach.
+	internal static uint __scrt_native_dllmain_reason = uint.MaxValue;
+
+	internal static __scrt_native_startup_state __scrt_current_native_startup_state;
+
+	internal unsafe static readonly CAtlComModule* _AtlComModule = (CAtlComModule*)Marshal.AllocHGlobal(40);
+
+	internal unsafe static readonly CAtlBaseModule* _AtlBaseModule = (CAtlBaseModule*)Marshal.AllocHGlobal(56);
+
+	// The module constructor, which also constructs the ATL module globals.
+	unsafe static Module1()
+	{
+		*(int*)_AtlComModule = 40;
+		*(int*)_AtlBaseModule = 56;
+		LanguageSupport languageSupport;
+		ConstructLanguageSupport(&languageSupport);
+		try
+		{
+			InitializeModule(&languageSupport);
+		}
+		finally
+		{
+			DestructLanguageSupport(&languageSupport);
+		}
+	}
+
+	internal static bool awd()
+	{
+		// The per-process initializers: the string manager's and the class factories' release.
+		return true;
+	}
+
+	internal static bool awe()
+	{
+		// The native start: the C runtime's state.
+		return true;
+	}
+
+	internal static void awh()
+	{
+		abk = true;
+		if (IsNativeInitRequired() && !abt)
+		{
+			__scrt_current_native_startup_state = __scrt_native_startup_state.initializing;
+			__scrt_current_native_startup_state = __scrt_native_startup_state.initialized;
+			abt = true;
+			abq = true;
+		}
+	}
+
+	internal unsafe static void awv(LanguageSupport* h)
+	{
+		isDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
+		if (isDefaultDomain)
+		{
+			InitializeDefaultAppDomain(h);
+		}
+		SetErrorMessage((rd*)h, "The C++ module failed to load during vtable initialization.\n");
+		initializedVtables = Progress.Started;
+		initializedVtables = Progress.Finished;
+		SetErrorMessage((rd*)h, "The C++ module failed to load during native initialization.\n");
+		initializedNative = Progress.Started;
+		if (!isDefaultDomain)
+		{
+			awh();
+		}
+		initializedNative = Progress.Finished;
+		SetErrorMessage((rd*)h, "The C++ module failed to load during process initialization.\n");
+		initializedPerProcess = Progress.Started;
+		if (!abm)
+		{
+			_initatexit_m();
+			EnsureStringManager();
+			RegisterReleaseFactories();
+			abm = true;
+		}
+		initializedPerProcess = Progress.Finished;
+		SetErrorMessage((rd*)h, "The C++ module failed to load during appdomain initialization.\n");
+		initializedPerAppDomain = Progress.Started;
+		_initatexit_app_domain();
+		initializedPerAppDomain = Progress.Finished;
+		initialized = 1;
+		InitializeUninitializer(h);
+	}
+
+	internal unsafe static void awy()
+	{
+		if (abk)
+		{
+			DefaultDomainExit(null);
+		}
+	}
+
+	// Runs an exit list last registered first, each entry once (functions registered meanwhile
+	// included), then frees it.
+	private unsafe static void RunExitList(void*** begin, void*** end, uint* size)
+	{
+		void** first = (void**)DecodePointer(*begin);
+		void** last = (void**)DecodePointer(*end);
+		if (first == null || *size == 0)
+		{
+			return;
+		}
+		void** seen = last;
+		try
+		{
+			while (last > first)
+			{
+				void* func = *--last;
+				*last = null;
+				if (func != null)
+				{
+					((delegate*<void>)func)();
+				}
+				// A function registered meanwhile may have moved the list: go on from its new end.
+				if ((void**)DecodePointer(*begin) != first || (void**)DecodePointer(*end) != seen)
+				{
+					first = (void**)DecodePointer(*begin);
+					last = seen = (void**)DecodePointer(*end);
+				}
+			}
+		}
+		finally
+		{
+			Marshal.FreeHGlobal(new IntPtr(first));
+			*begin = *end = (void**)EncodePointer(null);
+			*size = 0;
+		}
+	}
+
+	internal unsafe static void _app_exit_callback()
+	{
+		fixed (void*** begin = &__onexitbegin_app_domain, end = &__onexitend_app_domain)
+		fixed (uint* size = &__exit_list_size_app_domain)
+		{
+			RunExitList(begin, end, size);
+		}
+	}
+
+	internal unsafe static void _exit_callback()
+	{
+		fixed (void*** begin = &acd, end = &ach)
+		fixed (uint* size = &ace)
+		{
+			RunExitList(begin, end, size);
+		}
+	}
+
+	internal unsafe static int _atexit_m(delegate*<void> func)
+	{
+		fixed (void*** begin = &acd, end = &ach)
+		fixed (uint* size = &ace)
+		{
+			return _atexit_helper(func, size, end, begin);
+		}
+	}
+
+	internal unsafe static void agu()
+	{
+		TermComModule(_AtlComModule);
+	}
+
+	internal unsafe static void axk(object value)
+	{
+		lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
+	}
+
+	internal unsafe static object axl()
+	{
+		return lockHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(lockHandle)).Target;
+	}
+
+	internal unsafe static void axm()
+	{
+		if (lockHandle != null)
+		{
+			GCHandle.FromIntPtr(new IntPtr(lockHandle)).Free();
+			lockHandle = null;
+		}
+	}
+}
+
+// Runs the handlers added to it, last added first, when the domain unloads or the process exits.
+internal class ModuleUninitializer : Stack
+{
+	internal static ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
+
+	private ModuleUninitializer()
+	{
+		AppDomain.CurrentDomain.DomainUnload += Unload;
+		AppDomain.CurrentDomain.ProcessExit += Unload;
+	}
+
+	internal void AddHandler(EventHandler handler)
+	{
+		lock (this)
+		{
+			Push(handler);
+		}
+	}
+
+	private void Unload(object source, EventArgs arguments)
+	{
+		lock (this)
+		{
+			while (Count != 0)
+			{
+				((EventHandler)Pop())(source, arguments);
+			}
+		}
+	}
+}
+
+internal class ModuleLoadException : Exception
+{
+	internal ModuleLoadException(string message) : base(message) { }
+
+	internal ModuleLoadException(string message, Exception innerException) : base(message, innerException) { }
+}
+
+internal class ModuleLoadExceptionHandlerException : ModuleLoadException
+{
+	internal Exception NestedException { get; }
+
+	internal ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException)
+		: base(message, innerException)
+	{
+		NestedException = nestedException;
+	}
+}
+
+// A type of this module, for its handle.
+internal class ThisModule
+{
+}
