@@ -22,7 +22,7 @@ mono32="$prefix/usr/bin/mono-sgen"
 case "${1:-test}" in
 test)
 	dotnet build tests -c Release -nologo -v q
-	"$mono32" "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.x86.exe" \
+	"$mono32" "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.x86.exe" \
 		tests/bin/Release/net48/Program.Tests.dll -noshadow
 	;;
 example)

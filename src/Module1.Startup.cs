@@ -36,11 +36,12 @@ internal partial class Module1
 
 	internal static __scrt_native_startup_state __scrt_current_native_startup_state;
 
-	internal unsafe static readonly CAtlComModule* _AtlComModule = (CAtlComModule*)Marshal.AllocHGlobal(40);
+	// The ATL module globals, zeroed but for their sizes.
+	internal unsafe static readonly CAtlComModule* _AtlComModule = (CAtlComModule*)HeapAlloc(GetProcessHeap(), 8u, 40u);
 
-	internal unsafe static readonly CAtlBaseModule* _AtlBaseModule = (CAtlBaseModule*)Marshal.AllocHGlobal(56);
+	internal unsafe static readonly CAtlBaseModule* _AtlBaseModule = (CAtlBaseModule*)HeapAlloc(GetProcessHeap(), 8u, 56u);
 
-	// The module constructor, which also constructs the ATL module globals.
+	// The module constructor.
 	unsafe static Module1()
 	{
 		*(int*)_AtlComModule = 40;
@@ -65,12 +66,14 @@ internal partial class Module1
 
 	internal static bool awe()
 	{
-		// The native start: the C runtime's state.
+		// The native start: the C runtime's start-up state.
 		return true;
 	}
 
 	internal static void awh()
 	{
+		// Enters the default domain and runs the native start when it is needed; the per-process
+		// start follows in its own stage.
 		abk = true;
 		if (IsNativeInitRequired() && !abt)
 		{
