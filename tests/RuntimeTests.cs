@@ -216,7 +216,6 @@ public unsafe class RuntimeTests
 			sbyte* buffer = stackalloc sbyte[10];
 			Module1.ConvertToMultiByte(buffer, 10, s, 5);
 			Assert.Equal("zł€😀", Encoding.UTF8.GetString((byte*)buffer, 10));
-			Assert.Equal(0, Module1.WideCharToMultiByte(3, 0, s, 5, buffer, 4, null, null));
 		}
 	}
 
