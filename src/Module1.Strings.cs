@@ -214,8 +214,8 @@ internal partial class Module1
 		}
 		sbyte* buffer = AllocateChars(null, capacity + 1);
 		sbyte* old = StdStringData(h);
-		memmove(buffer, old, keep);
-		memmove(buffer + keep, ptr, n);
+		CharMove(buffer, old, keep);
+		CharMove(buffer + keep, ptr, n);
 		buffer[keep + n] = 0;
 		if (oldCapacity >= 16)
 		{
@@ -234,7 +234,7 @@ internal partial class Module1
 			return StdStringReallocate(h, _Count, 0u, _Ptr, _Count);
 		}
 		sbyte* data = StdStringData(h);
-		memmove(data, _Ptr, _Count);
+		CharMove(data, _Ptr, _Count);
 		data[_Count] = 0;
 		*(int*)((byte*)h + 16) = (int)_Count;
 		return h;
@@ -248,7 +248,7 @@ internal partial class Module1
 			return StdStringReallocate(h, size + _Count, size, _Ptr, _Count);
 		}
 		sbyte* data = StdStringData(h);
-		memmove(data + size, _Ptr, _Count);
+		CharMove(data + size, _Ptr, _Count);
 		data[size + _Count] = 0;
 		*(int*)((byte*)h + 16) = (int)(size + _Count);
 		return h;
