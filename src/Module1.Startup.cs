@@ -46,6 +46,12 @@ internal partial class Module1
 	{
 		*(int*)_AtlComModule = 40;
 		*(int*)_AtlBaseModule = 56;
+		StartModule();
+	}
+
+	// The module's start: a LanguageSupport that lives for the one call of InitializeModule.
+	internal unsafe static void StartModule()
+	{
 		LanguageSupport languageSupport;
 		ConstructLanguageSupport(&languageSupport);
 		try

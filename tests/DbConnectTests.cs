@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.IO;
-using System.Runtime.InteropServices;
 using b;
 using DataConnect;
 using Xunit;
@@ -13,11 +12,6 @@ public unsafe class DbConnectTests
 	private const string Provider = "Mono.Data.Sqlite";
 	private const string NoRow = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
 	private readonly string database = Path.Combine(Path.GetTempPath(), "dbconnect-" + Guid.NewGuid() + ".db");
-
-	private static sbyte* Ansi(string text)
-	{
-		return (sbyte*)Marshal.StringToHGlobalAnsi(text);
-	}
 
 	private static ConnectWrapper* NewWrapper(DbConnect connect)
 	{
@@ -75,29 +69,29 @@ public unsafe class DbConnectTests
 		connect.DataTableCur.Columns.Add("Total", typeof(int));
 		DataColumn name = connect.DataTableCur.Columns.Add("Name", typeof(string));
 		name.Unique = true;
-		Assert.False(Module1.AddData(wrapper, Ansi("Value"), 1.5));
+		Assert.False(Module1.AddData(wrapper, StringTests.Ansi("Value"), 1.5));
 		Assert.Equal(NoRow, connect.Message);
 		connect.Message = null;
-		Assert.False(Module1.AddData(wrapper, Ansi("Count"), 2));
+		Assert.False(Module1.AddData(wrapper, StringTests.Ansi("Count"), 2));
 		Assert.Equal(NoRow, connect.Message);
 		connect.Message = null;
-		Assert.False(Module1.AddDataLong(wrapper, Ansi("Total"), 3));
+		Assert.False(Module1.AddDataLong(wrapper, StringTests.Ansi("Total"), 3));
 		Assert.Equal(NoRow, connect.Message);
 		connect.Message = null;
-		Assert.False(Module1.AddData(wrapper, Ansi("Name"), Ansi("a")));
+		Assert.False(Module1.AddData(wrapper, StringTests.Ansi("Name"), StringTests.Ansi("a")));
 		Assert.Equal(NoRow, connect.Message);
 
 		connect.StartNewRow();
-		Assert.True(Module1.AddData(wrapper, Ansi("Value"), 1.5));
-		Assert.True(Module1.AddData(wrapper, Ansi("Count"), 2));
-		Assert.True(Module1.AddDataLong(wrapper, Ansi("Total"), 3));
-		Assert.True(Module1.AddData(wrapper, Ansi("Name"), Ansi("first")));
+		Assert.True(Module1.AddData(wrapper, StringTests.Ansi("Value"), 1.5));
+		Assert.True(Module1.AddData(wrapper, StringTests.Ansi("Count"), 2));
+		Assert.True(Module1.AddDataLong(wrapper, StringTests.Ansi("Total"), 3));
+		Assert.True(Module1.AddData(wrapper, StringTests.Ansi("Name"), StringTests.Ansi("first")));
 		Assert.True(Module1.AddRow(wrapper));
 		Assert.Null(connect.DataRowCur);
 		Assert.Equal(new object[] { 1.5, 2, 3, "first" }, connect.DataTableCur.Rows[0].ItemArray);
 
 		connect.StartNewRow();
-		Assert.True(Module1.AddData(wrapper, Ansi("Name"), Ansi("first")));
+		Assert.True(Module1.AddData(wrapper, StringTests.Ansi("Name"), StringTests.Ansi("first")));
 		Assert.False(Module1.AddRow(wrapper));
 		Assert.Contains("first", connect.Message);
 		Assert.Equal(1, connect.DataTableCur.Rows.Count);

@@ -24,20 +24,6 @@ public unsafe class StartupTests
 		}
 	}
 
-	private static void Initialize()
-	{
-		LanguageSupport languageSupport;
-		Module1.ConstructLanguageSupport(&languageSupport);
-		try
-		{
-			Module1.InitializeModule(&languageSupport);
-		}
-		finally
-		{
-			Module1.DestructLanguageSupport(&languageSupport);
-		}
-	}
-
 	[Fact]
 	public void TouchingTheModuleStartsItOnce()
 	{
@@ -92,7 +78,7 @@ public unsafe class StartupTests
 		Module1.DomainUnload(null, EventArgs.Empty);
 		Assert.Equal("21", log);
 		Module1.ResetUninitialized();
-		Initialize();
+		Module1.StartModule();
 		Assert.Equal(1, Module1.abn);
 		Assert.True(Module1.abm && Module1.abt && Module1.abq);
 		Assert.False(Module1.IsNativeInitRequired());
@@ -106,7 +92,7 @@ public unsafe class StartupTests
 		ModuleUninitializer._ModuleUninitializer = null;
 		try
 		{
-			ModuleLoadException failure = Assert.Throws<ModuleLoadException>(() => Initialize());
+			ModuleLoadException failure = Assert.Throws<ModuleLoadException>(() => Module1.StartModule());
 			Assert.Equal("The C++ module failed to load during registration for the unload events.\n", failure.Message);
 			Assert.IsType<NullReferenceException>(failure.InnerException);
 			Assert.Equal(1, Module1.abn);
@@ -114,7 +100,7 @@ public unsafe class StartupTests
 			// The clean-up of the last instance runs the process list.
 			Assert.Equal(0, Module1._atexit_m(&Fail));
 			Module1.abn = 0;
-			ModuleLoadExceptionHandlerException nested = Assert.Throws<ModuleLoadExceptionHandlerException>(() => Initialize());
+			ModuleLoadExceptionHandlerException nested = Assert.Throws<ModuleLoadExceptionHandlerException>(() => Module1.StartModule());
 			Assert.IsType<NullReferenceException>(nested.InnerException);
 			Assert.Equal("exit function failed", nested.NestedException.Message);
 			Assert.Equal(0u, Module1.ace); // the process list ran and was freed
@@ -123,7 +109,7 @@ public unsafe class StartupTests
 		{
 			ModuleUninitializer._ModuleUninitializer = uninitializer;
 			Module1.abm = false;
-			Initialize();
+			Module1.StartModule();
 		}
 		Assert.Equal(1, Module1.abn);
 	}

@@ -8,7 +8,7 @@ using Xunit;
 // ATL strings, std::string, the vectors, the row queue and SqlRow.
 public unsafe class StringTests
 {
-	private static sbyte* Ansi(string text)
+	internal static sbyte* Ansi(string text)
 	{
 		return (sbyte*)Marshal.StringToHGlobalAnsi(text);
 	}
