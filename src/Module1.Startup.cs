@@ -8,28 +8,28 @@ using b;
 internal partial class Module1
 {
 	[FixedAddressValueType]
-	internal static bool abm; // per-process start done
+	internal static bool defaultDomainInitializedPerProcess; // per-process start done
 
 	[FixedAddressValueType]
-	internal static bool abt; // native start done
+	internal static bool defaultDomainInitializedNative; // native start done
 
 	[FixedAddressValueType]
-	internal static bool abq; // native start done from the module constructor
+	internal static bool defaultDomainInitializedNativeFromCctor; // native start done from the module constructor
 
 	[FixedAddressValueType]
-	internal static bool abk; // the default domain was entered
+	internal static bool defaultDomainEntered; // the default domain was entered
 
 	[FixedAddressValueType]
-	internal static int abn; // live module instances
+	internal static int moduleCount; // live module instances
 
 	[FixedAddressValueType]
-	internal unsafe static void** acd; // the process exit list: begin, end and size
+	internal unsafe static void** __onexitbegin_m; // the process exit list: begin, end and size
 
 	[FixedAddressValueType]
-	internal unsafe static void** ach;
+	internal unsafe static void** __onexitend_m;
 
 	[FixedAddressValueType]
-	internal static uint ace;
+	internal static uint __exit_list_size;
 
 	// No DllMain runs here, so the reason is none of attach or detach.
 	internal static uint __scrt_native_dllmain_reason = uint.MaxValue;
@@ -64,33 +64,33 @@ internal partial class Module1
 		}
 	}
 
-	internal static bool awd()
+	internal static bool HasPerProcess()
 	{
 		// The per-process initializers: the string manager's and the class factories' release.
 		return true;
 	}
 
-	internal static bool awe()
+	internal static bool HasNative()
 	{
 		// The native start: the C runtime's start-up state.
 		return true;
 	}
 
-	internal static void awh()
+	internal static void EnterDefaultDomain()
 	{
 		// Enters the default domain and runs the native start when it is needed; the per-process
 		// start follows in its own stage.
-		abk = true;
-		if (IsNativeInitRequired() && !abt)
+		defaultDomainEntered = true;
+		if (IsNativeInitRequired() && !defaultDomainInitializedNative)
 		{
 			__scrt_current_native_startup_state = __scrt_native_startup_state.initializing;
 			__scrt_current_native_startup_state = __scrt_native_startup_state.initialized;
-			abt = true;
-			abq = true;
+			defaultDomainInitializedNative = true;
+			defaultDomainInitializedNativeFromCctor = true;
 		}
 	}
 
-	internal unsafe static void awv(LanguageSupport* h)
+	internal unsafe static void InitializeModuleStages(LanguageSupport* h)
 	{
 		isDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
 		if (isDefaultDomain)
@@ -104,17 +104,17 @@ internal partial class Module1
 		initializedNative = Progress.Started;
 		if (!isDefaultDomain)
 		{
-			awh();
+			EnterDefaultDomain();
 		}
 		initializedNative = Progress.Finished;
 		SetErrorMessage((rd*)h, "The C++ module failed to load during process initialization.\n");
 		initializedPerProcess = Progress.Started;
-		if (!abm)
+		if (!defaultDomainInitializedPerProcess)
 		{
 			_initatexit_m();
 			EnsureStringManager();
 			RegisterReleaseFactories();
-			abm = true;
+			defaultDomainInitializedPerProcess = true;
 		}
 		initializedPerProcess = Progress.Finished;
 		SetErrorMessage((rd*)h, "The C++ module failed to load during appdomain initialization.\n");
@@ -125,9 +125,9 @@ internal partial class Module1
 		InitializeUninitializer(h);
 	}
 
-	internal unsafe static void awy()
+	internal unsafe static void UninitializeDefaultDomain()
 	{
-		if (abk)
+		if (defaultDomainEntered)
 		{
 			DefaultDomainExit(null);
 		}
@@ -181,8 +181,8 @@ internal partial class Module1
 
 	internal unsafe static void _exit_callback()
 	{
-		fixed (void*** begin = &acd, end = &ach)
-		fixed (uint* size = &ace)
+		fixed (void*** begin = &__onexitbegin_m, end = &__onexitend_m)
+		fixed (uint* size = &__exit_list_size)
 		{
 			RunExitList(begin, end, size);
 		}
@@ -190,29 +190,29 @@ internal partial class Module1
 
 	internal unsafe static int _atexit_m(delegate*<void> func)
 	{
-		fixed (void*** begin = &acd, end = &ach)
-		fixed (uint* size = &ace)
+		fixed (void*** begin = &__onexitbegin_m, end = &__onexitend_m)
+		fixed (uint* size = &__exit_list_size)
 		{
 			return _atexit_helper(func, size, end, begin);
 		}
 	}
 
-	internal unsafe static void agu()
+	internal unsafe static void TermAtlComModule()
 	{
 		TermComModule(_AtlComModule);
 	}
 
-	internal unsafe static void axk(object value)
+	internal unsafe static void AllocLockHandle(object value)
 	{
 		lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
 	}
 
-	internal unsafe static object axl()
+	internal unsafe static object GetLockObject()
 	{
 		return lockHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(lockHandle)).Target;
 	}
 
-	internal unsafe static void axm()
+	internal unsafe static void FreeLockHandle()
 	{
 		if (lockHandle != null)
 		{

@@ -9,7 +9,7 @@ internal partial class Module1
 	// CWin32Heap (vtable, the process heap at +4, own flag at +8). The module's start creates it.
 	internal unsafe static CAtlStringMgr* stringManager;
 
-	internal unsafe static IAtlStringMgr* ahp()
+	internal unsafe static IAtlStringMgr* GetStringManagerInstance()
 	{
 		if (stringManager == null)
 		{
@@ -89,18 +89,18 @@ internal partial class Module1
 		AttachStringData(h, StringMgrNilString(mgr));
 	}
 
-	unsafe internal static ez* amp(ez* h, IAtlStringMgr* mgr)
+	unsafe internal static ez* InitStringBase(ez* h, IAtlStringMgr* mgr)
 	{
 		AttachStringData(h, StringMgrNilString(mgr));
 		return h;
 	}
 
-	unsafe internal static void amo(ez* h)
+	unsafe internal static void DestroyStringBase(ez* h)
 	{
 		StringRelease(GetStringData(h));
 	}
 
-	unsafe internal static CStringData* aor(CStringData* data)
+	unsafe internal static CStringData* CloneStringData(CStringData* data)
 	{
 		if (!IsStringLocked(data))
 		{
@@ -118,7 +118,7 @@ internal partial class Module1
 		return copy;
 	}
 
-	unsafe internal static ez* amn(ez* h, ez* strSrc)
+	unsafe internal static ez* AssignStringBase(ez* h, ez* strSrc)
 	{
 		CStringData* src = GetStringData(strSrc);
 		CStringData* old = GetStringData(h);
@@ -127,11 +127,11 @@ internal partial class Module1
 			// A locked buffer, or one from another manager, takes a copy of the chars.
 			if (IsStringLocked(old) || *(int*)src != *(int*)old)
 			{
-				aou(h, GetStringPointer(strSrc), *(int*)((byte*)src + 4));
+				SetString(h, GetStringPointer(strSrc), *(int*)((byte*)src + 4));
 			}
 			else
 			{
-				CStringData* data = aor(src);
+				CStringData* data = CloneStringData(src);
 				StringRelease(old);
 				AttachStringData(h, data);
 			}
@@ -139,7 +139,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static void aou(ez* h, sbyte* pszSrc, int nLength)
+	unsafe internal static void SetString(ez* h, sbyte* pszSrc, int nLength)
 	{
 		if (nLength == 0)
 		{
@@ -148,7 +148,7 @@ internal partial class Module1
 		}
 		if (pszSrc == null)
 		{
-			aeg(-2147024809);
+			AtlThrow(-2147024809);
 		}
 		// The offset is taken before the buffer may move: chars inside the string are found again.
 		uint oldLength = (uint)(*(int*)((byte*)GetStringData(h) + 4));
@@ -166,7 +166,7 @@ internal partial class Module1
 		StringSetLength(h, nLength);
 	}
 
-	unsafe internal static void aqd(ez* h, int nLength)
+	unsafe internal static void ForkString(ez* h, int nLength)
 	{
 		CStringData* old = GetStringData(h);
 		int oldLength = *(int*)((byte*)old + 4);
@@ -182,7 +182,7 @@ internal partial class Module1
 		AttachStringData(h, data);
 	}
 
-	unsafe internal static void aqc(ez* h, int nLength)
+	unsafe internal static void ReallocateString(ez* h, int nLength)
 	{
 		CStringData* old = GetStringData(h);
 		if (*(int*)((byte*)old + 8) >= nLength || nLength <= 0)
@@ -227,7 +227,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static df* ank(df* h, sbyte* _Ptr, uint _Count)
+	unsafe internal static df* StdStringAssign(df* h, sbyte* _Ptr, uint _Count)
 	{
 		if (_Count > (uint)(*(int*)((byte*)h + 20)))
 		{
@@ -240,7 +240,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static df* ald(df* h, sbyte* _Ptr, uint _Count)
+	unsafe internal static df* StdStringAppend(df* h, sbyte* _Ptr, uint _Count)
 	{
 		uint size = StdStringSize(h);
 		if (_Count > (uint)(*(int*)((byte*)h + 20)) - size)
@@ -254,7 +254,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static void ajr(ew* h, NUMERICDATA* _Val)
+	unsafe internal static void NumericEmplaceBack(ew* h, NUMERICDATA* _Val)
 	{
 		if (NumericHasCapacity(h))
 		{
@@ -278,7 +278,7 @@ internal partial class Module1
 		*(int*)((byte*)h + 8) = (int)buffer + (int)capacity * 8;
 	}
 
-	unsafe internal static void arp(ex* h, uint _Whereptr, es* _Val)
+	unsafe internal static void StringEmplaceReallocate(ex* h, uint _Whereptr, es* _Val)
 	{
 		es* first = *(es**)h;
 		es* last = *(es**)((byte*)h + 4);
@@ -288,8 +288,8 @@ internal partial class Module1
 		es* buffer = AllocateStrings(null, capacity);
 		es* at = (es*)((byte*)buffer + ((byte*)where - (byte*)first));
 		ConstructStringCopy(null, at, _Val);
-		auf(first, where, buffer, null);
-		auf(where, last, (es*)((byte*)at + 4), null);
+		StringUninitializedMove(first, where, buffer, null);
+		StringUninitializedMove(where, last, (es*)((byte*)at + 4), null);
 		if (first != null)
 		{
 			StringDestroyRange(h, first, last);
@@ -302,7 +302,7 @@ internal partial class Module1
 
 	// Constructs CStrings at _Dest from [_First, _Last); moving a CString shares its buffer as a copy
 	// does. What was constructed is destroyed if one fails.
-	unsafe internal static es* auf(es* _First, es* _Last, es* _Dest, hi* _Al)
+	unsafe internal static es* StringUninitializedMove(es* _First, es* _Last, es* _Dest, hi* _Al)
 	{
 		ky backout;
 		InitStringBackout(&backout, _Dest, _Al);
@@ -320,12 +320,12 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static es* auc(es* _First, es* _Last, es* _Dest, hi* _Al)
+	unsafe internal static es* StringUninitializedCopy(es* _First, es* _Last, es* _Dest, hi* _Al)
 	{
-		return auf(_First, _Last, _Dest, _Al);
+		return StringUninitializedMove(_First, _Last, _Dest, _Al);
 	}
 
-	unsafe internal static void amg(ex* h)
+	unsafe internal static void StringVectorTidy(ex* h)
 	{
 		es* first = *(es**)h;
 		if (first != null)
@@ -336,7 +336,7 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static void alx(ew* h)
+	unsafe internal static void NumericTidy(ew* h)
 	{
 		NUMERICDATA* first = *(NUMERICDATA**)h;
 		if (first != null)
@@ -346,7 +346,7 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static void amr(et* h)
+	unsafe internal static void ParameterVectorTidy(et* h)
 	{
 		SimpleDbParameter* first = *(SimpleDbParameter**)h;
 		if (first != null)
@@ -366,18 +366,18 @@ internal partial class Module1
 		return block + (_Off & 3);
 	}
 
-	unsafe internal static SqlRow** amt(hl* h)
+	unsafe internal static SqlRow** DequeFront(hl* h)
 	{
 		return DequeAt(h, (uint)(*(int*)((byte*)h + 12)));
 	}
 
-	unsafe internal static SqlRow** apf(ht* h)
+	unsafe internal static SqlRow** DequeConstIteratorDereference(ht* h)
 	{
 		// The iterator's proxy (at 0) names its deque; its offset is at +8.
 		return DequeAt(*(hl**)(*(int*)h), (uint)(*(int*)((byte*)h + 8)));
 	}
 
-	unsafe internal static SqlRow* ajd(SqlRow* h)
+	unsafe internal static SqlRow* InitSqlRow(SqlRow* h)
 	{
 		StringVectorInit((ex*)h);
 		StringVectorInit((ex*)((byte*)h + 12));
@@ -389,16 +389,16 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static void aiq(SqlRow* h)
+	unsafe internal static void DestroySqlRow(SqlRow* h)
 	{
-		amo((ez*)((byte*)h + 52));
-		alx((ew*)((byte*)h + 36));
-		amg((ex*)((byte*)h + 24));
-		amg((ex*)((byte*)h + 12));
-		amg((ex*)h);
+		DestroyStringBase((ez*)((byte*)h + 52));
+		NumericTidy((ew*)((byte*)h + 36));
+		StringVectorTidy((ex*)((byte*)h + 24));
+		StringVectorTidy((ex*)((byte*)h + 12));
+		StringVectorTidy((ex*)h);
 	}
 
-	unsafe internal static void avn(SimpleDbParameter* h)
+	unsafe internal static void DestroyParameter(SimpleDbParameter* h)
 	{
 		// The ParamValue at +8 holds a std::string 4 bytes in; the name is a CString at 0.
 		df* value = (df*)((byte*)h + 12);
@@ -407,10 +407,10 @@ internal partial class Module1
 			DeleteBuffer(*(void**)value, (uint)(*(int*)((byte*)value + 20) + 1));
 		}
 		StdStringTidyInit(value);
-		amo((ez*)h);
+		DestroyStringBase((ez*)h);
 	}
 
-	unsafe internal static HINSTANCE__* aep(uint id, ushort wLanguage)
+	unsafe internal static HINSTANCE__* FindStringResourceInstance(uint id, ushort wLanguage)
 	{
 		for (int i = 0; ; i++)
 		{
@@ -422,7 +422,7 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static ATLSTRINGRESOURCEIMAGE* aen(HINSTANCE__* hInstance, HRSRC__* hResource, uint id)
+	unsafe internal static ATLSTRINGRESOURCEIMAGE* LoadStringResourceImage(HINSTANCE__* hInstance, HRSRC__* hResource, uint id)
 	{
 		void* global = LoadResource(hInstance, hResource);
 		byte* image = (byte*)(global == null ? null : LockResource(global));
@@ -443,7 +443,7 @@ internal partial class Module1
 		return (ATLSTRINGRESOURCEIMAGE*)image;
 	}
 
-	unsafe internal static int aoq(es* h, HINSTANCE__* hInstance, uint id)
+	unsafe internal static int LoadStringResource(es* h, HINSTANCE__* hInstance, uint id)
 	{
 		ATLSTRINGRESOURCEIMAGE* image = GetStringResourceImage(hInstance, id);
 		if (image == null)

@@ -556,7 +556,7 @@ internal partial class Module1
 		{
 			return null;
 		}
-		return aen(hInstance, val, id);
+		return LoadStringResourceImage(hInstance, val, id);
 	}
 
 	unsafe internal static ATLSTRINGRESOURCEIMAGE* GetStringResourceImage(HINSTANCE__* hInstance, uint id, ushort wLanguage)
@@ -567,7 +567,7 @@ internal partial class Module1
 		{
 			return null;
 		}
-		return aen(hInstance, val, id);
+		return LoadStringResourceImage(hInstance, val, id);
 	}
 
 	unsafe internal static CComBSTR* CopyBstr(CComBSTR* h, CComBSTR* src)
@@ -578,7 +578,7 @@ internal partial class Module1
 		// empty source gives null without an error.
 		if (*(int*)src != 0 && (byte)(((nint)num == 0) ? 1 : 0) != 0)
 		{
-			aeg(-2147024882);
+			AtlThrow(-2147024882);
 		}
 		return h;
 	}
@@ -611,7 +611,7 @@ internal partial class Module1
 		{
 			*(short*)h = 10;
 			*(int*)((byte*)h + 8) = num;
-			aeg(num);
+			AtlThrow(num);
 		}
 		return h;
 	}
@@ -628,7 +628,7 @@ internal partial class Module1
 		{
 			*(short*)h = 10;
 			*(int*)((byte*)h + 8) = num;
-			aeg(num);
+			AtlThrow(num);
 		}
 	}
 
@@ -659,7 +659,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterReleaseFactories()
 	{
-		_atexit_m(&agu);
+		_atexit_m(&TermAtlComModule);
 	}
 
 	unsafe internal static CRegKey* MoveRegKey(CRegKey* h, CRegKey* key)
@@ -778,13 +778,13 @@ internal partial class Module1
 
 	unsafe internal static CAtlStringMgrStaticInitializer* InitStringMgrStaticInitializer(CAtlStringMgrStaticInitializer* h)
 	{
-		ahp();
+		GetStringManagerInstance();
 		return h;
 	}
 
 	internal unsafe static void EnsureStringManager()
 	{
-		ahp();
+		GetStringManagerInstance();
 	}
 
 	internal unsafe static void DestroyConnectWrapper(ConnectWrapper* h)
@@ -821,7 +821,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteSqlRow(SqlRow* h, uint A_0)
 	{
-		aiq(h);
+		DestroySqlRow(h);
 		if ((A_0 & 1) != 0)
 		{
 			delete(h, 60u);
@@ -932,11 +932,11 @@ internal partial class Module1
 		SqlRow* result;
 		try
 		{
-			// The finally block frees the block only if ajd throws. Null from @new gives a null
+			// The finally block frees the block only if InitSqlRow throws. Null from @new gives a null
 			// result.
 			if (ptr != null)
 			{
-				result = ajd(ptr);
+				result = InitSqlRow(ptr);
 				flag = true;
 			}
 			else
@@ -996,14 +996,14 @@ internal partial class Module1
 			SqlRow* ptr4 = (SqlRow*)((byte*)result + 36);
 			do
 			{
-				ajr((ew*)ptr4, (NUMERICDATA*)(num4 * 8 + *(int*)ptr2));
+				NumericEmplaceBack((ew*)ptr4, (NUMERICDATA*)(num4 * 8 + *(int*)ptr2));
 				num4 = num4 + 1;
 			}
 			while (num4 < *(int*)((byte*)h + 48));
 		}
 		*(int*)((byte*)result + 48) = *(int*)((byte*)h + 48);
 		*(int*)((byte*)result + 56) = *(int*)((byte*)h + 56);
-		amn((ez*)((byte*)result + 52), (ez*)((byte*)h + 52));
+		AssignStringBase((ez*)((byte*)result + 52), (ez*)((byte*)h + 52));
 		return result;
 	}
 
@@ -1036,12 +1036,12 @@ internal partial class Module1
 
 	internal unsafe static void NumericPushBack(ew* h, NUMERICDATA* _Val)
 	{
-		ajr(h, _Val);
+		NumericEmplaceBack(h, _Val);
 	}
 
 	unsafe internal static void NumericDestroy(ew* h)
 	{
-		alx(h);
+		NumericTidy(h);
 	}
 
 	unsafe internal static ew* NumericInit(ew* h)
@@ -1065,7 +1065,7 @@ internal partial class Module1
 		{
 			do
 			{
-				amo((ez*)ptr);
+				DestroyStringBase((ez*)ptr);
 				ptr = (es*)((byte*)ptr + 4);
 			}
 			while (ptr != val);
@@ -1083,7 +1083,7 @@ internal partial class Module1
 		uint num = (uint)(*(int*)((byte*)h + 4));
 		int num2;
 		// Emplaces in place while end (offset 4) has not reached capacity (offset 8). Otherwise
-		// arp reallocates.
+		// StringEmplaceReallocate reallocates.
 		if (*(int*)((byte*)h + 8) == num)
 		{
 			num2 = 0;
@@ -1098,23 +1098,23 @@ internal partial class Module1
 		}
 		else
 		{
-			arp(h, num, n);
+			StringEmplaceReallocate(h, num, n);
 		}
 	}
 
 	internal unsafe static void StringEmplaceBackInPlace(ex* h, es* n)
 	{
 		es* num = *(es**)((byte*)h + 4);
-		// A copy shares the buffer: aor takes a reference on the string data 16 bytes before the
+		// A copy shares the buffer: CloneStringData takes a reference on the string data 16 bytes before the
 		// characters.
-		CStringData* ptr = aor((CStringData*)(*(int*)n - 16));
+		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
 		*(int*)num = (int)((byte*)ptr + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
 
 	unsafe internal static void StringVectorDestroy(ex* h)
 	{
-		amg(h);
+		StringVectorTidy(h);
 	}
 
 	unsafe internal static ex* StringVectorInit(ex* h)
@@ -1187,7 +1187,7 @@ internal partial class Module1
 	{
 		if (psz == null)
 		{
-			aeg(-2147467259);
+			AtlThrow(-2147467259);
 		}
 		return _mbscmp(*(byte**)h, (byte*)psz);
 	}
@@ -1212,25 +1212,25 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		aou((ez*)h, pszSrc, num);
+		SetString((ez*)h, pszSrc, num);
 		return h;
 	}
 
 	unsafe internal static es* AssignString(es* h, es* strSrc)
 	{
-		amn((ez*)h, (ez*)strSrc);
+		AssignStringBase((ez*)h, (ez*)strSrc);
 		return h;
 	}
 
 	internal unsafe static void DestroyString(es* h)
 	{
-		amo((ez*)h);
+		DestroyStringBase((ez*)h);
 	}
 
 	unsafe internal static es* InitString(es* h)
 	{
-		IAtlStringMgr* pMgr = ahp();
-		amp((ez*)h, pMgr);
+		IAtlStringMgr* pMgr = GetStringManagerInstance();
+		InitStringBase((ez*)h, pMgr);
 		return h;
 	}
 
@@ -1295,7 +1295,7 @@ internal partial class Module1
 
 	unsafe internal static void ParameterVectorDestroy(et* h)
 	{
-		amr(h);
+		ParameterVectorTidy(h);
 	}
 
 	unsafe internal static void RowQueuePop(er* h)
@@ -1305,7 +1305,7 @@ internal partial class Module1
 
 	unsafe internal static SqlRow** RowQueueFront(er* h)
 	{
-		return amt((hl*)h);
+		return DequeFront((hl*)h);
 	}
 
 	unsafe internal static uint RowQueueSize(er* h)
@@ -1357,7 +1357,7 @@ internal partial class Module1
 			while (*ptr != 0);
 		}
 		int num = (int)(ptr - _Ptr);
-		return ald(h, _Ptr, (uint)num);
+		return StdStringAppend(h, _Ptr, (uint)num);
 	}
 
 	unsafe internal static df* StdStringAppend(df* h, df* _Right)
@@ -1376,7 +1376,7 @@ internal partial class Module1
 		{
 			ptr = *(sbyte**)_Right;
 		}
-		return ald(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
+		return StdStringAppend(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
 	}
 
 	unsafe internal static df* StdStringAssignOperator(df* h, sbyte* _Ptr)
@@ -1391,7 +1391,7 @@ internal partial class Module1
 			while (*ptr != 0);
 		}
 		int num = (int)(ptr - _Ptr);
-		return ank(h, _Ptr, (uint)num);
+		return StdStringAssign(h, _Ptr, (uint)num);
 	}
 
 	internal unsafe static void DestroyStringStorage(gu* h)
@@ -1532,7 +1532,7 @@ internal partial class Module1
 		{
 			do
 			{
-				amo((ez*)ptr);
+				DestroyStringBase((ez*)ptr);
 				ptr = (es*)((byte*)ptr + 4);
 			}
 			while (ptr != _Last);
@@ -1571,10 +1571,10 @@ internal partial class Module1
 		if (pv != null && ((nint)pv & -65536) == 0)
 		{
 			ushort num = (ushort)(nint)pv;
-			HINSTANCE__* instance = aep(num, 0);
+			HINSTANCE__* instance = FindStringResourceInstance(num, 0);
 			if (instance != null)
 			{
-				aoq(h, instance, num);
+				LoadStringResource(h, instance, num);
 			}
 			// True means the value was an id. It holds even when no module has that resource and
 			// the string is left unchanged.
@@ -1585,7 +1585,7 @@ internal partial class Module1
 
 	unsafe internal static IAtlStringMgr* GetDefaultStringManager()
 	{
-		return ahp();
+		return GetStringManagerInstance();
 	}
 
 	unsafe internal static int CompareStrings(sbyte* pszA, sbyte* pszB)
@@ -1613,7 +1613,7 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		aou(h, pszSrc, num);
+		SetString(h, pszSrc, num);
 		return h;
 	}
 
@@ -1771,7 +1771,7 @@ internal partial class Module1
 			while (*ptr != 0);
 		}
 		int num = (int)(ptr - _Ptr);
-		return ank(h, _Ptr, (uint)num);
+		return StdStringAssign(h, _Ptr, (uint)num);
 	}
 
 	unsafe internal static sbyte* AllocateChars(ho* h, uint _Count)
@@ -1828,7 +1828,7 @@ internal partial class Module1
 
 	unsafe internal static SqlRow** DequeIteratorDereference(hs* h)
 	{
-		return apf((ht*)h);
+		return DequeConstIteratorDereference((ht*)h);
 	}
 
 	unsafe internal static uint* DequeSizeRef(hw* h)
@@ -1925,12 +1925,12 @@ internal partial class Module1
 
 	unsafe internal static int LoadStringResource(es* h, uint nID)
 	{
-		HINSTANCE__* instance = aep(nID, 0);
+		HINSTANCE__* instance = FindStringResourceInstance(nID, 0);
 		if (instance == null)
 		{
 			return 0;
 		}
-		return aoq(h, instance, nID);
+		return LoadStringResource(h, instance, nID);
 	}
 
 	unsafe internal static CStringData* GetStringData(ez* h)
@@ -1963,7 +1963,7 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		aou(h, pszSrc, num);
+		SetString(h, pszSrc, num);
 	}
 
 	internal unsafe static void ParameterDestroyRange(et* h, SimpleDbParameter* _First, SimpleDbParameter* _Last)
@@ -1973,7 +1973,7 @@ internal partial class Module1
 		{
 			do
 			{
-				avn(ptr);
+				DestroyParameter(ptr);
 				ptr = (SimpleDbParameter*)((byte*)ptr + 72);
 			}
 			while (ptr != _Last);
@@ -2077,12 +2077,12 @@ internal partial class Module1
 
 	unsafe internal static HINSTANCE__* FindResourceInstance(uint nID)
 	{
-		return aep(nID, 0);
+		return FindStringResourceInstance(nID, 0);
 	}
 
 	internal static void ThrowOutOfMemory()
 	{
-		aeg(-2147024882);
+		AtlThrow(-2147024882);
 	}
 
 	unsafe internal static int SafeStrLen(sbyte* psz)
@@ -2110,7 +2110,7 @@ internal partial class Module1
 
 	unsafe internal static void CopyCharsOverlapped(sbyte* pchDest, uint nDestLen, sbyte* pchSrc, int nChars)
 	{
-		ack(pchDest, nDestLen, pchSrc, (uint)nChars);
+		memmove_s(pchDest, nDestLen, pchSrc, (uint)nChars);
 	}
 
 	unsafe internal static sbyte* GetBuffer(ez* h, int nMinBufferLength)
@@ -2157,7 +2157,7 @@ internal partial class Module1
 	{
 		if (nLength < 0)
 		{
-			aeg(-2147024809);
+			AtlThrow(-2147024809);
 		}
 		CStringData* ptr = (CStringData*)(*(sbyte**)h - 16);
 		// The fast path is taken only when the buffer is unshared (ref count at offset 12 is 1 or
@@ -2191,11 +2191,11 @@ internal partial class Module1
 		// discards data still in use.
 		num = ((num <= nLength) ? nLength : num);
 		nLength = num;
-		// A shared buffer, with ref count above 1, is always copied by aqd, even if it is large
+		// A shared buffer, with ref count above 1, is always copied by ForkString, even if it is large
 		// enough.
 		if ((byte)((*(int*)((byte*)ptr + 12) > 1) ? 1 : 0) != 0)
 		{
-			aqd(h, nLength);
+			ForkString(h, nLength);
 		}
 		else
 		{
@@ -2215,7 +2215,7 @@ internal partial class Module1
 					num=num/2+num;
 				}
 				num = ((num >= nLength) ? num : nLength);
-				aqc(h, num);
+				ReallocateString(h, num);
 			}
 		}
 	}
@@ -2414,7 +2414,7 @@ internal partial class Module1
 
 	internal unsafe static void ConstructStringAt(hi* __unnamed000, es* _Ptr, es* h)
 	{
-		CStringData* ptr = aor((CStringData*)(*(sbyte**)h - 16));
+		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
 		*(int*)_Ptr = (int)((byte*)ptr + 16);
 	}
 
@@ -2470,7 +2470,7 @@ internal partial class Module1
 		{
 			do
 			{
-				amo((ez*)ptr);
+				DestroyStringBase((ez*)ptr);
 				ptr = (es*)((byte*)ptr + 4);
 			}
 			while (ptr != _Last);
@@ -2529,7 +2529,7 @@ internal partial class Module1
 		{
 			do
 			{
-				avn(ptr);
+				DestroyParameter(ptr);
 				ptr = (SimpleDbParameter*)((byte*)ptr + 72);
 			}
 			while (ptr != _Last);
@@ -2639,12 +2639,12 @@ internal partial class Module1
 
 	unsafe internal static void StringMoveRange(ex* h, es* _First, es* _Last, es* _Dest)
 	{
-		auf(_First, _Last, _Dest, (hi*)h);
+		StringUninitializedMove(_First, _Last, _Dest, (hi*)h);
 	}
 
 	unsafe internal static es* StringCopyRange(ex* h, es* _First, es* _Last, es* _Dest)
 	{
-		return auc(_First, _Last, _Dest, (hi*)h);
+		return StringUninitializedCopy(_First, _Last, _Dest, (hi*)h);
 	}
 
 	internal unsafe static uint StringMaxSize(ex* h)
@@ -2690,7 +2690,7 @@ internal partial class Module1
 	[SpecialName]
 	unsafe internal static es* CopyString(es* h, es* strSrc)
 	{
-		CStringData* ptr = aor((CStringData*)(*(sbyte**)strSrc - 16));
+		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)strSrc - 16));
 		*(int*)h = (int)((byte*)ptr + 16);
 		return h;
 	}
@@ -2727,7 +2727,7 @@ internal partial class Module1
 
 	unsafe internal static void StringMoveRangeTagged(ex* h, es* _First, es* _Last, es* _Dest, cl __unnamed003)
 	{
-		auf(_First, _Last, _Dest, (hi*)h);
+		StringUninitializedMove(_First, _Last, _Dest, (hi*)h);
 	}
 
 	unsafe internal static int GetMultiByteLength(char* pszSource)
@@ -2740,7 +2740,7 @@ internal partial class Module1
 	unsafe internal static ez* CopyStringBase(ez* h, ez* strSrc)
 	{
 		CStringData* ptr = (CStringData*)(*(sbyte**)strSrc - 16);
-		*(int*)h = (int)((byte*)aor(ptr) + 16);
+		*(int*)h = (int)((byte*)CloneStringData(ptr) + 16);
 		return h;
 	}
 
@@ -2774,7 +2774,7 @@ internal partial class Module1
 		{
 			do
 			{
-				amo((ez*)_First);
+				DestroyStringBase((ez*)_First);
 				_First = (es*)((byte*)_First + 4);
 			}
 			while (_First != _Last);
@@ -2827,7 +2827,7 @@ internal partial class Module1
 		{
 			do
 			{
-				avn(_First);
+				DestroyParameter(_First);
 				_First = (SimpleDbParameter*)((byte*)_First + 72);
 			}
 			while (_First != _Last);
@@ -2885,7 +2885,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringAt(hi* __unnamed000, es* _Ptr)
 	{
-		amo((ez*)_Ptr);
+		DestroyStringBase((ez*)_Ptr);
 	}
 
 	internal unsafe static SimpleDbParameter* ParameterAddress(SimpleDbParameter* _Ptr)
@@ -2895,7 +2895,7 @@ internal partial class Module1
 
 	unsafe internal static void DestroyParameterAt(hv* __unnamed000, SimpleDbParameter* _Ptr)
 	{
-		avn(_Ptr);
+		DestroyParameter(_Ptr);
 	}
 
 	unsafe internal static NUMERICDATA* NumericPointer(NUMERICDATA* _Ptr)
@@ -2957,7 +2957,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteString(es* h, uint A_0)
 	{
-		amo((ez*)h);
+		DestroyStringBase((ez*)h);
 		if ((A_0 & 1) != 0)
 		{
 			delete(h, 4u);
@@ -2967,7 +2967,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteParameter(SimpleDbParameter* h, uint A_0)
 	{
-		avn(h);
+		DestroyParameter(h);
 		if ((A_0 & 1) != 0)
 		{
 			delete(h, 72u);
@@ -2990,7 +2990,7 @@ internal partial class Module1
 		{
 			do
 			{
-				amo((ez*)ptr);
+				DestroyStringBase((ez*)ptr);
 				ptr = (es*)((byte*)ptr + 4);
 			}
 			while (ptr != val);
@@ -3020,7 +3020,7 @@ internal partial class Module1
 	unsafe internal static void StringBackoutEmplace(ky* h, es* n)
 	{
 		es* num = *(es**)((byte*)h + 4);
-		CStringData* ptr = aor((CStringData*)(*(int*)n - 16));
+		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
 		*(int*)num = (int)((byte*)ptr + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
@@ -3028,7 +3028,7 @@ internal partial class Module1
 	unsafe internal static void StringBackoutPushBack(ky* h, es* n)
 	{
 		es* num = *(es**)((byte*)h + 4);
-		CStringData* ptr = aor((CStringData*)(*(int*)n - 16));
+		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
 		*(int*)num = (int)((byte*)ptr + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
@@ -3040,7 +3040,7 @@ internal partial class Module1
 
 	internal unsafe static void ConstructStringCopy(hi* __unnamed000, es* _Ptr, es* h)
 	{
-		CStringData* ptr = aor((CStringData*)(*(sbyte**)h - 16));
+		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
 		*(int*)_Ptr = (int)((byte*)ptr + 16);
 	}
 
@@ -3051,7 +3051,7 @@ internal partial class Module1
 
 	unsafe internal static void ConstructStringCopyAlt(hi* __unnamed000, es* _Ptr, es* h)
 	{
-		CStringData* ptr = aor((CStringData*)(*(sbyte**)h - 16));
+		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
 		*(int*)_Ptr = (int)((byte*)ptr + 16);
 	}
 
@@ -3063,7 +3063,7 @@ internal partial class Module1
 
 	unsafe internal static df* StdStringCopyAssign(df* h, df* _Right)
 	{
-		// A self-assignment check; ank is not called with the string's own buffer.
+		// A self-assignment check; StdStringAssign is not called with the string's own buffer.
 		if (h != _Right)
 		{
 			sbyte* ptr = (sbyte*)_Right;
@@ -3080,7 +3080,7 @@ internal partial class Module1
 			{
 				ptr = *(sbyte**)_Right;
 			}
-			ank(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
+			StdStringAssign(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
 		}
 		return h;
 	}
@@ -3225,9 +3225,9 @@ internal partial class Module1
 	internal static bool IsNativeInitRequired()
 	{
 		int result;
-		// Native start-up is needed when awd() holds and abm is not set, or when awe() holds, abt
+		// Native start-up is needed when HasPerProcess() holds and defaultDomainInitializedPerProcess is not set, or when HasNative() holds, defaultDomainInitializedNative
 		// is not set and native state is still uninitialized.
-		if ((awd() && !abm) || (awe() && !abt && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized))
+		if ((HasPerProcess() && !defaultDomainInitializedPerProcess) || (HasNative() && !defaultDomainInitializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized))
 		{
 			result = 1;
 		}
@@ -3241,7 +3241,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsNativeFlagSet()
 	{
-		return abk;
+		return defaultDomainEntered;
 	}
 
 	internal static void ResetInitialized()
@@ -3283,7 +3283,7 @@ internal partial class Module1
 	unsafe internal static void InitializeDefaultAppDomain(LanguageSupport* h)
 	{
 		SetErrorMessage((rd*)h, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		awh();
+		EnterDefaultDomain();
 	}
 
 	[SecurityCritical]
@@ -3304,14 +3304,14 @@ internal partial class Module1
 	unsafe internal static int DefaultDomainExit(void* cookie)
 	{
 		_exit_callback();
-		abm = false;
-		if (abq)
+		defaultDomainInitializedPerProcess = false;
+		if (defaultDomainInitializedNativeFromCctor)
 		{
 			_cexit();
 			__scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-			abq = false;
+			defaultDomainInitializedNativeFromCctor = false;
 		}
-		abt = false;
+		defaultDomainInitializedNative = false;
 		return 0;
 	}
 
@@ -3324,13 +3324,13 @@ internal partial class Module1
 		// fires again. It also does nothing if initialisation never completed.
 		if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
 		{
-			// Only the last module reference, when abn reaches zero, runs awy. Each unload still
+			// Only the last module reference, when moduleCount reaches zero, runs UninitializeDefaultDomain. Each unload still
 			// runs the app-domain exit callbacks.
-			bool flag = Interlocked.Decrement(ref abn) == 0;
+			bool flag = Interlocked.Decrement(ref moduleCount) == 0;
 			RunAppExitCallback();
 			if (flag)
 			{
-				awy();
+				UninitializeDefaultDomain();
 			}
 		}
 	}
@@ -3344,11 +3344,11 @@ internal partial class Module1
 		{
 			// Same decrement-then-callback order as DomainUnload. Errors during this cleanup are
 			// wrapped with the original load failure instead of replacing it.
-			bool flag= (byte)((Interlocked.Decrement(ref abn) == 0) ? 1 : 0) != 0;
+			bool flag= (byte)((Interlocked.Decrement(ref moduleCount) == 0) ? 1 : 0) != 0;
 			RunAppExitCallback();
 			if (flag)
 			{
-				awy();
+				UninitializeDefaultDomain();
 			}
 		}
 		catch (Exception ex)
@@ -3390,10 +3390,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				Interlocked.Increment(ref abn);
+				Interlocked.Increment(ref moduleCount);
 				num = true;
 			}
-			awv(h);
+			InitializeModuleStages(h);
 		}
 		catch (Exception ex)
 		{
@@ -3468,9 +3468,9 @@ internal partial class Module1
 	[SecurityCritical]
 	unsafe internal static void SetLockObject(object value)
 	{
-		// The old handle value is cleared before axk stores the new object.
+		// The old handle value is cleared before AllocLockHandle stores the new object.
 		lockHandle = null;
-		axk(value);
+		AllocLockHandle(value);
 	}
 
 	[DebuggerStepThrough]
@@ -3479,7 +3479,7 @@ internal partial class Module1
 	internal static bool IsLockInitialized()
 	{
 		int result;
-		if (axl() == null)
+		if (GetLockObject() == null)
 		{
 			result = 0;
 		}
@@ -3497,7 +3497,7 @@ internal partial class Module1
 		if (!IsLockInitialized())
 		{
 			// The first reference creates the lock object and resets the count. After that each
-			// InitLock adds one, and RemoveLockRef calls axm when the count returns to zero.
+			// InitLock adds one, and RemoveLockRef calls FreeLockHandle when the count returns to zero.
 			SetLockObject(new object());
 			lockRefCount = 0;
 		}
@@ -3511,7 +3511,7 @@ internal partial class Module1
 		lockRefCount = lockRefCount - 1;
 		if (lockRefCount == 0)
 		{
-			axm();
+			FreeLockHandle();
 		}
 	}
 
@@ -3519,14 +3519,14 @@ internal partial class Module1
 	[SecurityCritical]
 	internal static void EnterLock()
 	{
-		Monitor.Enter(axl());
+		Monitor.Enter(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
 	internal static void ExitLock()
 	{
-		Monitor.Exit(axl());
+		Monitor.Exit(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
@@ -3661,9 +3661,9 @@ internal partial class Module1
 		{
 			// 128 bytes holds 32 four-byte entries, which matches the initial list size of 32.
 			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
-			acd = (void**)EncodePointer(intPtr.ToPointer());
-			ach = acd;
-			ace = 32u;
+			__onexitbegin_m = (void**)EncodePointer(intPtr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			num = 1;
 		}
 		return num;

@@ -28,13 +28,13 @@ public unsafe class StartupTests
 	public void TouchingTheModuleStartsItOnce()
 	{
 		Assert.Equal(1, Module1.initialized);
-		Assert.Equal(1, Module1.abn);
+		Assert.Equal(1, Module1.moduleCount);
 		Assert.Equal(new[] { Progress.Finished, Progress.Finished, Progress.Finished, Progress.Finished },
 			new[] { Module1.initializedVtables, Module1.initializedNative, Module1.initializedPerProcess, Module1.initializedPerAppDomain });
 		Assert.Equal(AppDomain.CurrentDomain.IsDefaultAppDomain(), Module1.isDefaultDomain);
-		Assert.True(Module1.abm && Module1.abt && Module1.abk);
+		Assert.True(Module1.defaultDomainInitializedPerProcess && Module1.defaultDomainInitializedNative && Module1.defaultDomainEntered);
 		Assert.Equal(__scrt_native_startup_state.initialized, Module1.__scrt_current_native_startup_state);
-		Assert.True(Module1.DecodePointer(Module1.acd) != null && Module1.ace >= 32);
+		Assert.True(Module1.DecodePointer(Module1.__onexitbegin_m) != null && Module1.__exit_list_size >= 32);
 		Assert.True(Module1.DecodePointer(Module1.__onexitbegin_app_domain) != null);
 		Assert.Contains(ModuleUninitializer._ModuleUninitializer.ToArray(), h => ((EventHandler)h).Method.Name == "DomainUnload");
 		Assert.True(Module1.stringManager != null);
@@ -70,8 +70,8 @@ public unsafe class StartupTests
 		Assert.Equal(0, OnAppDomainList(&Two));
 		Module1.DomainUnload(null, EventArgs.Empty);
 		Assert.Equal("21", log);
-		Assert.Equal(0, Module1.abn);
-		Assert.False(Module1.abm || Module1.abt || Module1.abq);
+		Assert.Equal(0, Module1.moduleCount);
+		Assert.False(Module1.defaultDomainInitializedPerProcess || Module1.defaultDomainInitializedNative || Module1.defaultDomainInitializedNativeFromCctor);
 		Assert.Equal(__scrt_native_startup_state.uninitialized, Module1.__scrt_current_native_startup_state);
 		Assert.True(Module1.IsNativeInitRequired());
 		Assert.Equal(0, *(int*)Module1._AtlComModule); // the class factories were released
@@ -79,15 +79,15 @@ public unsafe class StartupTests
 		Assert.Equal("21", log);
 		Module1.ResetUninitialized();
 		Module1.StartModule();
-		Assert.Equal(1, Module1.abn);
-		Assert.True(Module1.abm && Module1.abt && Module1.abq);
+		Assert.Equal(1, Module1.moduleCount);
+		Assert.True(Module1.defaultDomainInitializedPerProcess && Module1.defaultDomainInitializedNative && Module1.defaultDomainInitializedNativeFromCctor);
 		Assert.False(Module1.IsNativeInitRequired());
 	}
 
 	[Fact]
 	public void AFailingStageAndAFailingCleanUp()
 	{
-		Assert.Equal(1, Module1.abn); // started before the failure is set up
+		Assert.Equal(1, Module1.moduleCount); // started before the failure is set up
 		ModuleUninitializer uninitializer = ModuleUninitializer._ModuleUninitializer;
 		ModuleUninitializer._ModuleUninitializer = null;
 		try
@@ -95,46 +95,46 @@ public unsafe class StartupTests
 			ModuleLoadException failure = Assert.Throws<ModuleLoadException>(() => Module1.StartModule());
 			Assert.Equal("The C++ module failed to load during registration for the unload events.\n", failure.Message);
 			Assert.IsType<NullReferenceException>(failure.InnerException);
-			Assert.Equal(1, Module1.abn);
+			Assert.Equal(1, Module1.moduleCount);
 
 			// The clean-up of the last instance runs the process list.
 			Assert.Equal(0, Module1._atexit_m(&Fail));
-			Module1.abn = 0;
+			Module1.moduleCount = 0;
 			ModuleLoadExceptionHandlerException nested = Assert.Throws<ModuleLoadExceptionHandlerException>(() => Module1.StartModule());
 			Assert.IsType<NullReferenceException>(nested.InnerException);
 			Assert.Equal("exit function failed", nested.NestedException.Message);
-			Assert.Equal(0u, Module1.ace); // the process list ran and was freed
+			Assert.Equal(0u, Module1.__exit_list_size); // the process list ran and was freed
 		}
 		finally
 		{
 			ModuleUninitializer._ModuleUninitializer = uninitializer;
-			Module1.abm = false;
+			Module1.defaultDomainInitializedPerProcess = false;
 			Module1.StartModule();
 		}
-		Assert.Equal(1, Module1.abn);
+		Assert.Equal(1, Module1.moduleCount);
 	}
 
 	[Fact]
 	public void LockCountsReferences()
 	{
-		object saved = Module1.axl();
+		object saved = Module1.GetLockObject();
 		int references = Module1.lockRefCount;
-		Module1.axm();
+		Module1.FreeLockHandle();
 		Module1.lockRefCount = 0;
 		try
 		{
 			Assert.False(Module1.TryEnterLock());
 			Assert.False(Module1.TryExitLock());
 			Assert.True(Module1.InitLock());
-			object lockObject = Module1.axl();
+			object lockObject = Module1.GetLockObject();
 			Assert.True(Module1.InitLock());
 			Assert.Equal(2, Module1.lockRefCount);
 			Assert.True(Module1.TryEnterLock());
 			Assert.True(Module1.TryExitLock());
 			Module1.ReleaseLock();
-			Assert.Same(lockObject, Module1.axl());
+			Assert.Same(lockObject, Module1.GetLockObject());
 			Module1.ReleaseLock();
-			Assert.Null(Module1.axl());
+			Assert.Null(Module1.GetLockObject());
 			Assert.True(Module1.lockHandle == null);
 		}
 		finally
@@ -148,9 +148,9 @@ public unsafe class StartupTests
 	public void NativeInitFlagsAndResets()
 	{
 		Assert.False(Module1.IsNativeInitRequired());
-		Module1.abm = false;
+		Module1.defaultDomainInitializedPerProcess = false;
 		Assert.True(Module1.IsNativeInitRequired());
-		Module1.abm = true;
+		Module1.defaultDomainInitializedPerProcess = true;
 		Assert.True(Module1.IsNativeFlagSet());
 		Module1.ResetVtables();
 		Module1.ResetNative();

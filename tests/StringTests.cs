@@ -49,10 +49,10 @@ public unsafe class StringTests
 		Assert.Equal(1, Field(a, 12));
 		Module1.SetString((ez*)a, null);
 		Assert.Equal("", Text(a));
-		Assert.Throws<ArgumentException>(() => Module1.aou((ez*)a, null, 3));
-		Assert.True(Module1.GetDefaultStringManager() == Module1.ahp());
+		Assert.Throws<ArgumentException>(() => Module1.SetString((ez*)a, null, 3));
+		Assert.True(Module1.GetDefaultStringManager() == Module1.GetStringManagerInstance());
 		Module1.EnsureStringManager();
-		Assert.True(Module1.GetStringManager(Module1.stringManager) == Module1.ahp());
+		Assert.True(Module1.GetStringManager(Module1.stringManager) == Module1.GetStringManagerInstance());
 	}
 
 	[Fact]
@@ -220,7 +220,7 @@ public unsafe class StringTests
 	[Fact]
 	public void SqlRowCloneAndDelete()
 	{
-		SqlRow* row = Module1.ajd((SqlRow*)Module1.@new(60u));
+		SqlRow* row = Module1.InitSqlRow((SqlRow*)Module1.@new(60u));
 		Assert.True(Module1.IsRowEmpty(row));
 		for (int i = 0; i < 3; i++)
 		{
