@@ -18,7 +18,7 @@ internal unsafe static class Example
 	{
 		string path = Path.Combine(Path.GetTempPath(), "example.db");
 		ConnectWrapper* wrapper = (ConnectWrapper*)Module1.@new(8u);
-		ey* handle = (ey*)((byte*)wrapper + 4);
+		DbConnectHandle* handle = (DbConnectHandle*)((byte*)wrapper + 4);
 		Module1.AllocConnect(handle);
 		DbConnect connect = new DbConnect("Mono.Data.Sqlite", "Data Source=" + path);
 		Module1.SetConnect(handle, connect);
@@ -46,9 +46,9 @@ internal unsafe static class Example
 		Console.WriteLine("BulkExample(1000): " + (elapsed >= 0 ? elapsed + " ms" : connect.Message));
 
 		ConnectWrapper* copy = (ConnectWrapper*)Module1.@new(8u);
-		Module1.AllocConnect((ey*)((byte*)copy + 4));
+		Module1.AllocConnect((DbConnectHandle*)((byte*)copy + 4));
 		Module1.CopyConnectWrapper(copy, wrapper);
-		Console.WriteLine("Copy shares the connection: " + (Module1.GetConnect((ey*)((byte*)copy + 4)) == connect));
+		Console.WriteLine("Copy shares the connection: " + (Module1.GetConnect((DbConnectHandle*)((byte*)copy + 4)) == connect));
 		Module1.DestroyConnectWrapper(copy);
 		Module1.DestroyConnectWrapper(wrapper);
 		Module1.delete(copy, 8u);

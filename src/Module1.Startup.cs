@@ -97,17 +97,17 @@ internal partial class Module1
 		{
 			InitializeDefaultAppDomain(h);
 		}
-		SetErrorMessage((rd*)h, "The C++ module failed to load during vtable initialization.\n");
+		SetErrorMessage((StringHandle*)h, "The C++ module failed to load during vtable initialization.\n");
 		initializedVtables = Progress.Started;
 		initializedVtables = Progress.Finished;
-		SetErrorMessage((rd*)h, "The C++ module failed to load during native initialization.\n");
+		SetErrorMessage((StringHandle*)h, "The C++ module failed to load during native initialization.\n");
 		initializedNative = Progress.Started;
 		if (!isDefaultDomain)
 		{
 			EnterDefaultDomain();
 		}
 		initializedNative = Progress.Finished;
-		SetErrorMessage((rd*)h, "The C++ module failed to load during process initialization.\n");
+		SetErrorMessage((StringHandle*)h, "The C++ module failed to load during process initialization.\n");
 		initializedPerProcess = Progress.Started;
 		if (!defaultDomainInitializedPerProcess)
 		{
@@ -117,7 +117,7 @@ internal partial class Module1
 			defaultDomainInitializedPerProcess = true;
 		}
 		initializedPerProcess = Progress.Finished;
-		SetErrorMessage((rd*)h, "The C++ module failed to load during appdomain initialization.\n");
+		SetErrorMessage((StringHandle*)h, "The C++ module failed to load during appdomain initialization.\n");
 		initializedPerAppDomain = Progress.Started;
 		_initatexit_app_domain();
 		initializedPerAppDomain = Progress.Finished;

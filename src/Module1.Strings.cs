@@ -66,13 +66,13 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static void StringSetLength(ez* h, int nLength)
+	unsafe internal static void StringSetLength(CSimpleString* h, int nLength)
 	{
 		*(int*)((byte*)GetStringData(h) + 4) = nLength;
 		GetStringPointer(h)[nLength] = 0;
 	}
 
-	unsafe internal static void StringEmpty(ez* h)
+	unsafe internal static void StringEmpty(CSimpleString* h)
 	{
 		CStringData* data = GetStringData(h);
 		if (*(int*)((byte*)data + 4) == 0)
@@ -89,13 +89,13 @@ internal partial class Module1
 		AttachStringData(h, StringMgrNilString(mgr));
 	}
 
-	unsafe internal static ez* InitStringBase(ez* h, IAtlStringMgr* mgr)
+	unsafe internal static CSimpleString* InitStringBase(CSimpleString* h, IAtlStringMgr* mgr)
 	{
 		AttachStringData(h, StringMgrNilString(mgr));
 		return h;
 	}
 
-	unsafe internal static void DestroyStringBase(ez* h)
+	unsafe internal static void DestroyStringBase(CSimpleString* h)
 	{
 		StringRelease(GetStringData(h));
 	}
@@ -118,7 +118,7 @@ internal partial class Module1
 		return copy;
 	}
 
-	unsafe internal static ez* AssignStringBase(ez* h, ez* strSrc)
+	unsafe internal static CSimpleString* AssignStringBase(CSimpleString* h, CSimpleString* strSrc)
 	{
 		CStringData* src = GetStringData(strSrc);
 		CStringData* old = GetStringData(h);
@@ -139,7 +139,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static void SetString(ez* h, sbyte* pszSrc, int nLength)
+	unsafe internal static void SetString(CSimpleString* h, sbyte* pszSrc, int nLength)
 	{
 		if (nLength == 0)
 		{
@@ -166,7 +166,7 @@ internal partial class Module1
 		StringSetLength(h, nLength);
 	}
 
-	unsafe internal static void ForkString(ez* h, int nLength)
+	unsafe internal static void ForkString(CSimpleString* h, int nLength)
 	{
 		CStringData* old = GetStringData(h);
 		int oldLength = *(int*)((byte*)old + 4);
@@ -182,7 +182,7 @@ internal partial class Module1
 		AttachStringData(h, data);
 	}
 
-	unsafe internal static void ReallocateString(ez* h, int nLength)
+	unsafe internal static void ReallocateString(CSimpleString* h, int nLength)
 	{
 		CStringData* old = GetStringData(h);
 		if (*(int*)((byte*)old + 8) >= nLength || nLength <= 0)
@@ -199,7 +199,7 @@ internal partial class Module1
 
 	// std::string: a new buffer of at least newSize chars, holding the first keep chars and then n
 	// chars from ptr (which may lie in the old buffer). Capacity grows by half, at least to newSize|15.
-	unsafe internal static df* StdStringReallocate(df* h, uint newSize, uint keep, sbyte* ptr, uint n)
+	unsafe internal static StdString* StdStringReallocate(StdString* h, uint newSize, uint keep, sbyte* ptr, uint n)
 	{
 		uint oldCapacity = (uint)(*(int*)((byte*)h + 20));
 		uint max = StdStringMaxSize(h);
@@ -227,7 +227,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static df* StdStringAssign(df* h, sbyte* _Ptr, uint _Count)
+	unsafe internal static StdString* StdStringAssign(StdString* h, sbyte* _Ptr, uint _Count)
 	{
 		if (_Count > (uint)(*(int*)((byte*)h + 20)))
 		{
@@ -240,7 +240,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static df* StdStringAppend(df* h, sbyte* _Ptr, uint _Count)
+	unsafe internal static StdString* StdStringAppend(StdString* h, sbyte* _Ptr, uint _Count)
 	{
 		uint size = StdStringSize(h);
 		if (_Count > (uint)(*(int*)((byte*)h + 20)) - size)
@@ -254,7 +254,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static void NumericEmplaceBack(ew* h, NUMERICDATA* _Val)
+	unsafe internal static void NumericEmplaceBack(NumericVector* h, NUMERICDATA* _Val)
 	{
 		if (NumericHasCapacity(h))
 		{
@@ -278,18 +278,18 @@ internal partial class Module1
 		*(int*)((byte*)h + 8) = (int)buffer + (int)capacity * 8;
 	}
 
-	unsafe internal static void StringEmplaceReallocate(ex* h, uint _Whereptr, es* _Val)
+	unsafe internal static void StringEmplaceReallocate(StringVector* h, uint _Whereptr, CString* _Val)
 	{
-		es* first = *(es**)h;
-		es* last = *(es**)((byte*)h + 4);
-		es* where = (es*)_Whereptr;
+		CString* first = *(CString**)h;
+		CString* last = *(CString**)((byte*)h + 4);
+		CString* where = (CString*)_Whereptr;
 		uint size = StringSize(h);
 		uint capacity = StringCalculateGrowth(h, size + 1);
-		es* buffer = AllocateStrings(null, capacity);
-		es* at = (es*)((byte*)buffer + ((byte*)where - (byte*)first));
+		CString* buffer = AllocateStrings(null, capacity);
+		CString* at = (CString*)((byte*)buffer + ((byte*)where - (byte*)first));
 		ConstructStringCopy(null, at, _Val);
 		StringUninitializedMove(first, where, buffer, null);
-		StringUninitializedMove(where, last, (es*)((byte*)at + 4), null);
+		StringUninitializedMove(where, last, (CString*)((byte*)at + 4), null);
 		if (first != null)
 		{
 			StringDestroyRange(h, first, last);
@@ -302,13 +302,13 @@ internal partial class Module1
 
 	// Constructs CStrings at _Dest from [_First, _Last); moving a CString shares its buffer as a copy
 	// does. What was constructed is destroyed if one fails.
-	unsafe internal static es* StringUninitializedMove(es* _First, es* _Last, es* _Dest, hi* _Al)
+	unsafe internal static CString* StringUninitializedMove(CString* _First, CString* _Last, CString* _Dest, CStringAllocator* _Al)
 	{
-		ky backout;
+		StringBackout backout;
 		InitStringBackout(&backout, _Dest, _Al);
 		try
 		{
-			for (; _First != _Last; _First = (es*)((byte*)_First + 4))
+			for (; _First != _Last; _First = (CString*)((byte*)_First + 4))
 			{
 				StringBackoutEmplace(&backout, _First);
 			}
@@ -320,23 +320,23 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static es* StringUninitializedCopy(es* _First, es* _Last, es* _Dest, hi* _Al)
+	unsafe internal static CString* StringUninitializedCopy(CString* _First, CString* _Last, CString* _Dest, CStringAllocator* _Al)
 	{
 		return StringUninitializedMove(_First, _Last, _Dest, _Al);
 	}
 
-	unsafe internal static void StringVectorTidy(ex* h)
+	unsafe internal static void StringVectorTidy(StringVector* h)
 	{
-		es* first = *(es**)h;
+		CString* first = *(CString**)h;
 		if (first != null)
 		{
-			StringDestroyRange(h, first, *(es**)((byte*)h + 4));
+			StringDestroyRange(h, first, *(CString**)((byte*)h + 4));
 			DeleteBuffer(first, StringCapacity(h) << 2);
 			StringVectorInit(h);
 		}
 	}
 
-	unsafe internal static void NumericTidy(ew* h)
+	unsafe internal static void NumericTidy(NumericVector* h)
 	{
 		NUMERICDATA* first = *(NUMERICDATA**)h;
 		if (first != null)
@@ -346,7 +346,7 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static void ParameterVectorTidy(et* h)
+	unsafe internal static void ParameterVectorTidy(ParameterVector* h)
 	{
 		SimpleDbParameter* first = *(SimpleDbParameter**)h;
 		if (first != null)
@@ -360,54 +360,54 @@ internal partial class Module1
 	}
 
 	// The deque element at offset _Off: map at +4, four pointers a block.
-	unsafe internal static SqlRow** DequeAt(hl* h, uint _Off)
+	unsafe internal static SqlRow** DequeAt(RowDeque* h, uint _Off)
 	{
-		SqlRow** block = *(SqlRow***)(*(int*)((byte*)h + 4) + (int)DequeBlock((hw*)h, _Off) * 4);
+		SqlRow** block = *(SqlRow***)(*(int*)((byte*)h + 4) + (int)DequeBlock((RowDequeBase*)h, _Off) * 4);
 		return block + (_Off & 3);
 	}
 
-	unsafe internal static SqlRow** DequeFront(hl* h)
+	unsafe internal static SqlRow** DequeFront(RowDeque* h)
 	{
 		return DequeAt(h, (uint)(*(int*)((byte*)h + 12)));
 	}
 
-	unsafe internal static SqlRow** DequeConstIteratorDereference(ht* h)
+	unsafe internal static SqlRow** DequeConstIteratorDereference(RowDequeConstIterator* h)
 	{
 		// The iterator's proxy (at 0) names its deque; its offset is at +8.
-		return DequeAt(*(hl**)(*(int*)h), (uint)(*(int*)((byte*)h + 8)));
+		return DequeAt(*(RowDeque**)(*(int*)h), (uint)(*(int*)((byte*)h + 8)));
 	}
 
 	unsafe internal static SqlRow* InitSqlRow(SqlRow* h)
 	{
-		StringVectorInit((ex*)h);
-		StringVectorInit((ex*)((byte*)h + 12));
-		StringVectorInit((ex*)((byte*)h + 24));
-		NumericInit((ew*)((byte*)h + 36));
+		StringVectorInit((StringVector*)h);
+		StringVectorInit((StringVector*)((byte*)h + 12));
+		StringVectorInit((StringVector*)((byte*)h + 24));
+		NumericInit((NumericVector*)((byte*)h + 36));
 		*(int*)((byte*)h + 48) = 0;
-		InitString((es*)((byte*)h + 52));
+		InitString((CString*)((byte*)h + 52));
 		*(int*)((byte*)h + 56) = 0;
 		return h;
 	}
 
 	unsafe internal static void DestroySqlRow(SqlRow* h)
 	{
-		DestroyStringBase((ez*)((byte*)h + 52));
-		NumericTidy((ew*)((byte*)h + 36));
-		StringVectorTidy((ex*)((byte*)h + 24));
-		StringVectorTidy((ex*)((byte*)h + 12));
-		StringVectorTidy((ex*)h);
+		DestroyStringBase((CSimpleString*)((byte*)h + 52));
+		NumericTidy((NumericVector*)((byte*)h + 36));
+		StringVectorTidy((StringVector*)((byte*)h + 24));
+		StringVectorTidy((StringVector*)((byte*)h + 12));
+		StringVectorTidy((StringVector*)h);
 	}
 
 	unsafe internal static void DestroyParameter(SimpleDbParameter* h)
 	{
 		// The ParamValue at +8 holds a std::string 4 bytes in; the name is a CString at 0.
-		df* value = (df*)((byte*)h + 12);
-		if (IsLargeString((hc*)value))
+		StdString* value = (StdString*)((byte*)h + 12);
+		if (IsLargeString((StdStringVal*)value))
 		{
 			DeleteBuffer(*(void**)value, (uint)(*(int*)((byte*)value + 20) + 1));
 		}
 		StdStringTidyInit(value);
-		DestroyStringBase((ez*)h);
+		DestroyStringBase((CSimpleString*)h);
 	}
 
 	unsafe internal static HINSTANCE__* FindStringResourceInstance(uint id, ushort wLanguage)
@@ -443,7 +443,7 @@ internal partial class Module1
 		return (ATLSTRINGRESOURCEIMAGE*)image;
 	}
 
-	unsafe internal static int LoadStringResource(es* h, HINSTANCE__* hInstance, uint id)
+	unsafe internal static int LoadStringResource(CString* h, HINSTANCE__* hInstance, uint id)
 	{
 		ATLSTRINGRESOURCEIMAGE* image = GetStringResourceImage(hInstance, id);
 		if (image == null)
@@ -453,8 +453,8 @@ internal partial class Module1
 		char* chars = (char*)((byte*)image + 2);
 		int count = *(ushort*)image;
 		int length = GetMultiByteLength(chars, count);
-		ConvertToMultiByte(GetBuffer((ez*)h, length), length, chars, count);
-		StringSetLength((ez*)h, length);
+		ConvertToMultiByte(GetBuffer((CSimpleString*)h, length), length, chars, count);
+		StringSetLength((CSimpleString*)h, length);
 		return 1;
 	}
 }

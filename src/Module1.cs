@@ -789,14 +789,14 @@ internal partial class Module1
 
 	internal unsafe static void DestroyConnectWrapper(ConnectWrapper* h)
 	{
-		FreeConnect((ey*)((byte*)h + 4));
+		FreeConnect((DbConnectHandle*)((byte*)h + 4));
 	}
 
 	unsafe internal static ConnectWrapper* AssignConnectWrapper(ConnectWrapper* h, ConnectWrapper* A_0)
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = (object)PeekConnect((ey*)((byte*)A_0 + 4));
+		gCHandle.Target = (object)PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
 		return h;
 	}
 
@@ -804,19 +804,19 @@ internal partial class Module1
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = (object)PeekConnect((ey*)((byte*)A_0 + 4));
+		gCHandle.Target = (object)PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
 		return h;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool Test(ConnectWrapper* h)
 	{
-		return GetConnect((ey*)((byte*)h + 4)).Test();
+		return GetConnect((DbConnectHandle*)((byte*)h + 4)).Test();
 	}
 
 	internal unsafe static int BulkExample(ConnectWrapper* h, int iterations)
 	{
-		return (int)GetConnect((ey*)((byte*)h + 4)).BulkExample(iterations);
+		return (int)GetConnect((DbConnectHandle*)((byte*)h + 4)).BulkExample(iterations);
 	}
 
 	internal unsafe static void* DeleteSqlRow(SqlRow* h, uint A_0)
@@ -834,70 +834,70 @@ internal partial class Module1
 	{
 		// Every AddData overload fails with a message until a current row exists. The message
 		// names StartNewRow.
-		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		if (GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur == null)
 		{
-			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			GetConnect((DbConnectHandle*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
 			return false;
 		}
 		string columnName = new string(fieldName);
-		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = data;
+		GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur[columnName] = data;
 		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool AddData(ConnectWrapper* h, sbyte* fieldName, int data)
 	{
-		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		if (GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur == null)
 		{
-			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			GetConnect((DbConnectHandle*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
 			return false;
 		}
 		string columnName = new string(fieldName);
-		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = data;
+		GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur[columnName] = data;
 		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool AddDataLong(ConnectWrapper* h, sbyte* fieldName, int data)
 	{
-		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		if (GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur == null)
 		{
-			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			GetConnect((DbConnectHandle*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
 			return false;
 		}
 		string columnName = new string(fieldName);
-		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = data;
+		GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur[columnName] = data;
 		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool AddData(ConnectWrapper* h, sbyte* fieldName, sbyte* data)
 	{
-		if (GetConnect((ey*)((byte*)h + 4)).DataRowCur == null)
+		if (GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur == null)
 		{
-			GetConnect((ey*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
+			GetConnect((DbConnectHandle*)((byte*)h + 4)).Message = "Current Row is null; cannot add data. Did you forget to StartNewRow()?";
 			return false;
 		}
 		string columnName = new string(fieldName);
-		GetConnect((ey*)((byte*)h + 4)).DataRowCur[columnName] = new string(data);
+		GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur[columnName] = new string(data);
 		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool AddRow(ConnectWrapper* h)
 	{
-		if (GetConnect((ey*)((byte*)h + 4)).DataTableCur != null)
+		if (GetConnect((DbConnectHandle*)((byte*)h + 4)).DataTableCur != null)
 		{
 			try
 			{
 				// After the row is added, the current row is cleared, so the next row must be
 				// started again. If no table is set, the call does nothing and still returns true.
-				GetConnect((ey*)((byte*)h + 4)).DataTableCur.Rows.Add(GetConnect((ey*)((byte*)h + 4)).DataRowCur);
-				GetConnect((ey*)((byte*)h + 4)).DataRowCur = null;
+				GetConnect((DbConnectHandle*)((byte*)h + 4)).DataTableCur.Rows.Add(GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur);
+				GetConnect((DbConnectHandle*)((byte*)h + 4)).DataRowCur = null;
 			}
 			catch (Exception ex)
 			{
-				GetConnect((ey*)((byte*)h + 4)).Message = ex.Message;
+				GetConnect((DbConnectHandle*)((byte*)h + 4)).Message = ex.Message;
 				return false;
 			}
 		}
@@ -959,7 +959,7 @@ internal partial class Module1
 		{
 			do
 			{
-				StringEmplaceBack((ex*)result, (es*)(num * 4 + *(int*)h));
+				StringEmplaceBack((StringVector*)result, (CString*)(num * 4 + *(int*)h));
 				num = num + 1;
 			}
 			while (num < *(int*)((byte*)h + 48));
@@ -972,7 +972,7 @@ internal partial class Module1
 			ptr2 = (SqlRow*)((byte*)result + 12);
 			do
 			{
-				StringEmplaceBack((ex*)ptr2, (es*)(num2 * 4 + *(int*)val));
+				StringEmplaceBack((StringVector*)ptr2, (CString*)(num2 * 4 + *(int*)val));
 				num2 = num2 + 1;
 			}
 			while (num2 < *(int*)((byte*)h + 48));
@@ -984,7 +984,7 @@ internal partial class Module1
 			SqlRow* ptr3 = (SqlRow*)((byte*)result + 24);
 			do
 			{
-				StringEmplaceBack((ex*)ptr3, (es*)(num3 * 4 + *(int*)ptr2));
+				StringEmplaceBack((StringVector*)ptr3, (CString*)(num3 * 4 + *(int*)ptr2));
 				num3 = num3 + 1;
 			}
 			while (num3 < *(int*)((byte*)h + 48));
@@ -996,55 +996,55 @@ internal partial class Module1
 			SqlRow* ptr4 = (SqlRow*)((byte*)result + 36);
 			do
 			{
-				NumericEmplaceBack((ew*)ptr4, (NUMERICDATA*)(num4 * 8 + *(int*)ptr2));
+				NumericEmplaceBack((NumericVector*)ptr4, (NUMERICDATA*)(num4 * 8 + *(int*)ptr2));
 				num4 = num4 + 1;
 			}
 			while (num4 < *(int*)((byte*)h + 48));
 		}
 		*(int*)((byte*)result + 48) = *(int*)((byte*)h + 48);
 		*(int*)((byte*)result + 56) = *(int*)((byte*)h + 56);
-		AssignStringBase((ez*)((byte*)result + 52), (ez*)((byte*)h + 52));
+		AssignStringBase((CSimpleString*)((byte*)result + 52), (CSimpleString*)((byte*)h + 52));
 		return result;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool ConstIteratorNotEquals(ev* h, ev* _Right)
+	unsafe internal static bool ConstIteratorNotEquals(ParameterConstIterator* h, ParameterConstIterator* _Right)
 	{
 		return (byte)((((byte)((*(int*)h == *(int*)_Right) ? 1 : 0) == 0) ? 1 : 0)) != 0;
 	}
 
-	unsafe internal static eu* IteratorIncrement(eu* h)
+	unsafe internal static ParameterIterator* IteratorIncrement(ParameterIterator* h)
 	{
 		*(int*)h = *(int*)h + 72;
 		return h;
 	}
 
-	internal unsafe static SimpleDbParameter* IteratorDereference(eu* h)
+	internal unsafe static SimpleDbParameter* IteratorDereference(ParameterIterator* h)
 	{
 		return *(SimpleDbParameter**)h;
 	}
 
-	unsafe internal static NUMERICDATA* NumericAt(ew* h, uint _Pos)
+	unsafe internal static NUMERICDATA* NumericAt(NumericVector* h, uint _Pos)
 	{
 		return (NUMERICDATA*)((int)(_Pos * 8) + *(int*)h);
 	}
 
-	unsafe internal static void NumericClear(ew* h)
+	unsafe internal static void NumericClear(NumericVector* h)
 	{
 		*(int*)((byte*)h + 4) = *(int*)h;
 	}
 
-	internal unsafe static void NumericPushBack(ew* h, NUMERICDATA* _Val)
+	internal unsafe static void NumericPushBack(NumericVector* h, NUMERICDATA* _Val)
 	{
 		NumericEmplaceBack(h, _Val);
 	}
 
-	unsafe internal static void NumericDestroy(ew* h)
+	unsafe internal static void NumericDestroy(NumericVector* h)
 	{
 		NumericTidy(h);
 	}
 
-	unsafe internal static ew* NumericInit(ew* h)
+	unsafe internal static NumericVector* NumericInit(NumericVector* h)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -1052,33 +1052,33 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static es* StringAt(ex* h, uint _Pos)
+	unsafe internal static CString* StringAt(StringVector* h, uint _Pos)
 	{
-		return (es*)((int)(_Pos * 4) + *(int*)h);
+		return (CString*)((int)(_Pos * 4) + *(int*)h);
 	}
 
-	unsafe internal static void StringClear(ex* h)
+	unsafe internal static void StringClear(StringVector* h)
 	{
-		es* val = *(es**)((byte*)h + 4);
-		es* ptr = *(es**)h;
+		CString* val = *(CString**)((byte*)h + 4);
+		CString* ptr = *(CString**)h;
 		if (ptr != val)
 		{
 			do
 			{
-				DestroyStringBase((ez*)ptr);
-				ptr = (es*)((byte*)ptr + 4);
+				DestroyStringBase((CSimpleString*)ptr);
+				ptr = (CString*)((byte*)ptr + 4);
 			}
 			while (ptr != val);
 		}
 		*(int*)((byte*)h + 4) = *(int*)h;
 	}
 
-	internal unsafe static void StringPushBack(ex* h, es* _Val)
+	internal unsafe static void StringPushBack(StringVector* h, CString* _Val)
 	{
 		StringEmplaceBack(h, _Val);
 	}
 
-	unsafe internal static void StringEmplaceBack(ex* h, es* n)
+	unsafe internal static void StringEmplaceBack(StringVector* h, CString* n)
 	{
 		uint num = (uint)(*(int*)((byte*)h + 4));
 		int num2;
@@ -1102,9 +1102,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void StringEmplaceBackInPlace(ex* h, es* n)
+	internal unsafe static void StringEmplaceBackInPlace(StringVector* h, CString* n)
 	{
-		es* num = *(es**)((byte*)h + 4);
+		CString* num = *(CString**)((byte*)h + 4);
 		// A copy shares the buffer: CloneStringData takes a reference on the string data 16 bytes before the
 		// characters.
 		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
@@ -1112,12 +1112,12 @@ internal partial class Module1
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
 
-	unsafe internal static void StringVectorDestroy(ex* h)
+	unsafe internal static void StringVectorDestroy(StringVector* h)
 	{
 		StringVectorTidy(h);
 	}
 
-	unsafe internal static ex* StringVectorInit(ex* h)
+	unsafe internal static StringVector* StringVectorInit(StringVector* h)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -1126,14 +1126,14 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	unsafe internal static DbConnect GetConnect(ey* h)
+	unsafe internal static DbConnect GetConnect(DbConnectHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
 		return (DbConnect)gCHandle.Target;
 	}
 
-	unsafe internal static ey* SetConnect(ey* h, ey* r)
+	unsafe internal static DbConnectHandle* SetConnect(DbConnectHandle* h, DbConnectHandle* r)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
@@ -1143,7 +1143,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	unsafe internal static ey* SetConnect(ey* h, DbConnect t)
+	unsafe internal static DbConnectHandle* SetConnect(DbConnectHandle* h, DbConnect t)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
@@ -1153,7 +1153,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	unsafe internal static void FreeConnect(ey* h)
+	unsafe internal static void FreeConnect(DbConnectHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
@@ -1163,7 +1163,7 @@ internal partial class Module1
 		*(int*)h = 0;
 	}
 
-	unsafe internal static ey* AllocConnect(ey* h, ey* r)
+	unsafe internal static DbConnectHandle* AllocConnect(DbConnectHandle* h, DbConnectHandle* r)
 	{
 		IntPtr value = new IntPtr(*(int*)r);
 		GCHandle gCHandle = (GCHandle)value;
@@ -1176,14 +1176,14 @@ internal partial class Module1
 
 	[SecuritySafeCritical]
 	[DebuggerStepThrough]
-	unsafe internal static ey* AllocConnect(ey* h)
+	unsafe internal static DbConnectHandle* AllocConnect(DbConnectHandle* h)
 	{
 		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
 		*(int*)h = (int)intPtr.ToPointer();
 		return h;
 	}
 
-	internal unsafe static int CompareString(es* h, sbyte* psz)
+	internal unsafe static int CompareString(CString* h, sbyte* psz)
 	{
 		if (psz == null)
 		{
@@ -1192,7 +1192,7 @@ internal partial class Module1
 		return _mbscmp(*(byte**)h, (byte*)psz);
 	}
 
-	unsafe internal static es* AssignString(es* h, sbyte* pszSrc)
+	unsafe internal static CString* AssignString(CString* h, sbyte* pszSrc)
 	{
 		int num;
 		if (pszSrc != null)
@@ -1212,39 +1212,39 @@ internal partial class Module1
 		{
 			num = 0;
 		}
-		SetString((ez*)h, pszSrc, num);
+		SetString((CSimpleString*)h, pszSrc, num);
 		return h;
 	}
 
-	unsafe internal static es* AssignString(es* h, es* strSrc)
+	unsafe internal static CString* AssignString(CString* h, CString* strSrc)
 	{
-		AssignStringBase((ez*)h, (ez*)strSrc);
+		AssignStringBase((CSimpleString*)h, (CSimpleString*)strSrc);
 		return h;
 	}
 
-	internal unsafe static void DestroyString(es* h)
+	internal unsafe static void DestroyString(CString* h)
 	{
-		DestroyStringBase((ez*)h);
+		DestroyStringBase((CSimpleString*)h);
 	}
 
-	unsafe internal static es* InitString(es* h)
+	unsafe internal static CString* InitString(CString* h)
 	{
 		IAtlStringMgr* pMgr = GetStringManagerInstance();
-		InitStringBase((ez*)h, pMgr);
+		InitStringBase((CSimpleString*)h, pMgr);
 		return h;
 	}
 
-	unsafe internal static sbyte* GetStringPointer(ez* h)
+	unsafe internal static sbyte* GetStringPointer(CSimpleString* h)
 	{
 		return *(sbyte**)h;
 	}
 
-	unsafe internal static sbyte* GetConstStringPointer(ez* h)
+	unsafe internal static sbyte* GetConstStringPointer(CSimpleString* h)
 	{
 		return *(sbyte**)h;
 	}
 
-	unsafe internal static ushort* GetWideCharAt(fo* h, int nIndex)
+	unsafe internal static ushort* GetWideCharAt(TempBuffer* h, int nIndex)
 	{
 		// An out-of-range index raises a structured exception instead of returning a pointer past
 		// the buffer.
@@ -1256,7 +1256,7 @@ internal partial class Module1
 		return null;
 	}
 
-	unsafe internal static void FreeTempBuffer(fo* h)
+	unsafe internal static void FreeTempBuffer(TempBuffer* h)
 	{
 		uint num = (uint)(*(int*)h);
 		if (num != 0)
@@ -1268,12 +1268,12 @@ internal partial class Module1
 		*(int*)((byte*)h + 8) = 0;
 	}
 
-	unsafe internal static int GetTempBufferLength(fo* h)
+	unsafe internal static int GetTempBufferLength(TempBuffer* h)
 	{
 		return *(int*)((byte*)h + 4);
 	}
 
-	unsafe internal static fo* InitTempBuffer(fo* h)
+	unsafe internal static TempBuffer* InitTempBuffer(TempBuffer* h)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -1281,50 +1281,50 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static eu* ParameterEnd(et* h, eu* n)
+	unsafe internal static ParameterIterator* ParameterEnd(ParameterVector* h, ParameterIterator* n)
 	{
 		*(int*)n = *(int*)((byte*)h + 4);
 		return n;
 	}
 
-	unsafe internal static eu* ParameterBegin(et* h, eu* n)
+	unsafe internal static ParameterIterator* ParameterBegin(ParameterVector* h, ParameterIterator* n)
 	{
 		*(int*)n = *(int*)h;
 		return n;
 	}
 
-	unsafe internal static void ParameterVectorDestroy(et* h)
+	unsafe internal static void ParameterVectorDestroy(ParameterVector* h)
 	{
 		ParameterVectorTidy(h);
 	}
 
-	unsafe internal static void RowQueuePop(er* h)
+	unsafe internal static void RowQueuePop(RowQueue* h)
 	{
-		DequePopFront((hl*)h);
+		DequePopFront((RowDeque*)h);
 	}
 
-	unsafe internal static SqlRow** RowQueueFront(er* h)
+	unsafe internal static SqlRow** RowQueueFront(RowQueue* h)
 	{
-		return DequeFront((hl*)h);
+		return DequeFront((RowDeque*)h);
 	}
 
-	unsafe internal static uint RowQueueSize(er* h)
+	unsafe internal static uint RowQueueSize(RowQueue* h)
 	{
 		return (uint)(*(int*)((byte*)h + 16));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool IsRowQueueEmpty(er* h)
+	unsafe internal static bool IsRowQueueEmpty(RowQueue* h)
 	{
 		return (byte)((*(int*)((byte*)h + 16) == 0) ? 1 : 0) != 0;
 	}
 
-	unsafe internal static uint StdStringSize(df* h)
+	unsafe internal static uint StdStringSize(StdString* h)
 	{
 		return (uint)(*(int*)((byte*)h + 16));
 	}
 
-	unsafe internal static sbyte* StdStringData(df* h)
+	unsafe internal static sbyte* StdStringData(StdString* h)
 	{
 		sbyte* ptr = (sbyte*)h;
 		int num;
@@ -1345,7 +1345,7 @@ internal partial class Module1
 		return ptr;
 	}
 
-	unsafe internal static df* StdStringAppend(df* h, sbyte* _Ptr)
+	unsafe internal static StdString* StdStringAppend(StdString* h, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
 		if (*_Ptr != 0)
@@ -1360,7 +1360,7 @@ internal partial class Module1
 		return StdStringAppend(h, _Ptr, (uint)num);
 	}
 
-	unsafe internal static df* StdStringAppend(df* h, df* _Right)
+	unsafe internal static StdString* StdStringAppend(StdString* h, StdString* _Right)
 	{
 		sbyte* ptr = (sbyte*)_Right;
 		int num;
@@ -1379,7 +1379,7 @@ internal partial class Module1
 		return StdStringAppend(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
 	}
 
-	unsafe internal static df* StdStringAssignOperator(df* h, sbyte* _Ptr)
+	unsafe internal static StdString* StdStringAssignOperator(StdString* h, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
 		if (*_Ptr != 0)
@@ -1394,76 +1394,76 @@ internal partial class Module1
 		return StdStringAssign(h, _Ptr, (uint)num);
 	}
 
-	internal unsafe static void DestroyStringStorage(gu* h)
+	internal unsafe static void DestroyStringStorage(StdStringBase* h)
 	{
 	}
 
-	internal unsafe static void DestroyStringStorageAlt(gy* h)
+	internal unsafe static void DestroyStringStorageAlt(StdStringPair* h)
 	{
 	}
 
-	internal unsafe static void DestroyStringValue(hc* h)
+	internal unsafe static void DestroyStringValue(StdStringVal* h)
 	{
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool ConstIteratorEquals(ev* h, ev* _Right)
+	unsafe internal static bool ConstIteratorEquals(ParameterConstIterator* h, ParameterConstIterator* _Right)
 	{
 		return (byte)((*(int*)h == *(int*)_Right) ? 1 : 0) != 0;
 	}
 
-	unsafe internal static ev* ConstIteratorIncrement(ev* h)
+	unsafe internal static ParameterConstIterator* ConstIteratorIncrement(ParameterConstIterator* h)
 	{
 		*(int*)h = *(int*)h + 72;
 		return h;
 	}
 
-	internal unsafe static SimpleDbParameter* ConstIteratorDereference(ev* h)
+	internal unsafe static SimpleDbParameter* ConstIteratorDereference(ParameterConstIterator* h)
 	{
 		return *(SimpleDbParameter**)h;
 	}
 
-	unsafe internal static eu* InitIterator(eu* h, SimpleDbParameter* _Parg, _Container_base0* _Pvector)
+	unsafe internal static ParameterIterator* InitIterator(ParameterIterator* h, SimpleDbParameter* _Parg, _Container_base0* _Pvector)
 	{
 		*(int*)h = (int)_Parg;
 		return h;
 	}
 
-	unsafe internal static SimpleDbParameter** ParameterLast(hd* h)
+	unsafe internal static SimpleDbParameter** ParameterLast(ParameterVectorBase* h)
 	{
 		return (SimpleDbParameter**)((byte*)h + 4);
 	}
 
-	unsafe internal static SimpleDbParameter** ParameterFirst(hd* h)
+	unsafe internal static SimpleDbParameter** ParameterFirst(ParameterVectorBase* h)
 	{
 		return (SimpleDbParameter**)h;
 	}
 
-	unsafe internal static he* ParameterAllocator(hd* h)
+	unsafe internal static SimpleDbParameterAllocator* ParameterAllocator(ParameterVectorBase* h)
 	{
-		return (he*)h;
+		return (SimpleDbParameterAllocator*)h;
 	}
 
-	unsafe internal static NUMERICDATA** NumericLast(hf* h)
+	unsafe internal static NUMERICDATA** NumericLast(NumericVectorBase* h)
 	{
 		return (NUMERICDATA**)((byte*)h + 4);
 	}
 
-	unsafe internal static NUMERICDATA** NumericFirst(hf* h)
+	unsafe internal static NUMERICDATA** NumericFirst(NumericVectorBase* h)
 	{
 		return (NUMERICDATA**)h;
 	}
 
-	unsafe internal static hg* NumericAllocator(hf* h)
+	unsafe internal static NumericDataAllocator* NumericAllocator(NumericVectorBase* h)
 	{
-		return (hg*)h;
+		return (NumericDataAllocator*)h;
 	}
 
-	internal unsafe static void DestroyNumericVal(hf* h)
+	internal unsafe static void DestroyNumericVal(NumericVectorBase* h)
 	{
 	}
 
-	unsafe internal static hf* InitNumericVal(hf* h)
+	unsafe internal static NumericVectorBase* InitNumericVal(NumericVectorBase* h)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -1471,16 +1471,16 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static void NumericOrphanRange(ew* h, NUMERICDATA* A_0, NUMERICDATA* A_1)
+	internal unsafe static void NumericOrphanRange(NumericVector* h, NUMERICDATA* A_0, NUMERICDATA* A_1)
 	{
 	}
 
-	internal unsafe static void NumericDestroyRange(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last)
+	internal unsafe static void NumericDestroyRange(NumericVector* h, NUMERICDATA* _First, NUMERICDATA* _Last)
 	{
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool NumericHasCapacity(ew* h)
+	unsafe internal static bool NumericHasCapacity(NumericVector* h)
 	{
 		int result;
 		if (*(int*)((byte*)h + 8) == *(int*)((byte*)h + 4))
@@ -1494,26 +1494,26 @@ internal partial class Module1
 		return (byte)result != 0;
 	}
 
-	unsafe internal static es** StringLast(hh* h)
+	unsafe internal static CString** StringLast(StringVectorBase* h)
 	{
-		return (es**)((byte*)h + 4);
+		return (CString**)((byte*)h + 4);
 	}
 
-	unsafe internal static es** StringFirst(hh* h)
+	unsafe internal static CString** StringFirst(StringVectorBase* h)
 	{
-		return (es**)h;
+		return (CString**)h;
 	}
 
-	unsafe internal static hi* StringAllocator(hh* h)
+	unsafe internal static CStringAllocator* StringAllocator(StringVectorBase* h)
 	{
-		return (hi*)h;
+		return (CStringAllocator*)h;
 	}
 
-	internal unsafe static void DestroyStringVectorVal(hh* h)
+	internal unsafe static void DestroyStringVectorVal(StringVectorBase* h)
 	{
 	}
 
-	unsafe internal static hh* InitStringVectorVal(hh* h)
+	unsafe internal static StringVectorBase* InitStringVectorVal(StringVectorBase* h)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -1521,26 +1521,26 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static void StringOrphanRange(ex* h, es* A_0, es* A_1)
+	internal unsafe static void StringOrphanRange(StringVector* h, CString* A_0, CString* A_1)
 	{
 	}
 
-	internal unsafe static void StringDestroyRange(ex* h, es* _First, es* _Last)
+	internal unsafe static void StringDestroyRange(StringVector* h, CString* _First, CString* _Last)
 	{
-		es* ptr = _First;
+		CString* ptr = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				DestroyStringBase((ez*)ptr);
-				ptr = (es*)((byte*)ptr + 4);
+				DestroyStringBase((CSimpleString*)ptr);
+				ptr = (CString*)((byte*)ptr + 4);
 			}
 			while (ptr != _Last);
 		}
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool StringHasCapacity(ex* h)
+	unsafe internal static bool StringHasCapacity(StringVector* h)
 	{
 		int result;
 		if (*(int*)((byte*)h + 8) == *(int*)((byte*)h + 4))
@@ -1555,7 +1555,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	unsafe internal static DbConnect PeekConnect(ey* h)
+	unsafe internal static DbConnect PeekConnect(DbConnectHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
@@ -1563,7 +1563,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool LoadStringFromId(es* h, void* pv)
+	unsafe internal static bool LoadStringFromId(CString* h, void* pv)
 	{
 		bool result = false;
 		// Only values that fit in the low 16 bits are treated as resource ids. Real string
@@ -1593,7 +1593,7 @@ internal partial class Module1
 		return _mbscmp((byte*)pszA, (byte*)pszB);
 	}
 
-	unsafe internal static ez* SetString(ez* h, sbyte* pszSrc)
+	unsafe internal static CSimpleString* SetString(CSimpleString* h, sbyte* pszSrc)
 	{
 		int num;
 		if (pszSrc != null)
@@ -1617,7 +1617,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static void DequePopFront(hl* h)
+	unsafe internal static void DequePopFront(RowDeque* h)
 	{
 		*(int*)((byte*)h + 16) = *(int*)((byte*)h + 16) + -1;
 		// When the queue empties, the start offset resets to 0. Otherwise it moves forward one
@@ -1633,22 +1633,22 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool IsDequeEmpty(hl* h)
+	unsafe internal static bool IsDequeEmpty(RowDeque* h)
 	{
 		return (byte)((*(int*)((byte*)h + 16) == 0) ? 1 : 0) != 0;
 	}
 
-	unsafe internal static uint DequeSize(hl* h)
+	unsafe internal static uint DequeSize(RowDeque* h)
 	{
 		return (uint)(*(int*)((byte*)h + 16));
 	}
 
-	internal unsafe static void DestroyStringBuffer(hc._Bxty* h)
+	internal unsafe static void DestroyStringBuffer(StdStringVal._Bxty* h)
 	{
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe internal static bool IsLargeString(hc* h)
+	unsafe internal static bool IsLargeString(StdStringVal* h)
 	{
 		int result;
 		if (16u > (uint)(*(int*)((byte*)h + 20)))
@@ -1662,7 +1662,7 @@ internal partial class Module1
 		return (byte)result != 0;
 	}
 
-	unsafe internal static sbyte* StdStringPointer(hc* h)
+	unsafe internal static sbyte* StdStringPointer(StdStringVal* h)
 	{
 		sbyte* ptr = (sbyte*)h;
 		int num;
@@ -1681,7 +1681,7 @@ internal partial class Module1
 		return ptr;
 	}
 
-	unsafe internal static sbyte* StdStringConstPointer(hc* h)
+	unsafe internal static sbyte* StdStringConstPointer(StdStringVal* h)
 	{
 		sbyte* ptr = (sbyte*)h;
 		int num;
@@ -1700,47 +1700,47 @@ internal partial class Module1
 		return ptr;
 	}
 
-	unsafe internal static ho* CopyCharAllocator(ho* h, ho* _Al)
+	unsafe internal static CharAllocator* CopyCharAllocator(CharAllocator* h, CharAllocator* _Al)
 	{
 		return h;
 	}
 
-	unsafe internal static hc* GetStringValue(gu* h)
+	unsafe internal static StdStringVal* GetStringValue(StdStringBase* h)
 	{
-		return (hc*)h;
+		return (StdStringVal*)h;
 	}
 
-	unsafe internal static hc* GetStringValueConst(gu* h)
+	unsafe internal static StdStringVal* GetStringValueConst(StdStringBase* h)
 	{
-		return (hc*)h;
+		return (StdStringVal*)h;
 	}
 
-	unsafe internal static ho* GetCharAllocator(gu* h)
+	unsafe internal static CharAllocator* GetCharAllocator(StdStringBase* h)
 	{
-		return (ho*)h;
+		return (CharAllocator*)h;
 	}
 
-	unsafe internal static ho* GetCharAllocatorConst(gu* h)
+	unsafe internal static CharAllocator* GetCharAllocatorConst(StdStringBase* h)
 	{
-		return (ho*)h;
+		return (CharAllocator*)h;
 	}
 
-	internal unsafe static void DestroyStringPair(gu* h)
-	{
-	}
-
-	internal unsafe static void InitStringPair(gu* h, ho* _Al)
+	internal unsafe static void DestroyStringPair(StdStringBase* h)
 	{
 	}
 
-	internal unsafe static void StdStringTidyInit(df* h)
+	internal unsafe static void InitStringPair(StdStringBase* h, CharAllocator* _Al)
+	{
+	}
+
+	internal unsafe static void StdStringTidyInit(StdString* h)
 	{
 		*(int*)((byte*)h + 16) = 0;
 		*(int*)((byte*)h + 20) = 15;
 		*(sbyte*)h = 0;
 	}
 
-	internal unsafe static uint StdStringMaxSize(df* h)
+	internal unsafe static uint StdStringMaxSize(StdString* h)
 	{
 		return 2147483647u;
 	}
@@ -1759,7 +1759,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static df* StdStringAssign(df* h, sbyte* _Ptr)
+	internal unsafe static StdString* StdStringAssign(StdString* h, sbyte* _Ptr)
 	{
 		sbyte* ptr = _Ptr;
 		if (*_Ptr != 0)
@@ -1774,7 +1774,7 @@ internal partial class Module1
 		return StdStringAssign(h, _Ptr, (uint)num);
 	}
 
-	unsafe internal static sbyte* AllocateChars(ho* h, uint _Count)
+	unsafe internal static sbyte* AllocateChars(CharAllocator* h, uint _Count)
 	{
 		// Blocks of 4096 bytes or more go through the 32-byte aligned path. They must later be
 		// freed through the matching aligned path, not plain delete. Zero bytes gives null.
@@ -1789,141 +1789,141 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static void DestroyDequeIterator(hs* h)
+	internal unsafe static void DestroyDequeIterator(RowDequeIterator* h)
 	{
 	}
 
-	internal unsafe static void DestroyDequeIteratorBase(ht* h)
+	internal unsafe static void DestroyDequeIteratorBase(RowDequeConstIterator* h)
 	{
 	}
 
-	unsafe internal static he* ParameterAllocatorOf(hu* h)
+	unsafe internal static SimpleDbParameterAllocator* ParameterAllocatorOf(ParameterVectorPair* h)
 	{
-		return (he*)h;
+		return (SimpleDbParameterAllocator*)h;
 	}
 
-	internal unsafe static void CopyConstIterator(ev* h, ev* _Right)
+	internal unsafe static void CopyConstIterator(ParameterConstIterator* h, ParameterConstIterator* _Right)
 	{
 	}
 
-	unsafe internal static ev* InitConstIterator(ev* h, SimpleDbParameter* _Parg, _Container_base0* _Pvector)
+	unsafe internal static ParameterConstIterator* InitConstIterator(ParameterConstIterator* h, SimpleDbParameter* _Parg, _Container_base0* _Pvector)
 	{
 		*(int*)h = (int)_Parg;
 		return h;
 	}
 
-	unsafe internal static SimpleDbParameter** ParameterEndOfStorage(hd* h)
+	unsafe internal static SimpleDbParameter** ParameterEndOfStorage(ParameterVectorBase* h)
 	{
 		return (SimpleDbParameter**)((byte*)h + 8);
 	}
 
-	unsafe internal static hv* ParameterElementAllocator(hd* h)
+	unsafe internal static SimpleDbParameterElementAllocator* ParameterElementAllocator(ParameterVectorBase* h)
 	{
-		return (hv*)h;
+		return (SimpleDbParameterElementAllocator*)h;
 	}
 
-	internal unsafe static void DestroyParameterVal(hd* h)
+	internal unsafe static void DestroyParameterVal(ParameterVectorBase* h)
 	{
 	}
 
-	unsafe internal static SqlRow** DequeIteratorDereference(hs* h)
+	unsafe internal static SqlRow** DequeIteratorDereference(RowDequeIterator* h)
 	{
-		return DequeConstIteratorDereference((ht*)h);
+		return DequeConstIteratorDereference((RowDequeConstIterator*)h);
 	}
 
-	unsafe internal static uint* DequeSizeRef(hw* h)
-	{
-		return (uint*)((byte*)h + 16);
-	}
-
-	unsafe internal static uint* DequeSizeRefConst(hw* h)
+	unsafe internal static uint* DequeSizeRef(RowDequeBase* h)
 	{
 		return (uint*)((byte*)h + 16);
 	}
 
-	unsafe internal static uint* DequeOffsetRef(hw* h)
+	unsafe internal static uint* DequeSizeRefConst(RowDequeBase* h)
+	{
+		return (uint*)((byte*)h + 16);
+	}
+
+	unsafe internal static uint* DequeOffsetRef(RowDequeBase* h)
 	{
 		return (uint*)((byte*)h + 12);
 	}
 
-	unsafe internal static SqlRow**** DequeMapRef(hw* h)
+	unsafe internal static SqlRow**** DequeMapRef(RowDequeBase* h)
 	{
 		return (SqlRow****)((byte*)h + 4);
 	}
 
-	unsafe internal static hx* DequeAllocator(hw* h)
+	unsafe internal static RowPointerAllocator* DequeAllocator(RowDequeBase* h)
 	{
-		return (hx*)h;
+		return (RowPointerAllocator*)h;
 	}
 
-	unsafe internal static uint DequeBlock(hw* h, uint _Off)
+	unsafe internal static uint DequeBlock(RowDequeBase* h, uint _Off)
 	{
 		// Maps an element offset to a map block with four rows per block. The map size at offset 8
 		// must be a power of two for the mask to wrap. Offset 9 gives block 2 & (size-1).
 		return (uint)(*(int*)((byte*)h + 8) - 1) & (_Off >> 2);
 	}
 
-	unsafe internal static hg* NumericAllocatorOf(hy* h)
+	unsafe internal static NumericDataAllocator* NumericAllocatorOf(NumericVectorPair* h)
 	{
-		return (hg*)h;
+		return (NumericDataAllocator*)h;
 	}
 
-	unsafe internal static NUMERICDATA** NumericEndOfStorage(hf* h)
-	{
-		return (NUMERICDATA**)((byte*)h + 8);
-	}
-
-	unsafe internal static NUMERICDATA** NumericEndOfStorageConst(hf* h)
+	unsafe internal static NUMERICDATA** NumericEndOfStorage(NumericVectorBase* h)
 	{
 		return (NUMERICDATA**)((byte*)h + 8);
 	}
 
-	unsafe internal static NUMERICDATA** NumericLastConst(hf* h)
+	unsafe internal static NUMERICDATA** NumericEndOfStorageConst(NumericVectorBase* h)
+	{
+		return (NUMERICDATA**)((byte*)h + 8);
+	}
+
+	unsafe internal static NUMERICDATA** NumericLastConst(NumericVectorBase* h)
 	{
 		return (NUMERICDATA**)((byte*)h + 4);
 	}
 
-	unsafe internal static hz* NumericVal(hf* h)
+	unsafe internal static NumericVectorVal* NumericVal(NumericVectorBase* h)
 	{
-		return (hz*)h;
+		return (NumericVectorVal*)h;
 	}
 
-	unsafe internal static uint NumericCapacity(ew* h)
+	unsafe internal static uint NumericCapacity(NumericVector* h)
 	{
 		return (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 3;
 	}
 
-	unsafe internal static hi* StringAllocatorOf(ia* h)
+	unsafe internal static CStringAllocator* StringAllocatorOf(StringVectorPair* h)
 	{
-		return (hi*)h;
+		return (CStringAllocator*)h;
 	}
 
-	unsafe internal static es** StringEndOfStorage(hh* h)
+	unsafe internal static CString** StringEndOfStorage(StringVectorBase* h)
 	{
-		return (es**)((byte*)h + 8);
+		return (CString**)((byte*)h + 8);
 	}
 
-	unsafe internal static es** StringEndOfStorageConst(hh* h)
+	unsafe internal static CString** StringEndOfStorageConst(StringVectorBase* h)
 	{
-		return (es**)((byte*)h + 8);
+		return (CString**)((byte*)h + 8);
 	}
 
-	unsafe internal static es** StringLastConst(hh* h)
+	unsafe internal static CString** StringLastConst(StringVectorBase* h)
 	{
-		return (es**)((byte*)h + 4);
+		return (CString**)((byte*)h + 4);
 	}
 
-	unsafe internal static ib* StringVal(hh* h)
+	unsafe internal static StringVectorVal* StringVal(StringVectorBase* h)
 	{
-		return (ib*)h;
+		return (StringVectorVal*)h;
 	}
 
-	unsafe internal static uint StringCapacity(ex* h)
+	unsafe internal static uint StringCapacity(StringVector* h)
 	{
 		return (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 2;
 	}
 
-	unsafe internal static int LoadStringResource(es* h, uint nID)
+	unsafe internal static int LoadStringResource(CString* h, uint nID)
 	{
 		HINSTANCE__* instance = FindStringResourceInstance(nID, 0);
 		if (instance == null)
@@ -1933,17 +1933,17 @@ internal partial class Module1
 		return LoadStringResource(h, instance, nID);
 	}
 
-	unsafe internal static CStringData* GetStringData(ez* h)
+	unsafe internal static CStringData* GetStringData(CSimpleString* h)
 	{
 		return (CStringData*)(*(sbyte**)h - 16);
 	}
 
-	unsafe internal static void AttachStringData(ez* h, CStringData* pData)
+	unsafe internal static void AttachStringData(CSimpleString* h, CStringData* pData)
 	{
 		*(int*)h = (int)((byte*)pData + 16);
 	}
 
-	unsafe internal static void SetStringChars(ez* h, sbyte* pszSrc)
+	unsafe internal static void SetStringChars(CSimpleString* h, sbyte* pszSrc)
 	{
 		int num;
 		if (pszSrc != null)
@@ -1966,7 +1966,7 @@ internal partial class Module1
 		SetString(h, pszSrc, num);
 	}
 
-	internal unsafe static void ParameterDestroyRange(et* h, SimpleDbParameter* _First, SimpleDbParameter* _Last)
+	internal unsafe static void ParameterDestroyRange(ParameterVector* h, SimpleDbParameter* _First, SimpleDbParameter* _Last)
 	{
 		SimpleDbParameter* ptr = _First;
 		if (_First != _Last)
@@ -1980,99 +1980,99 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static uint ParameterCapacity(et* h)
+	unsafe internal static uint ParameterCapacity(ParameterVector* h)
 	{
 		return (uint)((*(int*)((byte*)h + 8) - *(int*)h) / 72);
 	}
 
-	unsafe internal static hc* GetStringValueAlt(gy* h)
+	unsafe internal static StdStringVal* GetStringValueAlt(StdStringPair* h)
 	{
-		return (hc*)h;
+		return (StdStringVal*)h;
 	}
 
-	unsafe internal static hc* GetStringValueAltConst(gy* h)
+	unsafe internal static StdStringVal* GetStringValueAltConst(StdStringPair* h)
 	{
-		return (hc*)h;
+		return (StdStringVal*)h;
 	}
 
-	unsafe internal static ho* GetCharAllocatorAlt(gy* h)
+	unsafe internal static CharAllocator* GetCharAllocatorAlt(StdStringPair* h)
 	{
-		return (ho*)h;
+		return (CharAllocator*)h;
 	}
 
-	unsafe internal static ho* GetCharAllocatorAltConst(gy* h)
+	unsafe internal static CharAllocator* GetCharAllocatorAltConst(StdStringPair* h)
 	{
-		return (ho*)h;
+		return (CharAllocator*)h;
 	}
 
-	internal unsafe static uint AllocatorMaxSize(ho* A_0)
+	internal unsafe static uint AllocatorMaxSize(CharAllocator* A_0)
 	{
 		return uint.MaxValue;
 	}
 
-	unsafe internal static hv* ParameterElementAllocatorOf(hu* h)
+	unsafe internal static SimpleDbParameterElementAllocator* ParameterElementAllocatorOf(ParameterVectorPair* h)
 	{
-		return (hv*)h;
+		return (SimpleDbParameterElementAllocator*)h;
 	}
 
-	unsafe internal static SimpleDbParameter** ParameterEndOfStorageConst(hd* h)
+	unsafe internal static SimpleDbParameter** ParameterEndOfStorageConst(ParameterVectorBase* h)
 	{
 		return (SimpleDbParameter**)((byte*)h + 8);
 	}
 
-	unsafe internal static SimpleDbParameter** ParameterFirstConst(hd* h)
+	unsafe internal static SimpleDbParameter** ParameterFirstConst(ParameterVectorBase* h)
 	{
 		return (SimpleDbParameter**)h;
 	}
 
-	unsafe internal static hx* DequeAllocatorOf(ij* h)
+	unsafe internal static RowPointerAllocator* DequeAllocatorOf(RowDequePair* h)
 	{
-		return (hx*)h;
+		return (RowPointerAllocator*)h;
 	}
 
-	unsafe internal static uint DequeBlockOf(ik* h, uint _Off)
+	unsafe internal static uint DequeBlockOf(RowDequeVal* h, uint _Off)
 	{
 		return (uint)(*(int*)((byte*)h + 8) - 1) & (_Off >> 2);
 	}
 
-	unsafe internal static ik* DequeVal(hw* h)
+	unsafe internal static RowDequeVal* DequeVal(RowDequeBase* h)
 	{
-		return (ik*)h;
+		return (RowDequeVal*)h;
 	}
 
-	unsafe internal static ik* DequeValConst(hw* h)
+	unsafe internal static RowDequeVal* DequeValConst(RowDequeBase* h)
 	{
-		return (ik*)h;
+		return (RowDequeVal*)h;
 	}
 
-	unsafe internal static hz* NumericValOf(hy* h)
+	unsafe internal static NumericVectorVal* NumericValOf(NumericVectorPair* h)
 	{
-		return (hz*)h;
+		return (NumericVectorVal*)h;
 	}
 
-	unsafe internal static NUMERICDATA** NumericFirstConst(hf* h)
+	unsafe internal static NUMERICDATA** NumericFirstConst(NumericVectorBase* h)
 	{
 		return (NUMERICDATA**)h;
 	}
 
-	unsafe internal static hz* NumericValConst(hf* h)
+	unsafe internal static NumericVectorVal* NumericValConst(NumericVectorBase* h)
 	{
-		return (hz*)h;
+		return (NumericVectorVal*)h;
 	}
 
-	unsafe internal static ib* StringValOf(ia* h)
+	unsafe internal static StringVectorVal* StringValOf(StringVectorPair* h)
 	{
-		return (ib*)h;
+		return (StringVectorVal*)h;
 	}
 
-	unsafe internal static es** StringFirstConst(hh* h)
+	unsafe internal static CString** StringFirstConst(StringVectorBase* h)
 	{
-		return (es**)h;
+		return (CString**)h;
 	}
 
-	unsafe internal static ib* StringValConst(hh* h)
+	unsafe internal static StringVectorVal* StringValConst(StringVectorBase* h)
 	{
-		return (ib*)h;
+		return (StringVectorVal*)h;
 	}
 
 	unsafe internal static HINSTANCE__* FindResourceInstance(uint nID)
@@ -2113,34 +2113,34 @@ internal partial class Module1
 		memmove_s(pchDest, nDestLen, pchSrc, (uint)nChars);
 	}
 
-	unsafe internal static sbyte* GetBuffer(ez* h, int nMinBufferLength)
+	unsafe internal static sbyte* GetBuffer(CSimpleString* h, int nMinBufferLength)
 	{
 		return PrepareWrite(h, nMinBufferLength);
 	}
 
-	unsafe internal static he* ParameterAllocatorConst(hd* h)
+	unsafe internal static SimpleDbParameterAllocator* ParameterAllocatorConst(ParameterVectorBase* h)
 	{
-		return (he*)h;
+		return (SimpleDbParameterAllocator*)h;
 	}
 
-	unsafe internal static ik* DequeOwner(ij* h)
+	unsafe internal static RowDequeVal* DequeOwner(RowDequePair* h)
 	{
-		return (ik*)h;
+		return (RowDequeVal*)h;
 	}
 
-	unsafe internal static ik* DequeOwnerConst(ij* h)
+	unsafe internal static RowDequeVal* DequeOwnerConst(RowDequePair* h)
 	{
-		return (ik*)h;
+		return (RowDequeVal*)h;
 	}
 
-	unsafe internal static hz* NumericValOfConst(hy* h)
+	unsafe internal static NumericVectorVal* NumericValOfConst(NumericVectorPair* h)
 	{
-		return (hz*)h;
+		return (NumericVectorVal*)h;
 	}
 
-	unsafe internal static ib* StringValOfConst(ia* h)
+	unsafe internal static StringVectorVal* StringValOfConst(StringVectorPair* h)
 	{
-		return (ib*)h;
+		return (StringVectorVal*)h;
 	}
 
 	unsafe internal static void ConvertToMultiByte(sbyte* pszDest, int nDestLength, char* pszSrc, int nSrcLength)
@@ -2153,7 +2153,7 @@ internal partial class Module1
 		return WideCharToMultiByte(3u, 0u, pszSource, nLength, null, 0, null, null);
 	}
 
-	unsafe internal static sbyte* PrepareWrite(ez* h, int nLength)
+	unsafe internal static sbyte* PrepareWrite(CSimpleString* h, int nLength)
 	{
 		if (nLength < 0)
 		{
@@ -2170,12 +2170,12 @@ internal partial class Module1
 		return *(sbyte**)h;
 	}
 
-	unsafe internal static he* ParameterAllocatorOfConst(hu* h)
+	unsafe internal static SimpleDbParameterAllocator* ParameterAllocatorOfConst(ParameterVectorPair* h)
 	{
-		return (he*)h;
+		return (SimpleDbParameterAllocator*)h;
 	}
 
-	unsafe internal static void AdoptDeque(ht* h, ik* _Pdeque)
+	unsafe internal static void AdoptDeque(RowDequeConstIterator* h, RowDequeVal* _Pdeque)
 	{
 		if (_Pdeque != null)
 		{
@@ -2183,7 +2183,7 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static void PrepareWriteSlow(ez* h, int nLength)
+	unsafe internal static void PrepareWriteSlow(CSimpleString* h, int nLength)
 	{
 		CStringData* ptr = (CStringData*)(*(sbyte**)h - 16);
 		int num = *(int*)((byte*)ptr + 4);
@@ -2371,7 +2371,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	unsafe internal static void DestroyTempBuffer(fo* h)
+	unsafe internal static void DestroyTempBuffer(TempBuffer* h)
 	{
 		FreeTempBuffer(h);
 	}
@@ -2402,23 +2402,23 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal unsafe static es* UnfancyString(es* _Arg)
+	internal unsafe static CString* UnfancyString(CString* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static es* StringAddress(es* _Ptr)
+	internal unsafe static CString* StringAddress(CString* _Ptr)
 	{
 		return _Ptr;
 	}
 
-	internal unsafe static void ConstructStringAt(hi* __unnamed000, es* _Ptr, es* h)
+	internal unsafe static void ConstructStringAt(CStringAllocator* __unnamed000, CString* _Ptr, CString* h)
 	{
 		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
 		*(int*)_Ptr = (int)((byte*)ptr + 16);
 	}
 
-	internal unsafe static he* ForwardParameterAllocator(he* _Val)
+	internal unsafe static SimpleDbParameterAllocator* ForwardParameterAllocator(SimpleDbParameterAllocator* _Val)
 	{
 		return _Val;
 	}
@@ -2428,22 +2428,22 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal unsafe static df* ForwardStdString(df* _Val)
+	internal unsafe static StdString* ForwardStdString(StdString* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static df* MoveStdString(df* _Arg)
+	internal unsafe static StdString* MoveStdString(StdString* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static ho* ForwardCharAllocator(ho* _Arg)
+	internal unsafe static CharAllocator* ForwardCharAllocator(CharAllocator* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static hy* InitNumericPair(hy* h, _Zero_then_variadic_args_t A_0)
+	internal unsafe static NumericVectorPair* InitNumericPair(NumericVectorPair* h, _Zero_then_variadic_args_t A_0)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -2451,11 +2451,11 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static void DestroyNumericRange(NUMERICDATA* _First, NUMERICDATA* _Last, hg* _Al)
+	internal unsafe static void DestroyNumericRange(NUMERICDATA* _First, NUMERICDATA* _Last, NumericDataAllocator* _Al)
 	{
 	}
 
-	internal unsafe static ia* InitStringVectorPair(ia* h, _Zero_then_variadic_args_t A_0)
+	internal unsafe static StringVectorPair* InitStringVectorPair(StringVectorPair* h, _Zero_then_variadic_args_t A_0)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -2463,15 +2463,15 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static void DestroyStringRange(es* _First, es* _Last, hi* _Al)
+	internal unsafe static void DestroyStringRange(CString* _First, CString* _Last, CStringAllocator* _Al)
 	{
-		es* ptr = _First;
+		CString* ptr = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				DestroyStringBase((ez*)ptr);
-				ptr = (es*)((byte*)ptr + 4);
+				DestroyStringBase((CSimpleString*)ptr);
+				ptr = (CString*)((byte*)ptr + 4);
 			}
 			while (ptr != _Last);
 		}
@@ -2482,11 +2482,11 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal unsafe static void DestroyRowPointer(hx* __unnamed000, SqlRow** _Ptr)
+	internal unsafe static void DestroyRowPointer(RowPointerAllocator* __unnamed000, SqlRow** _Ptr)
 	{
 	}
 
-	internal unsafe static void PropagateCharAllocator(ho* _Left, ho* _Right)
+	internal unsafe static void PropagateCharAllocator(CharAllocator* _Left, CharAllocator* _Right)
 	{
 	}
 
@@ -2495,16 +2495,16 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static void DestroyCharPointer(ho* __unnamed000, sbyte** _Ptr)
+	internal unsafe static void DestroyCharPointer(CharAllocator* __unnamed000, sbyte** _Ptr)
 	{
 	}
 
-	internal unsafe static void ConstructCharPointer(ho* __unnamed000, sbyte** _Ptr, sbyte** h)
+	internal unsafe static void ConstructCharPointer(CharAllocator* __unnamed000, sbyte** _Ptr, sbyte** h)
 	{
 		*(int*)_Ptr = *(int*)h;
 	}
 
-	unsafe internal static hc* ForwardStringValue(hc* _Val)
+	unsafe internal static StdStringVal* ForwardStringValue(StdStringVal* _Val)
 	{
 		return _Val;
 	}
@@ -2522,7 +2522,7 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static void DestroyParameterRange(SimpleDbParameter* _First, SimpleDbParameter* _Last, hv* _Al)
+	internal unsafe static void DestroyParameterRange(SimpleDbParameter* _First, SimpleDbParameter* _Last, SimpleDbParameterElementAllocator* _Al)
 	{
 		SimpleDbParameter* ptr = _First;
 		if (_First != _Last)
@@ -2536,12 +2536,12 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static ik* ForwardDeque(ik* _Val)
+	unsafe internal static RowDequeVal* ForwardDeque(RowDequeVal* _Val)
 	{
 		return _Val;
 	}
 
-	unsafe internal static hz* InitNumericVector(hz* h)
+	unsafe internal static NumericVectorVal* InitNumericVector(NumericVectorVal* h)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -2549,7 +2549,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static uint NumericCalculateGrowth(ew* h, uint _Newsize)
+	unsafe internal static uint NumericCalculateGrowth(NumericVector* h, uint _Newsize)
 	{
 		uint num = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 3;
 		uint num2 = num >> 1;
@@ -2564,27 +2564,27 @@ internal partial class Module1
 		return num4;
 	}
 
-	unsafe internal static void NumericMoveRange(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
+	unsafe internal static void NumericMoveRange(NumericVector* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
 	{
-		MoveNumerics(_First, _Last, _Dest, (hg*)h);
+		MoveNumerics(_First, _Last, _Dest, (NumericDataAllocator*)h);
 	}
 
-	unsafe internal static NUMERICDATA* NumericMoveRangeResult(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
+	unsafe internal static NUMERICDATA* NumericMoveRangeResult(NumericVector* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
 	{
-		return MoveNumerics(_First, _Last, _Dest, (hg*)h);
+		return MoveNumerics(_First, _Last, _Dest, (NumericDataAllocator*)h);
 	}
 
-	internal unsafe static uint NumericMaxSize(ew* h)
+	internal unsafe static uint NumericMaxSize(NumericVector* h)
 	{
 		return 536870911u;
 	}
 
-	unsafe internal static uint NumericSize(ew* h)
+	unsafe internal static uint NumericSize(NumericVector* h)
 	{
 		return (uint)(*(int*)((byte*)h + 4) - *(int*)h) >> 3;
 	}
 
-	unsafe internal static NUMERICDATA* AllocateNumerics(hg* h, uint _Count)
+	unsafe internal static NUMERICDATA* AllocateNumerics(NumericDataAllocator* h, uint _Count)
 	{
 		uint num = _Count << 3;
 		void* ptr;
@@ -2610,12 +2610,12 @@ internal partial class Module1
 		return (NUMERICDATA*)ptr;
 	}
 
-	unsafe internal static hg* CopyNumericAllocator(hg* h)
+	unsafe internal static NumericDataAllocator* CopyNumericAllocator(NumericDataAllocator* h)
 	{
 		return h;
 	}
 
-	unsafe internal static ib* InitStringVector(ib* h)
+	unsafe internal static StringVectorVal* InitStringVector(StringVectorVal* h)
 	{
 		*(int*)h = 0;
 		*(int*)((byte*)h + 4) = 0;
@@ -2623,7 +2623,7 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static uint StringCalculateGrowth(ex* h, uint _Newsize)
+	unsafe internal static uint StringCalculateGrowth(StringVector* h, uint _Newsize)
 	{
 		uint num = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 2;
 		uint num2 = num >> 1;
@@ -2637,27 +2637,27 @@ internal partial class Module1
 		return num4;
 	}
 
-	unsafe internal static void StringMoveRange(ex* h, es* _First, es* _Last, es* _Dest)
+	unsafe internal static void StringMoveRange(StringVector* h, CString* _First, CString* _Last, CString* _Dest)
 	{
-		StringUninitializedMove(_First, _Last, _Dest, (hi*)h);
+		StringUninitializedMove(_First, _Last, _Dest, (CStringAllocator*)h);
 	}
 
-	unsafe internal static es* StringCopyRange(ex* h, es* _First, es* _Last, es* _Dest)
+	unsafe internal static CString* StringCopyRange(StringVector* h, CString* _First, CString* _Last, CString* _Dest)
 	{
-		return StringUninitializedCopy(_First, _Last, _Dest, (hi*)h);
+		return StringUninitializedCopy(_First, _Last, _Dest, (CStringAllocator*)h);
 	}
 
-	internal unsafe static uint StringMaxSize(ex* h)
+	internal unsafe static uint StringMaxSize(StringVector* h)
 	{
 		return 1073741823u;
 	}
 
-	unsafe internal static uint StringSize(ex* h)
+	unsafe internal static uint StringSize(StringVector* h)
 	{
 		return (uint)(*(int*)((byte*)h + 4) - *(int*)h) >> 2;
 	}
 
-	unsafe internal static es* AllocateStrings(hi* h, uint _Count)
+	unsafe internal static CString* AllocateStrings(CStringAllocator* h, uint _Count)
 	{
 		uint num = _Count << 2;
 		void* ptr;
@@ -2679,55 +2679,55 @@ internal partial class Module1
 		{
 			ptr = null;
 		}
-		return (es*)ptr;
+		return (CString*)ptr;
 	}
 
-	unsafe internal static hi* CopyStringAllocator(hi* h)
+	unsafe internal static CStringAllocator* CopyStringAllocator(CStringAllocator* h)
 	{
 		return h;
 	}
 
 	[SpecialName]
-	unsafe internal static es* CopyString(es* h, es* strSrc)
+	unsafe internal static CString* CopyString(CString* h, CString* strSrc)
 	{
 		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)strSrc - 16));
 		*(int*)h = (int)((byte*)ptr + 16);
 		return h;
 	}
 
-	unsafe internal static ho* SelectCharAllocator(ho* h)
+	unsafe internal static CharAllocator* SelectCharAllocator(CharAllocator* h)
 	{
 		return h;
 	}
 
-	internal unsafe static uint NumericAllocatorMaxSize(hg* A_0)
+	internal unsafe static uint NumericAllocatorMaxSize(NumericDataAllocator* A_0)
 	{
 		return 536870911u;
 	}
 
-	unsafe internal static hg* NumericAllocatorConst(hf* h)
+	unsafe internal static NumericDataAllocator* NumericAllocatorConst(NumericVectorBase* h)
 	{
-		return (hg*)h;
+		return (NumericDataAllocator*)h;
 	}
 
-	internal unsafe static void NumericMoveRangeTagged(ew* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, bv __unnamed003)
+	internal unsafe static void NumericMoveRangeTagged(NumericVector* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, true_type __unnamed003)
 	{
-		MoveNumerics(_First, _Last, _Dest, (hg*)h);
+		MoveNumerics(_First, _Last, _Dest, (NumericDataAllocator*)h);
 	}
 
-	internal unsafe static uint StringAllocatorMaxSize(hi* A_0)
+	internal unsafe static uint StringAllocatorMaxSize(CStringAllocator* A_0)
 	{
 		return 1073741823u;
 	}
 
-	unsafe internal static hi* StringAllocatorConst(hh* h)
+	unsafe internal static CStringAllocator* StringAllocatorConst(StringVectorBase* h)
 	{
-		return (hi*)h;
+		return (CStringAllocator*)h;
 	}
 
-	unsafe internal static void StringMoveRangeTagged(ex* h, es* _First, es* _Last, es* _Dest, cl __unnamed003)
+	unsafe internal static void StringMoveRangeTagged(StringVector* h, CString* _First, CString* _Last, CString* _Dest, false_type __unnamed003)
 	{
-		StringUninitializedMove(_First, _Last, _Dest, (hi*)h);
+		StringUninitializedMove(_First, _Last, _Dest, (CStringAllocator*)h);
 	}
 
 	unsafe internal static int GetMultiByteLength(char* pszSource)
@@ -2737,51 +2737,51 @@ internal partial class Module1
 	}
 
 	[SpecialName]
-	unsafe internal static ez* CopyStringBase(ez* h, ez* strSrc)
+	unsafe internal static CSimpleString* CopyStringBase(CSimpleString* h, CSimpleString* strSrc)
 	{
 		CStringData* ptr = (CStringData*)(*(sbyte**)strSrc - 16);
 		*(int*)h = (int)((byte*)CloneStringData(ptr) + 16);
 		return h;
 	}
 
-	unsafe internal static hc._Bxty* InitStringBuffer(hc._Bxty* h)
+	unsafe internal static StdStringVal._Bxty* InitStringBuffer(StdStringVal._Bxty* h)
 	{
 		return h;
 	}
 
-	unsafe internal static hg* NumericAllocatorOfConst(hy* h)
+	unsafe internal static NumericDataAllocator* NumericAllocatorOfConst(NumericVectorPair* h)
 	{
-		return (hg*)h;
+		return (NumericDataAllocator*)h;
 	}
 
-	unsafe internal static hi* StringAllocatorOfConst(ia* h)
+	unsafe internal static CStringAllocator* StringAllocatorOfConst(StringVectorPair* h)
 	{
-		return (hi*)h;
+		return (CStringAllocator*)h;
 	}
 
-	internal unsafe static ho* MoveCharAllocator(ho* _Arg)
+	internal unsafe static CharAllocator* MoveCharAllocator(CharAllocator* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void DestroyNumericRangeTagged(NUMERICDATA* A_0, NUMERICDATA* A_1, hg* A_2, bv A_3)
+	internal unsafe static void DestroyNumericRangeTagged(NUMERICDATA* A_0, NUMERICDATA* A_1, NumericDataAllocator* A_2, true_type A_3)
 	{
 	}
 
-	internal unsafe static void DestroyStringRangeTagged(es* _First, es* _Last, hi* _Al, cl __unnamed003)
+	internal unsafe static void DestroyStringRangeTagged(CString* _First, CString* _Last, CStringAllocator* _Al, false_type __unnamed003)
 	{
 		if (_First != _Last)
 		{
 			do
 			{
-				DestroyStringBase((ez*)_First);
-				_First = (es*)((byte*)_First + 4);
+				DestroyStringBase((CSimpleString*)_First);
+				_First = (CString*)((byte*)_First + 4);
 			}
 			while (_First != _Last);
 		}
 	}
 
-	internal unsafe static void PropagateCharAllocator(ho* _Left, ho* _Right, bv __unnamed002)
+	internal unsafe static void PropagateCharAllocator(CharAllocator* _Left, CharAllocator* _Right, true_type __unnamed002)
 	{
 	}
 
@@ -2821,7 +2821,7 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static void DestroyParameterRangeTagged(SimpleDbParameter* _First, SimpleDbParameter* _Last, hv* _Al, cl __unnamed003)
+	internal unsafe static void DestroyParameterRangeTagged(SimpleDbParameter* _First, SimpleDbParameter* _Last, SimpleDbParameterElementAllocator* _Al, false_type __unnamed003)
 	{
 		if (_First != _Last)
 		{
@@ -2834,7 +2834,7 @@ internal partial class Module1
 		}
 	}
 
-	unsafe internal static NUMERICDATA* MoveNumerics(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, hg* _Al)
+	unsafe internal static NUMERICDATA* MoveNumerics(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, NumericDataAllocator* _Al)
 	{
 		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
 		memmove(_Dest, _First, num);
@@ -2862,7 +2862,7 @@ internal partial class Module1
 		return num;
 	}
 
-	unsafe internal static int StringDistance(es** _First, es** _Last)
+	unsafe internal static int StringDistance(CString** _First, CString** _Last)
 	{
 		return (int)((uint)(*(int*)_Last - *(int*)_First) >> 2);
 	}
@@ -2883,9 +2883,9 @@ internal partial class Module1
 		return num;
 	}
 
-	internal unsafe static void DestroyStringAt(hi* __unnamed000, es* _Ptr)
+	internal unsafe static void DestroyStringAt(CStringAllocator* __unnamed000, CString* _Ptr)
 	{
-		DestroyStringBase((ez*)_Ptr);
+		DestroyStringBase((CSimpleString*)_Ptr);
 	}
 
 	internal unsafe static SimpleDbParameter* ParameterAddress(SimpleDbParameter* _Ptr)
@@ -2893,7 +2893,7 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	unsafe internal static void DestroyParameterAt(hv* __unnamed000, SimpleDbParameter* _Ptr)
+	unsafe internal static void DestroyParameterAt(SimpleDbParameterElementAllocator* __unnamed000, SimpleDbParameter* _Ptr)
 	{
 		DestroyParameter(_Ptr);
 	}
@@ -2918,14 +2918,14 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static NUMERICDATA* MoveNumericsTagged(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, hg* __unnamed003, _Really_trivial_ptr_iterator_tag __unnamed004, bv __unnamed005)
+	unsafe internal static NUMERICDATA* MoveNumericsTagged(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, NumericDataAllocator* __unnamed003, _Really_trivial_ptr_iterator_tag __unnamed004, true_type __unnamed005)
 	{
 		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
 		memmove(_Dest, _First, num);
 		return (NUMERICDATA*)((int)num + (nint)_Dest);
 	}
 
-	unsafe internal static _Unused_parameter* InitUnusedParameter(_Unused_parameter* h, bv* A_0)
+	unsafe internal static _Unused_parameter* InitUnusedParameter(_Unused_parameter* h, true_type* A_0)
 	{
 		return h;
 	}
@@ -2935,29 +2935,29 @@ internal partial class Module1
 		*(int*)_It = (int)_UIt;
 	}
 
-	internal unsafe static es* StringPointerOf(es* _Ptr)
+	internal unsafe static CString* StringPointerOf(CString* _Ptr)
 	{
 		return _Ptr;
 	}
 
-	unsafe internal static int StringDistanceTagged(es** _First, es** _Last, random_access_iterator_tag __unnamed002)
+	unsafe internal static int StringDistanceTagged(CString** _First, CString** _Last, random_access_iterator_tag __unnamed002)
 	{
 		return (int)((uint)(*(int*)_Last - *(int*)_First) >> 2);
 	}
 
-	internal unsafe static es* StringSeek(es* _Src, int __unnamed001)
+	internal unsafe static CString* StringSeek(CString* _Src, int __unnamed001)
 	{
 		return _Src;
 	}
 
-	internal unsafe static void SetStringIterator(es** _It, es* _UIt)
+	internal unsafe static void SetStringIterator(CString** _It, CString* _UIt)
 	{
 		*(int*)_It = (int)_UIt;
 	}
 
-	internal unsafe static void* DeleteString(es* h, uint A_0)
+	internal unsafe static void* DeleteString(CString* h, uint A_0)
 	{
-		DestroyStringBase((ez*)h);
+		DestroyStringBase((CSimpleString*)h);
 		if ((A_0 & 1) != 0)
 		{
 			delete(h, 4u);
@@ -2975,29 +2975,29 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static es* StringBackoutRelease(ky* h)
+	unsafe internal static CString* StringBackoutRelease(StringBackout* h)
 	{
-		es* result = *(es**)((byte*)h + 4);
+		CString* result = *(CString**)((byte*)h + 4);
 		*(int*)h = (int)result;
 		return result;
 	}
 
-	unsafe internal static void StringBackoutDestroy(ky* h)
+	unsafe internal static void StringBackoutDestroy(StringBackout* h)
 	{
-		es* val = *(es**)((byte*)h + 4);
-		es* ptr = *(es**)h;
+		CString* val = *(CString**)((byte*)h + 4);
+		CString* ptr = *(CString**)h;
 		if (ptr != val)
 		{
 			do
 			{
-				DestroyStringBase((ez*)ptr);
-				ptr = (es*)((byte*)ptr + 4);
+				DestroyStringBase((CSimpleString*)ptr);
+				ptr = (CString*)((byte*)ptr + 4);
 			}
 			while (ptr != val);
 		}
 	}
 
-	internal unsafe static ky* InitStringBackout(ky* h, es* _Dest, hi* _Al_)
+	internal unsafe static StringBackout* InitStringBackout(StringBackout* h, CString* _Dest, CStringAllocator* _Al_)
 	{
 		*(int*)h = (int)_Dest;
 		*(int*)((byte*)h + 4) = (int)_Dest;
@@ -3005,7 +3005,7 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static es* ForwardString(es* _Arg)
+	internal unsafe static CString* ForwardString(CString* _Arg)
 	{
 		return _Arg;
 	}
@@ -3017,39 +3017,39 @@ internal partial class Module1
 		return (NUMERICDATA*)((int)num + (nint)_Dest);
 	}
 
-	unsafe internal static void StringBackoutEmplace(ky* h, es* n)
+	unsafe internal static void StringBackoutEmplace(StringBackout* h, CString* n)
 	{
-		es* num = *(es**)((byte*)h + 4);
+		CString* num = *(CString**)((byte*)h + 4);
 		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
 		*(int*)num = (int)((byte*)ptr + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
 
-	unsafe internal static void StringBackoutPushBack(ky* h, es* n)
+	unsafe internal static void StringBackoutPushBack(StringBackout* h, CString* n)
 	{
-		es* num = *(es**)((byte*)h + 4);
+		CString* num = *(CString**)((byte*)h + 4);
 		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
 		*(int*)num = (int)((byte*)ptr + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
 
-	unsafe internal static es* MoveString(es* _Arg)
+	unsafe internal static CString* MoveString(CString* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void ConstructStringCopy(hi* __unnamed000, es* _Ptr, es* h)
+	internal unsafe static void ConstructStringCopy(CStringAllocator* __unnamed000, CString* _Ptr, CString* h)
 	{
 		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
 		*(int*)_Ptr = (int)((byte*)ptr + 16);
 	}
 
-	unsafe internal static es* ForwardStringRef(es* _Arg)
+	unsafe internal static CString* ForwardStringRef(CString* _Arg)
 	{
 		return _Arg;
 	}
 
-	unsafe internal static void ConstructStringCopyAlt(hi* __unnamed000, es* _Ptr, es* h)
+	unsafe internal static void ConstructStringCopyAlt(CStringAllocator* __unnamed000, CString* _Ptr, CString* h)
 	{
 		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
 		*(int*)_Ptr = (int)((byte*)ptr + 16);
@@ -3057,11 +3057,11 @@ internal partial class Module1
 
 	unsafe internal static ParamValue* InitParamValue(ParamValue* h)
 	{
-		StdStringTidyInit((df*)((byte*)h + 4));
+		StdStringTidyInit((StdString*)((byte*)h + 4));
 		return h;
 	}
 
-	unsafe internal static df* StdStringCopyAssign(df* h, df* _Right)
+	unsafe internal static StdString* StdStringCopyAssign(StdString* h, StdString* _Right)
 	{
 		// A self-assignment check; StdStringAssign is not called with the string's own buffer.
 		if (h != _Right)
@@ -3085,20 +3085,20 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static void ConstructStringStorage(gu* h, ho* _Al)
+	internal unsafe static void ConstructStringStorage(StdStringBase* h, CharAllocator* _Al)
 	{
 	}
 
-	unsafe internal static df* ForwardStdStringRef(df* _Val)
+	unsafe internal static StdString* ForwardStdStringRef(StdString* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void PropagateCharAllocatorOnMove(ho* _Left, ho* _Right)
+	internal unsafe static void PropagateCharAllocatorOnMove(CharAllocator* _Left, CharAllocator* _Right)
 	{
 	}
 
-	internal unsafe static void PropagateCharAllocatorOnMove(ho* A_0, ho* A_1, cl A_2)
+	internal unsafe static void PropagateCharAllocatorOnMove(CharAllocator* A_0, CharAllocator* A_1, false_type A_2)
 	{
 	}
 
@@ -3282,7 +3282,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	unsafe internal static void InitializeDefaultAppDomain(LanguageSupport* h)
 	{
-		SetErrorMessage((rd*)h, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		SetErrorMessage((StringHandle*)h, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		EnterDefaultDomain();
 	}
 
@@ -3290,7 +3290,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	unsafe internal static void InitializeUninitializer(LanguageSupport* h)
 	{
-		SetErrorMessage((rd*)h, "The C++ module failed to load during registration for the unload events.\n");
+		SetErrorMessage((StringHandle*)h, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterModuleUninitializer(new EventHandler(DomainUnload));
 	}
 
@@ -3364,14 +3364,14 @@ internal partial class Module1
 	[SecurityCritical]
 	unsafe internal static LanguageSupport* ConstructLanguageSupport(LanguageSupport* h)
 	{
-		AllocErrorMessage((rd*)h);
+		AllocErrorMessage((StringHandle*)h);
 		return h;
 	}
 
 	[SecurityCritical]
 	unsafe internal static void DestructLanguageSupport(LanguageSupport* h)
 	{
-		FreeErrorMessage((rd*)h);
+		FreeErrorMessage((StringHandle*)h);
 	}
 
 	[DebuggerStepThrough]
@@ -3383,7 +3383,7 @@ internal partial class Module1
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			SetErrorMessage((rd*)h, "The C++ module failed to load.\n");
+			SetErrorMessage((StringHandle*)h, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -3403,7 +3403,7 @@ internal partial class Module1
 			}
 			// The error message was set at each stage before the work was done. The last message
 			// set names the stage that failed.
-			ThrowModuleLoadError(GetErrorMessage((rd*)h), ex);
+			ThrowModuleLoadError(GetErrorMessage((StringHandle*)h), ex);
 		}
 		catch
 		{
@@ -3411,12 +3411,12 @@ internal partial class Module1
 			{
 				CleanupModule(h, null);
 			}
-			ThrowModuleLoadError(GetErrorMessage((rd*)h), null);
+			ThrowModuleLoadError(GetErrorMessage((StringHandle*)h), null);
 		}
 	}
 
 	[SecuritySafeCritical]
-	unsafe internal static string GetErrorMessage(rd* h)
+	unsafe internal static string GetErrorMessage(StringHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
@@ -3425,7 +3425,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	unsafe internal static rd* SetErrorMessage(rd* h, string t)
+	unsafe internal static StringHandle* SetErrorMessage(StringHandle* h, string t)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
@@ -3435,7 +3435,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	unsafe internal static void FreeErrorMessage(rd* h)
+	unsafe internal static void FreeErrorMessage(StringHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
@@ -3445,7 +3445,7 @@ internal partial class Module1
 
 	[SecuritySafeCritical]
 	[DebuggerStepThrough]
-	unsafe internal static rd* AllocErrorMessage(rd* h)
+	unsafe internal static StringHandle* AllocErrorMessage(StringHandle* h)
 	{
 		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
 		*(int*)h = (int)intPtr.ToPointer();

@@ -5,48 +5,44 @@ using System.Runtime.InteropServices;
 
 namespace b
 {
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct es { } // CString
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ez { } // CSimpleString
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ex { } // vector<CString>
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ew { } // vector<NUMERICDATA>
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct et { } // vector<SimpleDbParameter>
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct eu { } // vector iterator
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ev { } // vector const iterator
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ey { } // GCHandle slot of a DbConnect
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct rd { } // GCHandle slot of a String
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct df { } // std::string
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct gu { }
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct gy { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct StringVector { } // vector<CString>
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct NumericVector { } // vector<NUMERICDATA>
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ParameterVector { } // vector<SimpleDbParameter>
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ParameterIterator { } // vector iterator
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ParameterConstIterator { } // vector const iterator
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct DbConnectHandle { } // GCHandle slot of a DbConnect
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct StringHandle { } // GCHandle slot of a String
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdString { } // std::string, its base and its pair
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdStringBase { }
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdStringPair { }
 	[StructLayout(LayoutKind.Sequential, Size = 24)]
-	internal struct hc
+	internal struct StdStringVal
 	{
 		[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct _Bxty { }
 	}
-	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct er { } // deque<SqlRow*>
-	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct hl { }
-	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct hw { }
-	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct ij { }
-	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct ik { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct hs { } // deque iterator: container proxy, next, offset
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ht { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct fo { } // temporary buffer
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct hd { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct hf { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct hh { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct hu { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct hy { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct hz { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ia { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ib { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ky { } // backout of a CString range
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct he { } // allocators and tags
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct hg { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct hi { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct ho { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct hv { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct hx { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct bv { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct cl { }
+	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct RowQueue { } // queue<SqlRow*> over a deque
+	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct RowDeque { }
+	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct RowDequeBase { }
+	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct RowDequePair { }
+	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct RowDequeVal { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct RowDequeIterator { } // deque iterator: container proxy, next, offset
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct RowDequeConstIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct TempBuffer { } // wide chars, length, capacity
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ParameterVectorBase { } // the vectors' bases, pairs and values
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct NumericVectorBase { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct StringVectorBase { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ParameterVectorPair { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct NumericVectorPair { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct NumericVectorVal { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct StringVectorPair { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct StringVectorVal { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct StringBackout { } // backout of a CString range
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct SimpleDbParameterAllocator { } // allocators
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct NumericDataAllocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct CStringAllocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct CharAllocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct SimpleDbParameterElementAllocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct RowPointerAllocator { }
 	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct io { } // trace categories
 	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct iq { }
 	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct it { }
@@ -74,6 +70,8 @@ namespace b
 
 namespace ATL
 {
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CString { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CSimpleString { }
 	[StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CStringData { }
 	[StructLayout(LayoutKind.Sequential, Size = 20)] internal struct CNilStringData { }
 	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct IAtlStringMgr { }
@@ -100,6 +98,8 @@ namespace ATL
 
 namespace std
 {
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct true_type { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct false_type { }
 	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct exception_ptr { }
 	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct _Container_base0 { }
 	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct _Container_base12 { }

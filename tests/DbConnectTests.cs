@@ -16,13 +16,13 @@ public unsafe class DbConnectTests
 	private static ConnectWrapper* NewWrapper(DbConnect connect)
 	{
 		ConnectWrapper* wrapper = (ConnectWrapper*)Module1.@new(8u);
-		Module1.SetConnect(Module1.AllocConnect((ey*)((byte*)wrapper + 4)), connect);
+		Module1.SetConnect(Module1.AllocConnect((DbConnectHandle*)((byte*)wrapper + 4)), connect);
 		return wrapper;
 	}
 
 	private static DbConnect Of(ConnectWrapper* wrapper)
 	{
-		return Module1.GetConnect((ey*)((byte*)wrapper + 4));
+		return Module1.GetConnect((DbConnectHandle*)((byte*)wrapper + 4));
 	}
 
 	[Fact]
@@ -102,15 +102,15 @@ public unsafe class DbConnectTests
 	{
 		DbConnect connect = new DbConnect(Provider, "Data Source=" + database);
 		ConnectWrapper* wrapper = NewWrapper(connect);
-		Assert.Same(connect, Module1.PeekConnect((ey*)((byte*)wrapper + 4)));
+		Assert.Same(connect, Module1.PeekConnect((DbConnectHandle*)((byte*)wrapper + 4)));
 		ConnectWrapper* copy = NewWrapper(null);
 		ConnectWrapper* assigned = NewWrapper(new DbConnect(Provider, "Data Source=other.db"));
 		Module1.CopyConnectWrapper(copy, wrapper);
 		Module1.AssignConnectWrapper(assigned, wrapper);
 		Assert.Same(connect, Of(copy));
 		Assert.Same(connect, Of(assigned));
-		ey* shared = (ey*)Module1.@new(4u);
-		Module1.AllocConnect(shared, (ey*)((byte*)wrapper + 4));
+		DbConnectHandle* shared = (DbConnectHandle*)Module1.@new(4u);
+		Module1.AllocConnect(shared, (DbConnectHandle*)((byte*)wrapper + 4));
 		Assert.Same(connect, Module1.GetConnect(shared));
 		Assert.NotEqual(*(int*)shared, *(int*)((byte*)wrapper + 4));
 		Module1.DestroyConnectWrapper(copy);

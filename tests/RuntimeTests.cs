@@ -42,12 +42,12 @@ public unsafe class RuntimeTests
 	{
 		int* v = stackalloc int[3];
 		v[0] = 1000; v[1] = 1000; v[2] = 1000 + 10 * 8;
-		Assert.Equal(15u, Module1.NumericCalculateGrowth((ew*)v, 11));
-		Assert.Equal(40u, Module1.NumericCalculateGrowth((ew*)v, 40));
+		Assert.Equal(15u, Module1.NumericCalculateGrowth((NumericVector*)v, 11));
+		Assert.Equal(40u, Module1.NumericCalculateGrowth((NumericVector*)v, 40));
 		v[2] = 1000 + 10 * 4;
-		Assert.Equal(15u, Module1.StringCalculateGrowth((ex*)v, 11));
+		Assert.Equal(15u, Module1.StringCalculateGrowth((StringVector*)v, 11));
 		v[2] = unchecked((int)(1000u + 4000000000u));
-		Assert.Equal(1000000001u, Module1.StringCalculateGrowth((ex*)v, 1000000001));
+		Assert.Equal(1000000001u, Module1.StringCalculateGrowth((StringVector*)v, 1000000001));
 		Assert.Equal(80u, Module1.NumericBytes(10));
 		Assert.Equal(uint.MaxValue, Module1.NumericBytes(536870912));
 		Assert.Equal(40u, Module1.StringBytes(10));
@@ -100,7 +100,7 @@ public unsafe class RuntimeTests
 		Module1.DeleteBuffer(numerics, 8000);
 		numerics = Module1.AllocateNumerics(null, 10);
 		Module1.DeleteBuffer(numerics, 80);
-		es* strings = Module1.AllocateStrings(null, 2000);
+		CString* strings = Module1.AllocateStrings(null, 2000);
 		Assert.Equal(0, (int)strings & 31);
 		Module1.DeleteBuffer(strings, 8000);
 		Assert.True(Module1.AllocateStrings(null, 0) == null);
@@ -110,15 +110,15 @@ public unsafe class RuntimeTests
 	public void StdStringInlineForm()
 	{
 		byte* s = stackalloc byte[24];
-		Module1.StdStringTidyInit((df*)s);
-		Assert.True(Module1.StdStringData((df*)s) == (sbyte*)s);
-		Assert.Equal(0u, Module1.StdStringSize((df*)s));
-		Assert.False(Module1.IsLargeString((hc*)s));
+		Module1.StdStringTidyInit((StdString*)s);
+		Assert.True(Module1.StdStringData((StdString*)s) == (sbyte*)s);
+		Assert.Equal(0u, Module1.StdStringSize((StdString*)s));
+		Assert.False(Module1.IsLargeString((StdStringVal*)s));
 		Assert.Equal(0, s[0]);
 		*(int*)(s + 20) = 31;
 		*(int*)s = 1234;
-		Assert.True(Module1.IsLargeString((hc*)s));
-		Assert.Equal(1234, (int)Module1.StdStringData((df*)s));
+		Assert.True(Module1.IsLargeString((StdStringVal*)s));
+		Assert.Equal(1234, (int)Module1.StdStringData((StdString*)s));
 	}
 
 	[Fact]
