@@ -382,7 +382,7 @@ internal partial class Module1
 
 	internal static int MaxInt()
 	{
-		return 2147483647;
+		return int.MaxValue;
 	}
 
 	internal unsafe static uint StrLen(sbyte* _First)
@@ -396,7 +396,7 @@ internal partial class Module1
 			}
 			while (*val != 0);
 		}
-		return (uint)(int)(val - _First);
+		return (uint)(val - _First);
 	}
 
 	internal unsafe static sbyte* CharMove(sbyte* _First1, sbyte* _First2, uint _Count)
@@ -479,8 +479,8 @@ internal partial class Module1
 	{
 		// The product is formed in 64 bits so that overflow is detectable. Anything above
 		// 0xFFFFFFFF leaves the result untouched and returns the overflow HRESULT.
-		ulong num = (ulong)iLeft * (ulong)iRight;
-		if (num > 4294967295L)
+		ulong num = (ulong)iLeft * iRight;
+		if (num > uint.MaxValue)
 		{
 			return -2147024362;
 		}
@@ -490,8 +490,8 @@ internal partial class Module1
 
 	internal unsafe static int MultiplySize(uint* piResult, uint iLeft, uint iRight)
 	{
-		ulong num = (ulong)iLeft * (ulong)iRight;
-		if (num > 4294967295L)
+		ulong num = (ulong)iLeft * iRight;
+		if (num > uint.MaxValue)
 		{
 			return -2147024362;
 		}
@@ -530,8 +530,7 @@ internal partial class Module1
 		if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)h, 0u, 0u) == 0)
 		{
 			uint lastError = GetLastError();
-			int num = (int)(((int)lastError <= 0) ? lastError : ((lastError & 65535) | 2147942400));
-			result = num;
+			result = HRESULT_FROM_WIN32(lastError);
 		}
 		return result;
 	}
@@ -572,11 +571,11 @@ internal partial class Module1
 
 	unsafe internal static CComBSTR* CopyBstr(CComBSTR* h, CComBSTR* src)
 	{
-		char* num = DuplicateBstr(src);
-		*(int*)h = (int)num;
+		char* copy = DuplicateBstr(src);
+		*(int*)h = (int)copy;
 		// Memory is out only if the source held a BSTR and the copy came back null. Copying an
 		// empty source gives null without an error.
-		if (*(int*)src != 0 && (byte)(((nint)num == 0) ? 1 : 0) != 0)
+		if (*(int*)src != 0 && copy == null)
 		{
 			AtlThrow(-2147024882);
 		}
@@ -600,7 +599,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool IsBstrEmpty(CComBSTR* h)
 	{
-		return (byte)((*(int*)h == 0) ? 1 : 0) != 0;
+		return *(int*)h == 0;
 	}
 
 	unsafe internal static CComVariant* CopyVariant(CComVariant* h, CComVariant* varSrc)
@@ -738,13 +737,13 @@ internal partial class Module1
 	unsafe internal static bool IsStringLocked(CStringData* h)
 	{
 		// A negative ref count marks a locked buffer, and a count above 1 marks a shared one.
-		return (byte)((*(int*)((byte*)h + 12) < 0) ? 1 : 0) != 0;
+		return *(int*)((byte*)h + 12) < 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool IsStringShared(CStringData* h)
 	{
-		return (byte)((*(int*)((byte*)h + 12) > 1) ? 1 : 0) != 0;
+		return *(int*)((byte*)h + 12) > 1;
 	}
 
 	unsafe internal static CNilStringData* InitNilStringData(CNilStringData* h)
@@ -796,7 +795,7 @@ internal partial class Module1
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = (object)PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
+		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
 		return h;
 	}
 
@@ -804,7 +803,7 @@ internal partial class Module1
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = (object)PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
+		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
 		return h;
 	}
 
@@ -912,17 +911,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool IsRowEmpty(SqlRow* h)
 	{
-		bool num = true;
-		bool result;
-		if (*(int*)((byte*)h + 48) <= 0)
-		{
-			result = num;
-		}
-		else
-		{
-			result = false;
-		}
-		return result;
+		return *(int*)((byte*)h + 48) <= 0;
 	}
 
 	unsafe internal static SqlRow* CloneRow(SqlRow* h)
@@ -1010,7 +999,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool ConstIteratorNotEquals(ParameterConstIterator* h, ParameterConstIterator* _Right)
 	{
-		return (byte)((((byte)((*(int*)h == *(int*)_Right) ? 1 : 0) == 0) ? 1 : 0)) != 0;
+		return *(int*)h != *(int*)_Right;
 	}
 
 	unsafe internal static ParameterIterator* IteratorIncrement(ParameterIterator* h)
@@ -1081,18 +1070,9 @@ internal partial class Module1
 	unsafe internal static void StringEmplaceBack(StringVector* h, CString* n)
 	{
 		uint num = (uint)(*(int*)((byte*)h + 4));
-		int num2;
 		// Emplaces in place while end (offset 4) has not reached capacity (offset 8). Otherwise
 		// StringEmplaceReallocate reallocates.
-		if (*(int*)((byte*)h + 8) == num)
-		{
-			num2 = 0;
-		}
-		else
-		{
-			num2 = 1;
-		}
-		if ((byte)num2 != 0)
+		if (*(int*)((byte*)h + 8) != num)
 		{
 			StringEmplaceBackInPlace(h, n);
 		}
@@ -1137,7 +1117,7 @@ internal partial class Module1
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = (object)PeekConnect(r);
+		gCHandle.Target = PeekConnect(r);
 		return h;
 	}
 
@@ -1147,7 +1127,7 @@ internal partial class Module1
 	{
 		IntPtr value = new IntPtr(*(int*)h);
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = (object)t;
+		gCHandle.Target = t;
 		return h;
 	}
 
@@ -1316,7 +1296,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool IsRowQueueEmpty(RowQueue* h)
 	{
-		return (byte)((*(int*)((byte*)h + 16) == 0) ? 1 : 0) != 0;
+		return *(int*)((byte*)h + 16) == 0;
 	}
 
 	unsafe internal static uint StdStringSize(StdString* h)
@@ -1327,18 +1307,9 @@ internal partial class Module1
 	unsafe internal static sbyte* StdStringData(StdString* h)
 	{
 		sbyte* ptr = (sbyte*)h;
-		int num;
 		// Short-string layout: capacity at offset 20 below 16 means the characters are stored
 		// inline in the object. Otherwise the first field points to the heap buffer.
-		if (16u > (uint)(*(int*)((byte*)h + 20)))
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		if ((byte)num != 0)
+		if (16u <= (uint)(*(int*)((byte*)h + 20)))
 		{
 			ptr = *(sbyte**)h;
 		}
@@ -1363,16 +1334,7 @@ internal partial class Module1
 	unsafe internal static StdString* StdStringAppend(StdString* h, StdString* _Right)
 	{
 		sbyte* ptr = (sbyte*)_Right;
-		int num;
-		if (16u > (uint)(*(int*)((byte*)_Right + 20)))
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		if ((byte)num != 0)
+		if (16u <= (uint)(*(int*)((byte*)_Right + 20)))
 		{
 			ptr = *(sbyte**)_Right;
 		}
@@ -1409,7 +1371,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool ConstIteratorEquals(ParameterConstIterator* h, ParameterConstIterator* _Right)
 	{
-		return (byte)((*(int*)h == *(int*)_Right) ? 1 : 0) != 0;
+		return *(int*)h == *(int*)_Right;
 	}
 
 	unsafe internal static ParameterConstIterator* ConstIteratorIncrement(ParameterConstIterator* h)
@@ -1482,16 +1444,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool NumericHasCapacity(NumericVector* h)
 	{
-		int result;
-		if (*(int*)((byte*)h + 8) == *(int*)((byte*)h + 4))
-		{
-			result = 0;
-		}
-		else
-		{
-			result = 1;
-		}
-		return (byte)result != 0;
+		return *(int*)((byte*)h + 8) != *(int*)((byte*)h + 4);
 	}
 
 	unsafe internal static CString** StringLast(StringVectorBase* h)
@@ -1542,16 +1495,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool StringHasCapacity(StringVector* h)
 	{
-		int result;
-		if (*(int*)((byte*)h + 8) == *(int*)((byte*)h + 4))
-		{
-			result = 0;
-		}
-		else
-		{
-			result = 1;
-		}
-		return (byte)result != 0;
+		return *(int*)((byte*)h + 8) != *(int*)((byte*)h + 4);
 	}
 
 	[SecuritySafeCritical]
@@ -1635,7 +1579,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool IsDequeEmpty(RowDeque* h)
 	{
-		return (byte)((*(int*)((byte*)h + 16) == 0) ? 1 : 0) != 0;
+		return *(int*)((byte*)h + 16) == 0;
 	}
 
 	unsafe internal static uint DequeSize(RowDeque* h)
@@ -1650,31 +1594,13 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	unsafe internal static bool IsLargeString(StdStringVal* h)
 	{
-		int result;
-		if (16u > (uint)(*(int*)((byte*)h + 20)))
-		{
-			result = 0;
-		}
-		else
-		{
-			result = 1;
-		}
-		return (byte)result != 0;
+		return 16u <= (uint)(*(int*)((byte*)h + 20));
 	}
 
 	unsafe internal static sbyte* StdStringPointer(StdStringVal* h)
 	{
 		sbyte* ptr = (sbyte*)h;
-		int num;
-		if (16u > (uint)(*(int*)((byte*)h + 20)))
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		if ((byte)num != 0)
+		if (16u <= (uint)(*(int*)((byte*)h + 20)))
 		{
 			ptr = *(sbyte**)h;
 		}
@@ -1684,16 +1610,7 @@ internal partial class Module1
 	unsafe internal static sbyte* StdStringConstPointer(StdStringVal* h)
 	{
 		sbyte* ptr = (sbyte*)h;
-		int num;
-		if (16u > (uint)(*(int*)((byte*)h + 20)))
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		if ((byte)num != 0)
+		if (16u <= (uint)(*(int*)((byte*)h + 20)))
 		{
 			ptr = *(sbyte**)h;
 		}
@@ -2193,7 +2110,7 @@ internal partial class Module1
 		nLength = num;
 		// A shared buffer, with ref count above 1, is always copied by ForkString, even if it is large
 		// enough.
-		if ((byte)((*(int*)((byte*)ptr + 12) > 1) ? 1 : 0) != 0)
+		if (*(int*)((byte*)ptr + 12) > 1)
 		{
 			ForkString(h, nLength);
 		}
@@ -3067,16 +2984,7 @@ internal partial class Module1
 		if (h != _Right)
 		{
 			sbyte* ptr = (sbyte*)_Right;
-			int num;
-			if (16u > (uint)(*(int*)((byte*)_Right + 20)))
-			{
-				num = 0;
-			}
-			else
-			{
-				num = 1;
-			}
-			if ((byte)num != 0)
+			if (16u <= (uint)(*(int*)((byte*)_Right + 20)))
 			{
 				ptr = *(sbyte**)_Right;
 			}
@@ -3199,17 +3107,8 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool __scrt_is_safe_for_managed_code()
 	{
-		int result;
 		// True only when __scrt_native_dllmain_reason is above 1.
-		if (__scrt_native_dllmain_reason > 1)
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		return (byte)result != 0;
+		return __scrt_native_dllmain_reason > 1;
 	}
 
 	[SecuritySafeCritical]
@@ -3224,18 +3123,9 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsNativeInitRequired()
 	{
-		int result;
 		// Native start-up is needed when HasPerProcess() holds and defaultDomainInitializedPerProcess is not set, or when HasNative() holds, defaultDomainInitializedNative
 		// is not set and native state is still uninitialized.
-		if ((HasPerProcess() && !defaultDomainInitializedPerProcess) || (HasNative() && !defaultDomainInitializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized))
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		return (byte)result != 0;
+		return (HasPerProcess() && !defaultDomainInitializedPerProcess) || (HasNative() && !defaultDomainInitializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -3344,7 +3234,7 @@ internal partial class Module1
 		{
 			// Same decrement-then-callback order as DomainUnload. Errors during this cleanup are
 			// wrapped with the original load failure instead of replacing it.
-			bool flag= (byte)((Interlocked.Decrement(ref moduleCount) == 0) ? 1 : 0) != 0;
+			bool flag = Interlocked.Decrement(ref moduleCount) == 0;
 			RunAppExitCallback();
 			if (flag)
 			{
@@ -3379,7 +3269,7 @@ internal partial class Module1
 	[SecurityCritical]
 	unsafe internal static void InitializeModule(LanguageSupport* h)
 	{
-		bool num = false;
+		bool counted = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
@@ -3391,13 +3281,13 @@ internal partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref moduleCount);
-				num = true;
+				counted = true;
 			}
 			InitializeModuleStages(h);
 		}
 		catch (Exception ex)
 		{
-			if (num)
+			if (counted)
 			{
 				CleanupModule(h, ex);
 			}
@@ -3407,7 +3297,7 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (num)
+			if (counted)
 			{
 				CleanupModule(h, null);
 			}
@@ -3478,16 +3368,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLockInitialized()
 	{
-		int result;
-		if (GetLockObject() == null)
-		{
-			result = 0;
-		}
-		else
-		{
-			result = 1;
-		}
-		return (byte)result != 0;
+		return GetLockObject() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -3655,12 +3536,11 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	unsafe internal static int _initatexit_m()
 	{
-		bool p = true;
 		int num = 0;
-		if (InitLock() == p)
+		if (InitLock())
 		{
 			// 128 bytes holds 32 four-byte entries, which matches the initial list size of 32.
-			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
+			IntPtr intPtr = Marshal.AllocHGlobal(128);
 			__onexitbegin_m = (void**)EncodePointer(intPtr.ToPointer());
 			__onexitend_m = __onexitbegin_m;
 			__exit_list_size = 32u;
@@ -3673,10 +3553,9 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	unsafe internal static int _initatexit_app_domain()
 	{
-		bool num = true;
-		if (InitLock() == num)
+		if (InitLock())
 		{
-			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
+			IntPtr intPtr = Marshal.AllocHGlobal(128);
 			__onexitbegin_app_domain = (void**)EncodePointer(intPtr.ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32u;
