@@ -66,19 +66,19 @@ internal partial class Module1
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* p0, uint p1, uint p2);
+	internal unsafe static extern int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* lpCriticalSection, uint dwSpinCount, uint Flags);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern CAtlComModule* ConstructComModule(CAtlComModule* p0);
+	internal unsafe static extern CAtlComModule* ConstructComModule(CAtlComModule* module);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void TermComModule(CAtlComModule* p0);
+	internal unsafe static extern void TermComModule(CAtlComModule* module);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void DestructComModule(CAtlComModule* p0);
+	internal unsafe static extern void DestructComModule(CAtlComModule* module);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -88,12 +88,12 @@ internal partial class Module1
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int lstrcmpiA(sbyte* p0, sbyte* p1);
+	internal unsafe static extern int lstrcmpiA(sbyte* lpString1, sbyte* lpString2);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
+	internal unsafe static extern int WideCharToMultiByte(uint CodePage, uint dwFlags, char* lpWideCharStr, int cchWideChar, sbyte* lpMultiByteStr, int cbMultiByte, sbyte* lpDefaultChar, int* lpUsedDefaultChar);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -103,12 +103,12 @@ internal partial class Module1
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
+	internal unsafe static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* lpCriticalSection);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void free(void* p0);
+	internal unsafe static extern void free(void* _Block);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -118,52 +118,52 @@ internal partial class Module1
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+	internal unsafe static extern void _CxxThrowException(void* pExceptionObject, _s__ThrowInfo* pThrowInfo);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int HeapDestroy(void* p0);
+	internal unsafe static extern int HeapDestroy(void* hHeap);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* HeapAlloc(void* p0, uint p1, uint p2);
+	internal unsafe static extern void* HeapAlloc(void* hHeap, uint dwFlags, uint dwBytes);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern HRSRC__* FindResourceW(HINSTANCE__* p0, char* p1, char* p2);
+	internal unsafe static extern HRSRC__* FindResourceW(HINSTANCE__* hModule, char* lpName, char* lpType);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* LoadResource(HINSTANCE__* p0, HRSRC__* p1);
+	internal unsafe static extern void* LoadResource(HINSTANCE__* hModule, HRSRC__* hResInfo);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern HRSRC__* FindResourceExW(HINSTANCE__* p0, char* p1, char* p2, ushort p3);
+	internal unsafe static extern HRSRC__* FindResourceExW(HINSTANCE__* hModule, char* lpType, char* lpName, ushort wLanguage);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void RaiseException(uint p0, uint p1, uint p2, uint* p3);
+	internal unsafe static extern void RaiseException(uint dwExceptionCode, uint dwExceptionFlags, uint nNumberOfArguments, uint* lpArguments);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int __CxxDetectRethrow(void* p0);
+	internal unsafe static extern int __CxxDetectRethrow(void* pExceptionPointers);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
+	internal unsafe static extern void __CxxUnregisterExceptionObject(void* pFrameInfo, int fRethrow);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* HeapReAlloc(void* p0, uint p1, void* p2, uint p3);
+	internal unsafe static extern void* HeapReAlloc(void* hHeap, uint dwFlags, void* lpMem, uint dwBytes);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -173,22 +173,22 @@ internal partial class Module1
 	[DllImport("OLEAUT32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern uint SysStringByteLen(char* p0);
+	internal unsafe static extern uint SysStringByteLen(char* bstr);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+	internal unsafe static extern int __CxxExceptionFilter(void* ppExcept, void* pType, int adjectives, void* ppBuffer);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* LockResource(void* p0);
+	internal unsafe static extern void* LockResource(void* hResData);
 
 	[DllImport("OLEAUT32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
+	internal unsafe static extern char* SysAllocStringByteLen(sbyte* psz, uint len);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -198,16 +198,16 @@ internal partial class Module1
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void __ExceptionPtrDestroy(void* p0);
+	internal unsafe static extern void __ExceptionPtrDestroy(void* _Ptr);
 
 	[DllImport("OLEAUT32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
+	internal unsafe static extern int VariantCopy(tagVARIANT* pvargDest, tagVARIANT* pvargSrc);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void delete(void* p0, uint p1);
+	internal unsafe static extern void delete(void* _Block, uint _Size);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -217,69 +217,69 @@ internal partial class Module1
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern uint HeapSize(void* p0, uint p1, void* p2);
+	internal unsafe static extern uint HeapSize(void* hHeap, uint dwFlags, void* lpMem);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
+	internal unsafe static extern void __std_exception_copy(__std_exception_data* _From, __std_exception_data* _To);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern HINSTANCE__* GetHInstanceAt(CAtlBaseModule* p0, int p1);
+	internal unsafe static extern HINSTANCE__* GetHInstanceAt(CAtlBaseModule* module, int i);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void ReportError(sbyte* p0);
+	internal unsafe static extern void ReportError(sbyte* message);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void __ExceptionPtrCopy(void* p0, void* p1);
+	internal unsafe static extern void __ExceptionPtrCopy(void* _Dest, void* _Src);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* @new(uint p0);
+	internal unsafe static extern void* @new(uint _Size);
 
 	[DllImport("USER32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int UnregisterClassA(sbyte* p0, HINSTANCE__* p1);
+	internal unsafe static extern int UnregisterClassA(sbyte* lpClassName, HINSTANCE__* hInstance);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
+	internal unsafe static extern int __CxxRegisterExceptionObject(void* pExceptionPointers, void* pFrameInfo);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int _mbscmp(byte* p0, byte* p1);
+	internal unsafe static extern int _mbscmp(byte* _Str1, byte* _Str2);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int HeapFree(void* p0, uint p1, void* p2);
+	internal unsafe static extern int HeapFree(void* hHeap, uint dwFlags, void* lpMem);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* memmove(void* p0, void* p1, uint p2);
+	internal unsafe static extern void* memmove(void* _Dst, void* _Src, uint _Size);
 
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern uint SizeofResource(HINSTANCE__* p0, HRSRC__* p1);
+	internal unsafe static extern uint SizeofResource(HINSTANCE__* hModule, HRSRC__* hResInfo);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void DeleteBuffer(void* p0, uint p1);
+	internal unsafe static extern void DeleteBuffer(void* _Ptr, uint _Bytes);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void __std_exception_destroy(__std_exception_data* p0);
+	internal unsafe static extern void __std_exception_destroy(__std_exception_data* _Data);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
@@ -293,7 +293,7 @@ internal partial class Module1
 	[DllImport("KERNEL32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void Sleep(uint p0);
+	internal static extern void Sleep(uint dwMilliseconds);
 
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -307,11 +307,11 @@ internal partial class Module1
 	[DllImport("msvcrt.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+	internal unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* pExPtrs);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void _Init_thread_wait(uint p0);
+	internal static extern void _Init_thread_wait(uint timeout);
 
 	[DllImport("ModuleNative", CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
