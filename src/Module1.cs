@@ -387,16 +387,16 @@ internal partial class Module1
 
 	internal unsafe static uint StrLen(sbyte* _First)
 	{
-		sbyte* val = _First;
+		sbyte* end = _First;
 		if (*_First != 0)
 		{
 			do
 			{
-				++val;
+				++end;
 			}
-			while (*val != 0);
+			while (*end != 0);
 		}
-		return (uint)(val - _First);
+		return (uint)(end - _First);
 	}
 
 	internal unsafe static sbyte* CharMove(sbyte* _First1, sbyte* _First2, uint _Count)
@@ -479,23 +479,23 @@ internal partial class Module1
 	{
 		// The product is formed in 64 bits so that overflow is detectable. Anything above
 		// 0xFFFFFFFF leaves the result untouched and returns the overflow HRESULT.
-		ulong num = (ulong)iLeft * iRight;
-		if (num > uint.MaxValue)
+		ulong product = (ulong)iLeft * iRight;
+		if (product > uint.MaxValue)
 		{
 			return -2147024362;
 		}
-		*piResult = (uint)num;
+		*piResult = (uint)product;
 		return 0;
 	}
 
 	internal unsafe static int MultiplySize(uint* piResult, uint iLeft, uint iRight)
 	{
-		ulong num = (ulong)iLeft * iRight;
-		if (num > uint.MaxValue)
+		ulong product = (ulong)iLeft * iRight;
+		if (product > uint.MaxValue)
 		{
 			return -2147024362;
 		}
-		*piResult = (uint)num;
+		*piResult = (uint)product;
 		return 0;
 	}
 
@@ -550,23 +550,23 @@ internal partial class Module1
 	{
 		// String resources are stored in blocks of 16, so id>>4 plus 1 selects the block. Resource
 		// type 6 is RT_STRING. For example, id 35 is in block 3.
-		HRSRC__* val = FindResourceW(hInstance, (char*)(ushort)((id >> 4) + 1), (char*)6);
-		if (val == null)
+		HRSRC__* resource = FindResourceW(hInstance, (char*)(ushort)((id >> 4) + 1), (char*)6);
+		if (resource == null)
 		{
 			return null;
 		}
-		return LoadStringResourceImage(hInstance, val, id);
+		return LoadStringResourceImage(hInstance, resource, id);
 	}
 
 	unsafe internal static ATLSTRINGRESOURCEIMAGE* GetStringResourceImage(HINSTANCE__* hInstance, uint id, ushort wLanguage)
 	{
 		// FindResourceExW takes type before name, the reverse of FindResourceW above.
-		HRSRC__* val = FindResourceExW(hInstance, (char*)6, (char*)(ushort)((id >> 4) + 1), wLanguage);
-		if (val == null)
+		HRSRC__* resource = FindResourceExW(hInstance, (char*)6, (char*)(ushort)((id >> 4) + 1), wLanguage);
+		if (resource == null)
 		{
 			return null;
 		}
-		return LoadStringResourceImage(hInstance, val, id);
+		return LoadStringResourceImage(hInstance, resource, id);
 	}
 
 	unsafe internal static CComBSTR* CopyBstr(CComBSTR* h, CComBSTR* src)
@@ -584,14 +584,14 @@ internal partial class Module1
 
 	unsafe internal static char* DuplicateBstr(CComBSTR* h)
 	{
-		uint num = (uint)(*(int*)h);
-		if (num == 0)
+		uint bstr = (uint)(*(int*)h);
+		if (bstr == 0)
 		{
 			return null;
 		}
-		if (num != 0)
+		if (bstr != 0)
 		{
-			return SysAllocStringByteLen((sbyte*)(*(int*)h), SysStringByteLen((char*)num));
+			return SysAllocStringByteLen((sbyte*)(*(int*)h), SysStringByteLen((char*)bstr));
 		}
 		return SysAllocStringByteLen(null, 0u);
 	}
@@ -605,12 +605,12 @@ internal partial class Module1
 	unsafe internal static CComVariant* CopyVariant(CComVariant* h, CComVariant* varSrc)
 	{
 		*(short*)h = 0;
-		int num = VariantCopy((tagVARIANT*)h, (tagVARIANT*)varSrc);
-		if (num < 0)
+		int hr = VariantCopy((tagVARIANT*)h, (tagVARIANT*)varSrc);
+		if (hr < 0)
 		{
 			*(short*)h = 10;
-			*(int*)((byte*)h + 8) = num;
-			AtlThrow(num);
+			*(int*)((byte*)h + 8) = hr;
+			AtlThrow(hr);
 		}
 		return h;
 	}
@@ -622,20 +622,20 @@ internal partial class Module1
 
 	internal unsafe static void InternalCopyVariant(CComVariant* h, tagVARIANT* pSrc)
 	{
-		int num = VariantCopy((tagVARIANT*)h, pSrc);
-		if (num < 0)
+		int hr = VariantCopy((tagVARIANT*)h, pSrc);
+		if (hr < 0)
 		{
 			*(short*)h = 10;
-			*(int*)((byte*)h + 8) = num;
-			AtlThrow(num);
+			*(int*)((byte*)h + 8) = hr;
+			AtlThrow(hr);
 		}
 	}
 
 	unsafe internal static CHandle* MoveHandle(CHandle* n, CHandle* h)
 	{
-		void* ptr = *(void**)h;
+		void* handle = *(void**)h;
 		*(int*)h = 0;
-		*(int*)n = (int)ptr;
+		*(int*)n = (int)handle;
 		return n;
 	}
 
@@ -663,15 +663,15 @@ internal partial class Module1
 
 	unsafe internal static CRegKey* MoveRegKey(CRegKey* h, CRegKey* key)
 	{
-		HKEY__* result = *(HKEY__**)key;
-		uint num = (uint)(*(int*)((byte*)key + 4));
-		CAtlTransactionManager* ptr = (CAtlTransactionManager*)(*(int*)((byte*)key + 8));
+		HKEY__* hKey = *(HKEY__**)key;
+		uint samWOW64 = (uint)(*(int*)((byte*)key + 4));
+		CAtlTransactionManager* pTM = (CAtlTransactionManager*)(*(int*)((byte*)key + 8));
 		*(int*)key = 0;
 		*(int*)((byte*)key + 4) = 0;
 		*(int*)((byte*)key + 8) = 0;
-		*(int*)h = (int)result;
-		*(int*)((byte*)h + 4) = (int)num;
-		*(int*)((byte*)h + 8) = (int)ptr;
+		*(int*)h = (int)hKey;
+		*(int*)((byte*)h + 4) = (int)samWOW64;
+		*(int*)((byte*)h + 8) = (int)pTM;
 		return h;
 	}
 
@@ -791,19 +791,19 @@ internal partial class Module1
 		FreeConnect((DbConnectHandle*)((byte*)h + 4));
 	}
 
-	unsafe internal static ConnectWrapper* AssignConnectWrapper(ConnectWrapper* h, ConnectWrapper* A_0)
+	unsafe internal static ConnectWrapper* AssignConnectWrapper(ConnectWrapper* h, ConnectWrapper* _Right)
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
+		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)_Right + 4));
 		return h;
 	}
 
-	unsafe internal static ConnectWrapper* CopyConnectWrapper(ConnectWrapper* h, ConnectWrapper* A_0)
+	unsafe internal static ConnectWrapper* CopyConnectWrapper(ConnectWrapper* h, ConnectWrapper* _Right)
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)A_0 + 4));
+		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)_Right + 4));
 		return h;
 	}
 
@@ -818,10 +818,10 @@ internal partial class Module1
 		return (int)GetConnect((DbConnectHandle*)((byte*)h + 4)).BulkExample(iterations);
 	}
 
-	internal unsafe static void* DeleteSqlRow(SqlRow* h, uint A_0)
+	internal unsafe static void* DeleteSqlRow(SqlRow* h, uint flags)
 	{
 		DestroySqlRow(h);
-		if ((A_0 & 1) != 0)
+		if ((flags & 1) != 0)
 		{
 			delete(h, 60u);
 		}
@@ -916,29 +916,29 @@ internal partial class Module1
 
 	unsafe internal static SqlRow* CloneRow(SqlRow* h)
 	{
-		SqlRow* ptr = (SqlRow*)@new(60u);
-		bool flag = false;
+		SqlRow* block = (SqlRow*)@new(60u);
+		bool constructed = false;
 		SqlRow* result;
 		try
 		{
 			// The finally block frees the block only if InitSqlRow throws. Null from @new gives a null
 			// result.
-			if (ptr != null)
+			if (block != null)
 			{
-				result = InitSqlRow(ptr);
-				flag = true;
+				result = InitSqlRow(block);
+				constructed = true;
 			}
 			else
 			{
 				result = null;
-				flag = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
-				delete(ptr, 60u);
+				delete(block, 60u);
 			}
 		}
 		// Four parallel columns are copied, each exactly count (offset 48) entries long. They must
@@ -1048,16 +1048,16 @@ internal partial class Module1
 
 	unsafe internal static void StringClear(StringVector* h)
 	{
-		CString* val = *(CString**)((byte*)h + 4);
-		CString* ptr = *(CString**)h;
-		if (ptr != val)
+		CString* last = *(CString**)((byte*)h + 4);
+		CString* first = *(CString**)h;
+		if (first != last)
 		{
 			do
 			{
-				DestroyStringBase((CSimpleString*)ptr);
-				ptr = (CString*)((byte*)ptr + 4);
+				DestroyStringBase((CSimpleString*)first);
+				first = (CString*)((byte*)first + 4);
 			}
-			while (ptr != val);
+			while (first != last);
 		}
 		*(int*)((byte*)h + 4) = *(int*)h;
 	}
@@ -1069,26 +1069,26 @@ internal partial class Module1
 
 	unsafe internal static void StringEmplaceBack(StringVector* h, CString* n)
 	{
-		uint num = (uint)(*(int*)((byte*)h + 4));
+		uint last = (uint)(*(int*)((byte*)h + 4));
 		// Emplaces in place while end (offset 4) has not reached capacity (offset 8). Otherwise
 		// StringEmplaceReallocate reallocates.
-		if (*(int*)((byte*)h + 8) != num)
+		if (*(int*)((byte*)h + 8) != last)
 		{
 			StringEmplaceBackInPlace(h, n);
 		}
 		else
 		{
-			StringEmplaceReallocate(h, num, n);
+			StringEmplaceReallocate(h, last, n);
 		}
 	}
 
 	internal unsafe static void StringEmplaceBackInPlace(StringVector* h, CString* n)
 	{
-		CString* num = *(CString**)((byte*)h + 4);
+		CString* slot = *(CString**)((byte*)h + 4);
 		// A copy shares the buffer: CloneStringData takes a reference on the string data 16 bytes before the
 		// characters.
-		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
-		*(int*)num = (int)((byte*)ptr + 16);
+		CStringData* data = CloneStringData((CStringData*)(*(int*)n - 16));
+		*(int*)slot = (int)((byte*)data + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
 
@@ -1174,25 +1174,25 @@ internal partial class Module1
 
 	unsafe internal static CString* AssignString(CString* h, sbyte* pszSrc)
 	{
-		int num;
+		int length;
 		if (pszSrc != null)
 		{
-			sbyte* ptr = pszSrc;
+			sbyte* end = pszSrc;
 			if (*pszSrc != 0)
 			{
 				do
 				{
-					++ptr;
+					++end;
 				}
-				while (*ptr != 0);
+				while (*end != 0);
 			}
-			num = (int)(ptr - pszSrc);
+			length = (int)(end - pszSrc);
 		}
 		else
 		{
-			num = 0;
+			length = 0;
 		}
-		SetString((CSimpleString*)h, pszSrc, num);
+		SetString((CSimpleString*)h, pszSrc, length);
 		return h;
 	}
 
@@ -1238,10 +1238,10 @@ internal partial class Module1
 
 	unsafe internal static void FreeTempBuffer(TempBuffer* h)
 	{
-		uint num = (uint)(*(int*)h);
-		if (num != 0)
+		uint buffer = (uint)(*(int*)h);
+		if (buffer != 0)
 		{
-			free((void*)num);
+			free((void*)buffer);
 			*(int*)h = 0;
 		}
 		*(int*)((byte*)h + 4) = 0;
@@ -1306,54 +1306,54 @@ internal partial class Module1
 
 	unsafe internal static sbyte* StdStringData(StdString* h)
 	{
-		sbyte* ptr = (sbyte*)h;
+		sbyte* chars = (sbyte*)h;
 		// Short-string layout: capacity at offset 20 below 16 means the characters are stored
 		// inline in the object. Otherwise the first field points to the heap buffer.
 		if (16u <= (uint)(*(int*)((byte*)h + 20)))
 		{
-			ptr = *(sbyte**)h;
+			chars = *(sbyte**)h;
 		}
-		return ptr;
+		return chars;
 	}
 
 	unsafe internal static StdString* StdStringAppend(StdString* h, sbyte* _Ptr)
 	{
-		sbyte* ptr = _Ptr;
+		sbyte* end = _Ptr;
 		if (*_Ptr != 0)
 		{
 			do
 			{
-				++ptr;
+				++end;
 			}
-			while (*ptr != 0);
+			while (*end != 0);
 		}
-		int num = (int)(ptr - _Ptr);
-		return StdStringAppend(h, _Ptr, (uint)num);
+		int length = (int)(end - _Ptr);
+		return StdStringAppend(h, _Ptr, (uint)length);
 	}
 
 	unsafe internal static StdString* StdStringAppend(StdString* h, StdString* _Right)
 	{
-		sbyte* ptr = (sbyte*)_Right;
+		sbyte* chars = (sbyte*)_Right;
 		if (16u <= (uint)(*(int*)((byte*)_Right + 20)))
 		{
-			ptr = *(sbyte**)_Right;
+			chars = *(sbyte**)_Right;
 		}
-		return StdStringAppend(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
+		return StdStringAppend(h, chars, (uint)(*(int*)((byte*)_Right + 16)));
 	}
 
 	unsafe internal static StdString* StdStringAssignOperator(StdString* h, sbyte* _Ptr)
 	{
-		sbyte* ptr = _Ptr;
+		sbyte* end = _Ptr;
 		if (*_Ptr != 0)
 		{
 			do
 			{
-				++ptr;
+				++end;
 			}
-			while (*ptr != 0);
+			while (*end != 0);
 		}
-		int num = (int)(ptr - _Ptr);
-		return StdStringAssign(h, _Ptr, (uint)num);
+		int length = (int)(end - _Ptr);
+		return StdStringAssign(h, _Ptr, (uint)length);
 	}
 
 	internal unsafe static void DestroyStringStorage(StdStringBase* h)
@@ -1514,11 +1514,11 @@ internal partial class Module1
 		// pointers fail this test and return false.
 		if (pv != null && ((nint)pv & -65536) == 0)
 		{
-			ushort num = (ushort)(nint)pv;
-			HINSTANCE__* instance = FindStringResourceInstance(num, 0);
+			ushort id = (ushort)(nint)pv;
+			HINSTANCE__* instance = FindStringResourceInstance(id, 0);
 			if (instance != null)
 			{
-				LoadStringResource(h, instance, num);
+				LoadStringResource(h, instance, id);
 			}
 			// True means the value was an id. It holds even when no module has that resource and
 			// the string is left unchanged.
@@ -1539,25 +1539,25 @@ internal partial class Module1
 
 	unsafe internal static CSimpleString* SetString(CSimpleString* h, sbyte* pszSrc)
 	{
-		int num;
+		int length;
 		if (pszSrc != null)
 		{
-			sbyte* ptr = pszSrc;
+			sbyte* end = pszSrc;
 			if (*pszSrc != 0)
 			{
 				do
 				{
-					++ptr;
+					++end;
 				}
-				while (*ptr != 0);
+				while (*end != 0);
 			}
-			num = (int)(ptr - pszSrc);
+			length = (int)(end - pszSrc);
 		}
 		else
 		{
-			num = 0;
+			length = 0;
 		}
-		SetString(h, pszSrc, num);
+		SetString(h, pszSrc, length);
 		return h;
 	}
 
@@ -1599,22 +1599,22 @@ internal partial class Module1
 
 	unsafe internal static sbyte* StdStringPointer(StdStringVal* h)
 	{
-		sbyte* ptr = (sbyte*)h;
+		sbyte* chars = (sbyte*)h;
 		if (16u <= (uint)(*(int*)((byte*)h + 20)))
 		{
-			ptr = *(sbyte**)h;
+			chars = *(sbyte**)h;
 		}
-		return ptr;
+		return chars;
 	}
 
 	unsafe internal static sbyte* StdStringConstPointer(StdStringVal* h)
 	{
-		sbyte* ptr = (sbyte*)h;
+		sbyte* chars = (sbyte*)h;
 		if (16u <= (uint)(*(int*)((byte*)h + 20)))
 		{
-			ptr = *(sbyte**)h;
+			chars = *(sbyte**)h;
 		}
-		return ptr;
+		return chars;
 	}
 
 	unsafe internal static CharAllocator* CopyCharAllocator(CharAllocator* h, CharAllocator* _Al)
@@ -1678,17 +1678,17 @@ internal partial class Module1
 
 	internal unsafe static StdString* StdStringAssign(StdString* h, sbyte* _Ptr)
 	{
-		sbyte* ptr = _Ptr;
+		sbyte* end = _Ptr;
 		if (*_Ptr != 0)
 		{
 			do
 			{
-				++ptr;
+				++end;
 			}
-			while (*ptr != 0);
+			while (*end != 0);
 		}
-		int num = (int)(ptr - _Ptr);
-		return StdStringAssign(h, _Ptr, (uint)num);
+		int length = (int)(end - _Ptr);
+		return StdStringAssign(h, _Ptr, (uint)length);
 	}
 
 	unsafe internal static sbyte* AllocateChars(CharAllocator* h, uint _Count)
@@ -1862,38 +1862,38 @@ internal partial class Module1
 
 	unsafe internal static void SetStringChars(CSimpleString* h, sbyte* pszSrc)
 	{
-		int num;
+		int length;
 		if (pszSrc != null)
 		{
-			sbyte* ptr = pszSrc;
+			sbyte* end = pszSrc;
 			if (*pszSrc != 0)
 			{
 				do
 				{
-					++ptr;
+					++end;
 				}
-				while (*ptr != 0);
+				while (*end != 0);
 			}
-			num = (int)(ptr - pszSrc);
+			length = (int)(end - pszSrc);
 		}
 		else
 		{
-			num = 0;
+			length = 0;
 		}
-		SetString(h, pszSrc, num);
+		SetString(h, pszSrc, length);
 	}
 
 	internal unsafe static void ParameterDestroyRange(ParameterVector* h, SimpleDbParameter* _First, SimpleDbParameter* _Last)
 	{
-		SimpleDbParameter* ptr = _First;
+		SimpleDbParameter* parameter = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				DestroyParameter(ptr);
-				ptr = (SimpleDbParameter*)((byte*)ptr + 72);
+				DestroyParameter(parameter);
+				parameter = (SimpleDbParameter*)((byte*)parameter + 72);
 			}
-			while (ptr != _Last);
+			while (parameter != _Last);
 		}
 	}
 
@@ -2008,16 +2008,16 @@ internal partial class Module1
 		{
 			return 0;
 		}
-		sbyte* ptr = psz;
+		sbyte* end = psz;
 		if (*psz != 0)
 		{
 			do
 			{
-				++ptr;
+				++end;
 			}
-			while (*ptr != 0);
+			while (*end != 0);
 		}
-		return (int)(ptr - psz);
+		return (int)(end - psz);
 	}
 
 	unsafe internal static void CopyChars(sbyte* pchDest, uint nDestLen, sbyte* pchSrc, int nChars)
@@ -2062,12 +2062,12 @@ internal partial class Module1
 
 	unsafe internal static void ConvertToMultiByte(sbyte* pszDest, int nDestLength, char* pszSrc, int nSrcLength)
 	{
-		WideCharToMultiByte(3u, 0u, pszSrc, nSrcLength, pszDest, nDestLength, null, null);
+		WideCharToMultiByte(ThreadCodePage(), 0u, pszSrc, nSrcLength, pszDest, nDestLength, null, null);
 	}
 
 	unsafe internal static int GetMultiByteLength(char* pszSource, int nLength)
 	{
-		return WideCharToMultiByte(3u, 0u, pszSource, nLength, null, 0, null, null);
+		return WideCharToMultiByte(ThreadCodePage(), 0u, pszSource, nLength, null, 0, null, null);
 	}
 
 	unsafe internal static sbyte* PrepareWrite(CSimpleString* h, int nLength)
@@ -2076,11 +2076,11 @@ internal partial class Module1
 		{
 			AtlThrow(-2147024809);
 		}
-		CStringData* ptr = (CStringData*)(*(sbyte**)h - 16);
+		CStringData* data = (CStringData*)(*(sbyte**)h - 16);
 		// The fast path is taken only when the buffer is unshared (ref count at offset 12 is 1 or
 		// less) and the allocated length at offset 8 is at least nLength. Either condition failing
 		// makes the OR negative.
-		if ((1 - *(int*)((byte*)ptr + 12) | *(int*)((byte*)ptr + 8) - nLength) < 0)
+		if ((1 - *(int*)((byte*)data + 12) | *(int*)((byte*)data + 8) - nLength) < 0)
 		{
 			PrepareWriteSlow(h, nLength);
 		}
@@ -2102,37 +2102,37 @@ internal partial class Module1
 
 	unsafe internal static void PrepareWriteSlow(CSimpleString* h, int nLength)
 	{
-		CStringData* ptr = (CStringData*)(*(sbyte**)h - 16);
-		int num = *(int*)((byte*)ptr + 4);
+		CStringData* data = (CStringData*)(*(sbyte**)h - 16);
+		int newLength = *(int*)((byte*)data + 4);
 		// The request is raised to at least the current length (offset 4), so truncating never
 		// discards data still in use.
-		num = ((num <= nLength) ? nLength : num);
-		nLength = num;
+		newLength = ((newLength <= nLength) ? nLength : newLength);
+		nLength = newLength;
 		// A shared buffer, with ref count above 1, is always copied by ForkString, even if it is large
 		// enough.
-		if (*(int*)((byte*)ptr + 12) > 1)
+		if (*(int*)((byte*)data + 12) > 1)
 		{
 			ForkString(h, nLength);
 		}
 		else
 		{
-			int num2 = *(int*)((byte*)ptr + 8);
-			if (num2 < nLength)
+			int allocLength = *(int*)((byte*)data + 8);
+			if (allocLength < nLength)
 			{
-				num = num2;
+				newLength = allocLength;
 				// Growth is 1.5 times up to 1 GiB, then a flat 1 MiB step, never less than the
 				// request. With 100 allocated and 120 asked, 150 is used; with 100 and 200 asked,
 				// 200 is used.
-				if (num > 1073741824)
+				if (newLength > 1073741824)
 				{
-					num=num+1048576;
+					newLength = newLength + 1048576;
 				}
 				else
 				{
-					num=num/2+num;
+					newLength = newLength / 2 + newLength;
 				}
-				num = ((num >= nLength) ? num : nLength);
-				ReallocateString(h, num);
+				newLength = ((newLength >= nLength) ? newLength : nLength);
+				ReallocateString(h, newLength);
 			}
 		}
 	}
@@ -2331,8 +2331,8 @@ internal partial class Module1
 
 	internal unsafe static void ConstructStringAt(CStringAllocator* __unnamed000, CString* _Ptr, CString* h)
 	{
-		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
-		*(int*)_Ptr = (int)((byte*)ptr + 16);
+		CStringData* data = CloneStringData((CStringData*)(*(sbyte**)h - 16));
+		*(int*)_Ptr = (int)((byte*)data + 16);
 	}
 
 	internal unsafe static SimpleDbParameterAllocator* ForwardParameterAllocator(SimpleDbParameterAllocator* _Val)
@@ -2382,15 +2382,15 @@ internal partial class Module1
 
 	internal unsafe static void DestroyStringRange(CString* _First, CString* _Last, CStringAllocator* _Al)
 	{
-		CString* ptr = _First;
+		CString* str = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				DestroyStringBase((CSimpleString*)ptr);
-				ptr = (CString*)((byte*)ptr + 4);
+				DestroyStringBase((CSimpleString*)str);
+				str = (CString*)((byte*)str + 4);
 			}
-			while (ptr != _Last);
+			while (str != _Last);
 		}
 	}
 
@@ -2441,15 +2441,15 @@ internal partial class Module1
 
 	internal unsafe static void DestroyParameterRange(SimpleDbParameter* _First, SimpleDbParameter* _Last, SimpleDbParameterElementAllocator* _Al)
 	{
-		SimpleDbParameter* ptr = _First;
+		SimpleDbParameter* parameter = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				DestroyParameter(ptr);
-				ptr = (SimpleDbParameter*)((byte*)ptr + 72);
+				DestroyParameter(parameter);
+				parameter = (SimpleDbParameter*)((byte*)parameter + 72);
 			}
-			while (ptr != _Last);
+			while (parameter != _Last);
 		}
 	}
 
@@ -2468,17 +2468,17 @@ internal partial class Module1
 
 	unsafe internal static uint NumericCalculateGrowth(NumericVector* h, uint _Newsize)
 	{
-		uint num = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 3;
-		uint num2 = num >> 1;
+		uint oldCapacity = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 3;
+		uint half = oldCapacity >> 1;
 		// Growth is 1.5 times the capacity. If that would pass the maximum of 536870911 elements,
 		// the requested size is returned instead. Capacity 10 with a request of 11 gives 15.
-		if (num > 536870911 - num2)
+		if (oldCapacity > 536870911 - half)
 		{
 			return _Newsize;
 		}
-		uint num3 = num2 + num;
-		uint num4 = ((num3 >= _Newsize) ? num3 : _Newsize);
-		return num4;
+		uint geometric = half + oldCapacity;
+		uint newCapacity = ((geometric >= _Newsize) ? geometric : _Newsize);
+		return newCapacity;
 	}
 
 	unsafe internal static void NumericMoveRange(NumericVector* h, NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
@@ -2503,28 +2503,28 @@ internal partial class Module1
 
 	unsafe internal static NUMERICDATA* AllocateNumerics(NumericDataAllocator* h, uint _Count)
 	{
-		uint num = _Count << 3;
-		void* ptr;
+		uint bytes = _Count << 3;
+		void* block;
 		// A count over 536870911 would overflow count*8 in 32 bits. MaxValue is requested instead,
 		// so that allocation fails rather than returning a too-small block.
 		if (536870911 < _Count)
 		{
-			num = uint.MaxValue;
-			ptr = AllocateAligned(num);
+			bytes = uint.MaxValue;
+			block = AllocateAligned(bytes);
 		}
-		else if (num >= 4096)
+		else if (bytes >= 4096)
 		{
-			ptr = AllocateAligned(num);
+			block = AllocateAligned(bytes);
 		}
-		else if (num != 0)
+		else if (bytes != 0)
 		{
-			ptr = @new(num);
+			block = @new(bytes);
 		}
 		else
 		{
-			ptr = null;
+			block = null;
 		}
-		return (NUMERICDATA*)ptr;
+		return (NUMERICDATA*)block;
 	}
 
 	unsafe internal static NumericDataAllocator* CopyNumericAllocator(NumericDataAllocator* h)
@@ -2542,16 +2542,16 @@ internal partial class Module1
 
 	unsafe internal static uint StringCalculateGrowth(StringVector* h, uint _Newsize)
 	{
-		uint num = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 2;
-		uint num2 = num >> 1;
+		uint oldCapacity = (uint)(*(int*)((byte*)h + 8) - *(int*)h) >> 2;
+		uint half = oldCapacity >> 1;
 		// Same 1.5 times growth for the four-byte string vector, bounded by 1073741823 elements.
-		if (num > 1073741823 - num2)
+		if (oldCapacity > 1073741823 - half)
 		{
 			return _Newsize;
 		}
-		uint num3 = num2 + num;
-		uint num4 = ((num3 >= _Newsize) ? num3 : _Newsize);
-		return num4;
+		uint geometric = half + oldCapacity;
+		uint newCapacity = ((geometric >= _Newsize) ? geometric : _Newsize);
+		return newCapacity;
 	}
 
 	unsafe internal static void StringMoveRange(StringVector* h, CString* _First, CString* _Last, CString* _Dest)
@@ -2576,27 +2576,27 @@ internal partial class Module1
 
 	unsafe internal static CString* AllocateStrings(CStringAllocator* h, uint _Count)
 	{
-		uint num = _Count << 2;
-		void* ptr;
+		uint bytes = _Count << 2;
+		void* block;
 		// Same overflow guard for four-byte elements: counts above 1073741823 would wrap count*4.
 		if (1073741823 < _Count)
 		{
-			num = uint.MaxValue;
-			ptr = AllocateAligned(num);
+			bytes = uint.MaxValue;
+			block = AllocateAligned(bytes);
 		}
-		else if (num >= 4096)
+		else if (bytes >= 4096)
 		{
-			ptr = AllocateAligned(num);
+			block = AllocateAligned(bytes);
 		}
-		else if (num != 0)
+		else if (bytes != 0)
 		{
-			ptr = @new(num);
+			block = @new(bytes);
 		}
 		else
 		{
-			ptr = null;
+			block = null;
 		}
-		return (CString*)ptr;
+		return (CString*)block;
 	}
 
 	unsafe internal static CStringAllocator* CopyStringAllocator(CStringAllocator* h)
@@ -2607,8 +2607,8 @@ internal partial class Module1
 	[SpecialName]
 	unsafe internal static CString* CopyString(CString* h, CString* strSrc)
 	{
-		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)strSrc - 16));
-		*(int*)h = (int)((byte*)ptr + 16);
+		CStringData* data = CloneStringData((CStringData*)(*(sbyte**)strSrc - 16));
+		*(int*)h = (int)((byte*)data + 16);
 		return h;
 	}
 
@@ -2650,14 +2650,14 @@ internal partial class Module1
 	unsafe internal static int GetMultiByteLength(char* pszSource)
 	{
 		// The -1 length counts the terminator, so one is subtracted to give the character count.
-		return WideCharToMultiByte(3u, 0u, pszSource, -1, null, 0, null, null) - 1;
+		return WideCharToMultiByte(ThreadCodePage(), 0u, pszSource, -1, null, 0, null, null) - 1;
 	}
 
 	[SpecialName]
 	unsafe internal static CSimpleString* CopyStringBase(CSimpleString* h, CSimpleString* strSrc)
 	{
-		CStringData* ptr = (CStringData*)(*(sbyte**)strSrc - 16);
-		*(int*)h = (int)((byte*)CloneStringData(ptr) + 16);
+		CStringData* data = (CStringData*)(*(sbyte**)strSrc - 16);
+		*(int*)h = (int)((byte*)CloneStringData(data) + 16);
 		return h;
 	}
 
@@ -2710,27 +2710,27 @@ internal partial class Module1
 	unsafe internal static void* AllocateAligned(uint _Bytes)
 	{
 		// Over-allocates by 35 bytes: 32 for alignment plus 4 to store the raw pointer just below
-		// the aligned block. The check on num catches unsigned wrap-around and forces the request
+		// the aligned block. The check on blockSize catches unsigned wrap-around and forces the request
 		// to MaxValue so it fails.
-		uint num = _Bytes + 35;
-		uint num2;
-		if (num > _Bytes)
+		uint blockSize = _Bytes + 35;
+		uint size;
+		if (blockSize > _Bytes)
 		{
-			num2 = num;
+			size = blockSize;
 		}
 		else
 		{
-			num2 = uint.MaxValue;
+			size = uint.MaxValue;
 		}
-		num = num2;
-		uint num3 = (uint)@new(num);
-		if (num3 != 0)
+		blockSize = size;
+		uint raw = (uint)@new(blockSize);
+		if (raw != 0)
 		{
 			// Rounds up to a 32-byte boundary. For a raw pointer of 0x1004, 0x1004+35 = 0x1027,
 			// masked to 0x1020, and the raw value sits at 0x101C for freeing.
-			void* ptr = (void*)(num3 + 35 & 4294967264u);
-			*(int*)((byte*)ptr - 4) = (int)num3;
-			return ptr;
+			void* aligned = (void*)(raw + 35 & 4294967264u);
+			*(int*)((byte*)aligned - 4) = (int)raw;
+			return aligned;
 		}
 		// A failed allocation does not return null; it reports an invalid parameter through the C
 		// runtime.
@@ -2753,9 +2753,9 @@ internal partial class Module1
 
 	unsafe internal static NUMERICDATA* MoveNumerics(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, NumericDataAllocator* _Al)
 	{
-		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
-		memmove(_Dest, _First, num);
-		return (NUMERICDATA*)((int)num + (nint)_Dest);
+		uint bytes = (uint)(int)((byte*)_Last - (byte*)_First);
+		memmove(_Dest, _First, bytes);
+		return (NUMERICDATA*)((int)bytes + (nint)_Dest);
 	}
 
 	unsafe internal static int NumericDistance(NUMERICDATA** _First, NUMERICDATA** _Last)
@@ -2765,18 +2765,18 @@ internal partial class Module1
 
 	internal static uint NumericBytes(uint _Count)
 	{
-		uint num = _Count << 3;
-		uint num2;
+		uint bytes = _Count << 3;
+		uint result;
 		if (536870911 >= _Count)
 		{
-			num2 = num;
+			result = bytes;
 		}
 		else
 		{
-			num2 = uint.MaxValue;
+			result = uint.MaxValue;
 		}
-		num = num2;
-		return num;
+		bytes = result;
+		return bytes;
 	}
 
 	unsafe internal static int StringDistance(CString** _First, CString** _Last)
@@ -2786,18 +2786,18 @@ internal partial class Module1
 
 	internal static uint StringBytes(uint _Count)
 	{
-		uint num = _Count << 2;
-		uint num2;
+		uint bytes = _Count << 2;
+		uint result;
 		if (1073741823 >= _Count)
 		{
-			num2 = num;
+			result = bytes;
 		}
 		else
 		{
-			num2 = uint.MaxValue;
+			result = uint.MaxValue;
 		}
-		num = num2;
-		return num;
+		bytes = result;
+		return bytes;
 	}
 
 	internal unsafe static void DestroyStringAt(CStringAllocator* __unnamed000, CString* _Ptr)
@@ -2837,9 +2837,9 @@ internal partial class Module1
 
 	unsafe internal static NUMERICDATA* MoveNumericsTagged(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest, NumericDataAllocator* __unnamed003, _Really_trivial_ptr_iterator_tag __unnamed004, true_type __unnamed005)
 	{
-		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
-		memmove(_Dest, _First, num);
-		return (NUMERICDATA*)((int)num + (nint)_Dest);
+		uint bytes = (uint)(int)((byte*)_Last - (byte*)_First);
+		memmove(_Dest, _First, bytes);
+		return (NUMERICDATA*)((int)bytes + (nint)_Dest);
 	}
 
 	unsafe internal static _Unused_parameter* InitUnusedParameter(_Unused_parameter* h, true_type* A_0)
@@ -2872,20 +2872,20 @@ internal partial class Module1
 		*(int*)_It = (int)_UIt;
 	}
 
-	internal unsafe static void* DeleteString(CString* h, uint A_0)
+	internal unsafe static void* DeleteString(CString* h, uint flags)
 	{
 		DestroyStringBase((CSimpleString*)h);
-		if ((A_0 & 1) != 0)
+		if ((flags & 1) != 0)
 		{
 			delete(h, 4u);
 		}
 		return h;
 	}
 
-	internal unsafe static void* DeleteParameter(SimpleDbParameter* h, uint A_0)
+	internal unsafe static void* DeleteParameter(SimpleDbParameter* h, uint flags)
 	{
 		DestroyParameter(h);
-		if ((A_0 & 1) != 0)
+		if ((flags & 1) != 0)
 		{
 			delete(h, 72u);
 		}
@@ -2901,16 +2901,16 @@ internal partial class Module1
 
 	unsafe internal static void StringBackoutDestroy(StringBackout* h)
 	{
-		CString* val = *(CString**)((byte*)h + 4);
-		CString* ptr = *(CString**)h;
-		if (ptr != val)
+		CString* last = *(CString**)((byte*)h + 4);
+		CString* first = *(CString**)h;
+		if (first != last)
 		{
 			do
 			{
-				DestroyStringBase((CSimpleString*)ptr);
-				ptr = (CString*)((byte*)ptr + 4);
+				DestroyStringBase((CSimpleString*)first);
+				first = (CString*)((byte*)first + 4);
 			}
-			while (ptr != val);
+			while (first != last);
 		}
 	}
 
@@ -2929,24 +2929,24 @@ internal partial class Module1
 
 	unsafe internal static NUMERICDATA* MoveNumericsPlain(NUMERICDATA* _First, NUMERICDATA* _Last, NUMERICDATA* _Dest)
 	{
-		uint num = (uint)(int)((byte*)_Last - (byte*)_First);
-		memmove(_Dest, _First, num);
-		return (NUMERICDATA*)((int)num + (nint)_Dest);
+		uint bytes = (uint)(int)((byte*)_Last - (byte*)_First);
+		memmove(_Dest, _First, bytes);
+		return (NUMERICDATA*)((int)bytes + (nint)_Dest);
 	}
 
 	unsafe internal static void StringBackoutEmplace(StringBackout* h, CString* n)
 	{
-		CString* num = *(CString**)((byte*)h + 4);
-		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
-		*(int*)num = (int)((byte*)ptr + 16);
+		CString* slot = *(CString**)((byte*)h + 4);
+		CStringData* data = CloneStringData((CStringData*)(*(int*)n - 16));
+		*(int*)slot = (int)((byte*)data + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
 
 	unsafe internal static void StringBackoutPushBack(StringBackout* h, CString* n)
 	{
-		CString* num = *(CString**)((byte*)h + 4);
-		CStringData* ptr = CloneStringData((CStringData*)(*(int*)n - 16));
-		*(int*)num = (int)((byte*)ptr + 16);
+		CString* slot = *(CString**)((byte*)h + 4);
+		CStringData* data = CloneStringData((CStringData*)(*(int*)n - 16));
+		*(int*)slot = (int)((byte*)data + 16);
 		*(int*)((byte*)h + 4) = *(int*)((byte*)h + 4) + 4;
 	}
 
@@ -2957,8 +2957,8 @@ internal partial class Module1
 
 	internal unsafe static void ConstructStringCopy(CStringAllocator* __unnamed000, CString* _Ptr, CString* h)
 	{
-		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
-		*(int*)_Ptr = (int)((byte*)ptr + 16);
+		CStringData* data = CloneStringData((CStringData*)(*(sbyte**)h - 16));
+		*(int*)_Ptr = (int)((byte*)data + 16);
 	}
 
 	unsafe internal static CString* ForwardStringRef(CString* _Arg)
@@ -2968,8 +2968,8 @@ internal partial class Module1
 
 	unsafe internal static void ConstructStringCopyAlt(CStringAllocator* __unnamed000, CString* _Ptr, CString* h)
 	{
-		CStringData* ptr = CloneStringData((CStringData*)(*(sbyte**)h - 16));
-		*(int*)_Ptr = (int)((byte*)ptr + 16);
+		CStringData* data = CloneStringData((CStringData*)(*(sbyte**)h - 16));
+		*(int*)_Ptr = (int)((byte*)data + 16);
 	}
 
 	unsafe internal static ParamValue* InitParamValue(ParamValue* h)
@@ -2983,12 +2983,12 @@ internal partial class Module1
 		// A self-assignment check; StdStringAssign is not called with the string's own buffer.
 		if (h != _Right)
 		{
-			sbyte* ptr = (sbyte*)_Right;
+			sbyte* chars = (sbyte*)_Right;
 			if (16u <= (uint)(*(int*)((byte*)_Right + 20)))
 			{
-				ptr = *(sbyte**)_Right;
+				chars = *(sbyte**)_Right;
 			}
-			StdStringAssign(h, ptr, (uint)(*(int*)((byte*)_Right + 16)));
+			StdStringAssign(h, chars, (uint)(*(int*)((byte*)_Right + 16)));
 		}
 		return h;
 	}
@@ -3059,19 +3059,19 @@ internal partial class Module1
 		{
 			char[] separator = new char[1] { SplitOn[0] };
 			string[] array = Source.Split(separator);
-			int num = 0;
+			int i = 0;
 			if (0 < array.Length)
 			{
 				do
 				{
-					if (!array[num].StartsWith(Key))
+					if (!array[i].StartsWith(Key))
 					{
-						stringBuilder.Append(array[num]);
+						stringBuilder.Append(array[i]);
 						stringBuilder.Append(SplitOn);
 					}
-					++num;
+					++i;
 				}
-				while (num < array.Length);
+				while (i < array.Length);
 			}
 		}
 		return stringBuilder.ToString();
@@ -3208,7 +3208,7 @@ internal partial class Module1
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[SecurityCritical]
 	[PrePrepareMethod]
-	internal static void DomainUnload(object A_0, EventArgs A_1)
+	internal static void DomainUnload(object source, EventArgs arguments)
 	{
 		// The exchange on uninitialized makes the unload work run at most once, even if the event
 		// fires again. It also does nothing if initialisation never completed.
@@ -3216,9 +3216,9 @@ internal partial class Module1
 		{
 			// Only the last module reference, when moduleCount reaches zero, runs UninitializeDefaultDomain. Each unload still
 			// runs the app-domain exit callbacks.
-			bool flag = Interlocked.Decrement(ref moduleCount) == 0;
+			bool last = Interlocked.Decrement(ref moduleCount) == 0;
 			RunAppExitCallback();
-			if (flag)
+			if (last)
 			{
 				UninitializeDefaultDomain();
 			}
@@ -3234,9 +3234,9 @@ internal partial class Module1
 		{
 			// Same decrement-then-callback order as DomainUnload. Errors during this cleanup are
 			// wrapped with the original load failure instead of replacing it.
-			bool flag = Interlocked.Decrement(ref moduleCount) == 0;
+			bool last = Interlocked.Decrement(ref moduleCount) == 0;
 			RunAppExitCallback();
-			if (flag)
+			if (last)
 			{
 				UninitializeDefaultDomain();
 			}
@@ -3459,60 +3459,59 @@ internal partial class Module1
 	[SecurityCritical]
 	unsafe internal static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, void*** __ponexitend_e, void*** __ponexitbegin_e)
 	{
-		bool locked = true;
 		delegate*<void> registered = null;
 		if (func == null)
 		{
 			return -1;
 		}
 		// If the lock was never initialised, nothing is registered and the method returns -1.
-		if (TryEnterLock() == locked)
+		if (TryEnterLock())
 		{
 			try
 			{
 				try
 				{
-					void** ptr = (void**)DecodePointer(*__ponexitbegin_e);
-					void** ptr2 = (void**)DecodePointer(*__ponexitend_e);
-					int num = (int)((byte*)ptr2 - (byte*)ptr);
+					void** begin = (void**)DecodePointer(*__ponexitbegin_e);
+					void** end = (void**)DecodePointer(*__ponexitend_e);
+					int usedBytes = (int)((byte*)end - (byte*)begin);
 					// Grows the exit list only when it is full: size-1 < used slots. With size 32
 					// and 31 entries used (124 bytes, 124>>2 = 31), 31 < 31 is false, so one slot
 					// is still free. At 32 used it grows.
-					if (*__pexit_list_size - 1 < (uint)num >> 2)
+					if (*__pexit_list_size - 1 < (uint)usedBytes >> 2)
 					{
 						try
 						{
 							// Grows by the current byte size capped at 2048 bytes. With 32 slots,
 							// 128 bytes becomes 256; at 1024 slots, 4096 bytes becomes 6144.
-							uint num2 = *__pexit_list_size * 4;
-							uint num3 = (num2 < 2048) ? num2 : 2048u;
-							IntPtr intPtr = Marshal.ReAllocHGlobal(new IntPtr(ptr), new IntPtr((int)(num2 + num3)));
+							uint oldBytes = *__pexit_list_size * 4;
+							uint extraBytes = (oldBytes < 2048) ? oldBytes : 2048u;
+							IntPtr block = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(oldBytes + extraBytes)));
 							// The end pointer is rebuilt from its byte offset, because
 							// ReAllocHGlobal may return a new address.
-							ptr2 = (void**)((byte*)intPtr.ToPointer() + num);
-							ptr = (void**)intPtr.ToPointer();
-							uint num4 = *__pexit_list_size;
+							end = (void**)((byte*)block.ToPointer() + usedBytes);
+							begin = (void**)block.ToPointer();
+							uint oldSize = *__pexit_list_size;
 							// The slot count grows by at most 512, so it stays in step with the
 							// byte growth: a 2048-byte cap is 512 four-byte slots.
-							uint num5 = (512u < num4) ? 512u : num4;
-							*__pexit_list_size = num4 + num5;
+							uint extraSlots = (512u < oldSize) ? 512u : oldSize;
+							*__pexit_list_size = oldSize + extraSlots;
 						}
 						catch (OutOfMemoryException)
 						{
 							// If the large growth runs out of memory, it retries with only 4 extra
 							// slots (16 bytes). The end pointer is rebased from its old offset, because
 							// the block may have moved.
-							IntPtr intPtr2 = Marshal.ReAllocHGlobal(new IntPtr(ptr), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
-							ptr2 = (void**)((byte*)intPtr2.ToPointer() + ((byte*)ptr2 - (byte*)ptr));
-							ptr = (void**)intPtr2.ToPointer();
+							IntPtr smaller = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(*__pexit_list_size * 4 + 16)));
+							end = (void**)((byte*)smaller.ToPointer() + ((byte*)end - (byte*)begin));
+							begin = (void**)smaller.ToPointer();
 							*__pexit_list_size = *__pexit_list_size + 4;
 						}
 					}
-					*ptr2 = func;
-					ptr2 = ptr2 + 1;
+					*end = func;
+					end = end + 1;
 					registered = func;
-					*__ponexitbegin_e = (void**)EncodePointer(ptr);
-					*__ponexitend_e = (void**)EncodePointer(ptr2);
+					*__ponexitbegin_e = (void**)EncodePointer(begin);
+					*__ponexitend_e = (void**)EncodePointer(end);
 				}
 				catch (OutOfMemoryException)
 				{
@@ -3536,7 +3535,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	unsafe internal static int _initatexit_m()
 	{
-		int num = 0;
+		int result = 0;
 		if (InitLock())
 		{
 			// 128 bytes holds 32 four-byte entries, which matches the initial list size of 32.
@@ -3544,9 +3543,9 @@ internal partial class Module1
 			__onexitbegin_m = (void**)EncodePointer(intPtr.ToPointer());
 			__onexitend_m = __onexitbegin_m;
 			__exit_list_size = 32u;
-			num = 1;
+			result = 1;
 		}
-		return num;
+		return result;
 	}
 
 	[SecurityCritical]
