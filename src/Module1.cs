@@ -1356,11 +1356,11 @@ internal partial class Module1
 		return StdStringAssign(h, _Ptr, (uint)length);
 	}
 
-	internal unsafe static void DestroyStringStorage(StdStringBase* h)
+	internal unsafe static void DestroyStringStorage(StdStringPair* h)
 	{
 	}
 
-	internal unsafe static void DestroyStringStorageAlt(StdStringPair* h)
+	internal unsafe static void DestroyStringStorage(StdStringBase* h)
 	{
 	}
 
@@ -1622,31 +1622,31 @@ internal partial class Module1
 		return h;
 	}
 
-	unsafe internal static StdStringVal* GetStringValue(StdStringBase* h)
+	unsafe internal static StdStringVal* GetStringValue(StdStringPair* h)
 	{
 		return (StdStringVal*)h;
 	}
 
-	unsafe internal static StdStringVal* GetStringValueConst(StdStringBase* h)
+	unsafe internal static StdStringVal* GetStringValueConst(StdStringPair* h)
 	{
 		return (StdStringVal*)h;
 	}
 
-	unsafe internal static CharAllocator* GetCharAllocator(StdStringBase* h)
+	unsafe internal static CharAllocator* GetCharAllocator(StdStringPair* h)
 	{
 		return (CharAllocator*)h;
 	}
 
-	unsafe internal static CharAllocator* GetCharAllocatorConst(StdStringBase* h)
+	unsafe internal static CharAllocator* GetCharAllocatorConst(StdStringPair* h)
 	{
 		return (CharAllocator*)h;
 	}
 
-	internal unsafe static void DestroyStringPair(StdStringBase* h)
+	internal unsafe static void DestroyStringPair(StdStringPair* h)
 	{
 	}
 
-	internal unsafe static void InitStringPair(StdStringBase* h, CharAllocator* _Al)
+	internal unsafe static void InitStringPair(StdStringPair* h, CharAllocator* _Al)
 	{
 	}
 
@@ -1902,22 +1902,22 @@ internal partial class Module1
 		return (uint)((*(int*)((byte*)h + 8) - *(int*)h) / 72);
 	}
 
-	unsafe internal static StdStringVal* GetStringValueAlt(StdStringPair* h)
+	unsafe internal static StdStringVal* GetStringValue(StdStringBase* h)
 	{
 		return (StdStringVal*)h;
 	}
 
-	unsafe internal static StdStringVal* GetStringValueAltConst(StdStringPair* h)
+	unsafe internal static StdStringVal* GetStringValueConst(StdStringBase* h)
 	{
 		return (StdStringVal*)h;
 	}
 
-	unsafe internal static CharAllocator* GetCharAllocatorAlt(StdStringPair* h)
+	unsafe internal static CharAllocator* GetCharAllocator(StdStringBase* h)
 	{
 		return (CharAllocator*)h;
 	}
 
-	unsafe internal static CharAllocator* GetCharAllocatorAltConst(StdStringPair* h)
+	unsafe internal static CharAllocator* GetCharAllocatorConst(StdStringBase* h)
 	{
 		return (CharAllocator*)h;
 	}
@@ -2993,7 +2993,7 @@ internal partial class Module1
 		return h;
 	}
 
-	internal unsafe static void ConstructStringStorage(StdStringBase* h, CharAllocator* _Al)
+	internal unsafe static void ConstructStringStorage(StdStringPair* h, CharAllocator* _Al)
 	{
 	}
 

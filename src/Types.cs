@@ -12,9 +12,9 @@ namespace b
 	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ParameterConstIterator { } // vector const iterator
 	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct DbConnectHandle { } // GCHandle slot of a DbConnect
 	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct StringHandle { } // GCHandle slot of a String
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdString { } // std::string, its base and its pair
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdStringBase { }
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdString { } // std::string, its pair and its base
 	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdStringPair { }
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct StdStringBase { }
 	[StructLayout(LayoutKind.Sequential, Size = 24)]
 	internal struct StdStringVal
 	{
