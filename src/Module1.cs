@@ -794,16 +794,16 @@ internal partial class Module1
 	unsafe internal static ConnectWrapper* AssignConnectWrapper(ConnectWrapper* h, ConnectWrapper* _Right)
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)_Right + 4));
+		GCHandle handle = (GCHandle)value;
+		handle.Target = PeekConnect((DbConnectHandle*)((byte*)_Right + 4));
 		return h;
 	}
 
 	unsafe internal static ConnectWrapper* CopyConnectWrapper(ConnectWrapper* h, ConnectWrapper* _Right)
 	{
 		IntPtr value = new IntPtr(*(int*)((byte*)h + 4));
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = PeekConnect((DbConnectHandle*)((byte*)_Right + 4));
+		GCHandle handle = (GCHandle)value;
+		handle.Target = PeekConnect((DbConnectHandle*)((byte*)_Right + 4));
 		return h;
 	}
 
@@ -1109,15 +1109,15 @@ internal partial class Module1
 	unsafe internal static DbConnect GetConnect(DbConnectHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
-		return (DbConnect)gCHandle.Target;
+		GCHandle handle = (GCHandle)value;
+		return (DbConnect)handle.Target;
 	}
 
 	unsafe internal static DbConnectHandle* SetConnect(DbConnectHandle* h, DbConnectHandle* r)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = PeekConnect(r);
+		GCHandle handle = (GCHandle)value;
+		handle.Target = PeekConnect(r);
 		return h;
 	}
 
@@ -1126,8 +1126,8 @@ internal partial class Module1
 	unsafe internal static DbConnectHandle* SetConnect(DbConnectHandle* h, DbConnect t)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = t;
+		GCHandle handle = (GCHandle)value;
+		handle.Target = t;
 		return h;
 	}
 
@@ -1136,20 +1136,20 @@ internal partial class Module1
 	unsafe internal static void FreeConnect(DbConnectHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
+		GCHandle handle = (GCHandle)value;
 		// Frees the GC handle and zeroes the slot. Any later GetConnect on this wrapper is invalid
 		// until AllocConnect runs again.
-		gCHandle.Free();
+		handle.Free();
 		*(int*)h = 0;
 	}
 
 	unsafe internal static DbConnectHandle* AllocConnect(DbConnectHandle* h, DbConnectHandle* r)
 	{
 		IntPtr value = new IntPtr(*(int*)r);
-		GCHandle gCHandle = (GCHandle)value;
+		GCHandle handle = (GCHandle)value;
 		// Allocates a new handle to the same object, so both wrappers share the connection but
 		// each frees its own handle.
-		IntPtr intPtr = (IntPtr)GCHandle.Alloc(gCHandle.Target);
+		IntPtr intPtr = (IntPtr)GCHandle.Alloc(handle.Target);
 		*(int*)h = (int)intPtr.ToPointer();
 		return h;
 	}
@@ -1502,8 +1502,8 @@ internal partial class Module1
 	unsafe internal static DbConnect PeekConnect(DbConnectHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
-		return (DbConnect)gCHandle.Target;
+		GCHandle handle = (GCHandle)value;
+		return (DbConnect)handle.Target;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1665,7 +1665,7 @@ internal partial class Module1
 	internal unsafe static uint* MaxOf(uint* _Left, uint* _Right)
 	{
 		uint* result;
-		if ((uint)(*(int*)_Left) >= (uint)(*(int*)_Right))
+		if (*_Left >= *_Right)
 		{
 			result = _Left;
 		}
@@ -2140,7 +2140,7 @@ internal partial class Module1
 	unsafe internal static uint* MinOf(uint* _Left, uint* _Right)
 	{
 		uint* result;
-		if ((uint)(*(int*)_Right) >= (uint)(*(int*)_Left))
+		if (*_Right >= *_Left)
 		{
 			result = _Left;
 		}
@@ -3129,7 +3129,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool IsNativeFlagSet()
+	internal static bool IsDefaultDomainEntered()
 	{
 		return defaultDomainEntered;
 	}
@@ -3309,8 +3309,8 @@ internal partial class Module1
 	unsafe internal static string GetErrorMessage(StringHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
-		return (string)gCHandle.Target;
+		GCHandle handle = (GCHandle)value;
+		return (string)handle.Target;
 	}
 
 	[DebuggerStepThrough]
@@ -3318,8 +3318,8 @@ internal partial class Module1
 	unsafe internal static StringHandle* SetErrorMessage(StringHandle* h, string t)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = t;
+		GCHandle handle = (GCHandle)value;
+		handle.Target = t;
 		return h;
 	}
 
@@ -3328,8 +3328,8 @@ internal partial class Module1
 	unsafe internal static void FreeErrorMessage(StringHandle* h)
 	{
 		IntPtr value = new IntPtr(*(int*)h);
-		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Free();
+		GCHandle handle = (GCHandle)value;
+		handle.Free();
 		*(int*)h = 0;
 	}
 

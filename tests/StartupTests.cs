@@ -151,7 +151,7 @@ public unsafe class StartupTests
 		Module1.defaultDomainInitializedPerProcess = false;
 		Assert.True(Module1.IsNativeInitRequired());
 		Module1.defaultDomainInitializedPerProcess = true;
-		Assert.True(Module1.IsNativeFlagSet());
+		Assert.True(Module1.IsDefaultDomainEntered());
 		Module1.ResetVtables();
 		Module1.ResetNative();
 		Module1.ResetPerProcess();
